@@ -7,7 +7,6 @@
  * IAPProductCache. A few queries are answered locally instead: the app version, the cached bundle
  * version, and fixed results for device region, share status and QR creation.
  */
-using AddonSystem;
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;

@@ -8,7 +8,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DG.Tweening;
 
 [RequireComponent(typeof(Image))]
 public class LocalizeImage : MonoBehaviour,ILanguageChange

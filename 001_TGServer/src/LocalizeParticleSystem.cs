@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 
 [RequireComponent(typeof(ParticleSystem))]
 public class LocalizeParticleSystem : MonoBehaviour, ILanguageChange

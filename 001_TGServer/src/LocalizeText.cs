@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DG.Tweening;
 
 [RequireComponent(typeof(Text))]
 public class LocalizeText : MonoBehaviour,ILanguageChange

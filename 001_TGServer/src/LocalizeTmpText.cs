@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 using TMPro;
 
 [RequireComponent(typeof(TextMeshProUGUI))]

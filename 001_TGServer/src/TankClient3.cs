@@ -1,5 +1,3 @@
-using BehaviourMachine;
-using Ionic.Zlib;
 using Lean;
 using Lidgren.Network;
 using System;

@@ -6,7 +6,6 @@
  * OnPopupClosed.
  */
 using UnityEngine;
-using TGTools;
 using UnityEngine.UI;
 
 public class UIPopupDlg : MonoBehaviour

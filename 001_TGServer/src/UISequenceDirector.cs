@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 
 public class UISequenceDirector : MonoBehaviour
 {

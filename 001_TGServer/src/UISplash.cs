@@ -6,7 +6,6 @@ using System.IO;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-using MK.Glow;
 
 public class UISplash : MonoBehaviour
 {

@@ -9,7 +9,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using GameDataEditor;
 using TGDataCommon;
 
 public class UITankAttackRangeInfo : MonoBehaviour

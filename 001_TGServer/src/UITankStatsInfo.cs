@@ -7,7 +7,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using GameDataEditor;
 using TGDataCommon;
 
 public class UITankStatsInfo : MonoBehaviour

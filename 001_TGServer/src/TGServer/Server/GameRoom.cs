@@ -28,9 +28,6 @@ using TGServer.Libary;
 using TGServer.Library.Utils;
 using TGServer.Server.Commands;
 using TGServer.Server.Managers;
-using TGServer.Server.PBehaviorTree;
-using TGServer.Server.PBehaviorTree.Actions;
-using TGServer.Server.PBehaviorTree.Selectors;
 using Tree = FluentBehaviourTree.BehaviourTreeBuilder;
 
 namespace TGServer.Server
