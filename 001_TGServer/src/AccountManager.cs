@@ -643,9 +643,9 @@ public class AccountManager : MonoBehaviour
         rankingRoot.SetActive(true);
     }
 
-    public void SetFriendAlarm(bool isShow)
+    public void SetFriendAlarm(bool value)
     {
-        MainUI.instance.btnFriendAlarm.enabled = isShow;
+        MainUI.instance.btnFriendAlarm.enabled = value;
     }
 
     static Comparison<FRIENDSCOREDATA.FRIEND_ITEM> asn = (f1, f2) =>
@@ -838,7 +838,7 @@ public class AccountManager : MonoBehaviour
         param.Add("market_div", APIManager.GetMarketDiv());
         param.Add("version", Application.version);
 
-        APIManager.Request("UserSet2", param);
+        APIManager.Request("UserSet2", param, null);
     }
 
     public static string GetPlatform()

@@ -299,7 +299,7 @@ public class AlvaraHandlerManager : MonoBehaviour
             {
                 // The product ID comes from googleStoreKey when the channel option sZYID equals
                 // "zw001", and from platformkey2 otherwise.
-                prod.Add(new IAPProduct { productID = FrontEnd.CHANNELOPTIONS.sZYID == "zw001" ? data.googleStoreKey : data.platformkey2, priceLocale = data.defpriceLocale, price = data.defprice, currencyCode = data.defcurrCode });
+                prod.Add(new IAPProduct { productID = FrontEnd.CHANNELOPTIONS.sZYID == "zw001" ? data.googleStoreKey : data.platformkey2, productIDZH = FrontEnd.CHANNELOPTIONS.sZYID == "zw001" ? data.googleStoreKey : data.platformkey2, priceLocale = data.defpriceLocale, price = data.defprice, currencyCode = data.defcurrCode });
             }
         }
         AlvaraHandler.IAPProductCache = new IAPProductList { products = prod.ToArray() };

@@ -279,7 +279,7 @@ public class GameData : MonoSingletonBase<GameData> {
                 langIdx = 8;
                 break;
             default:
-                langIdx = 0;
+                langIdx = -1;
                 break;
         }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using TGDataCommon;
 using Lorvoro;
 
 public class MainUI : MonoSingletonBase<MainUI> 
@@ -109,11 +110,11 @@ public class MainUI : MonoSingletonBase<MainUI>
 	 
     private UILoadingPopup loadingPopup;
 	bool isStarted = false;
-	public static void ShowUIPending(bool isShow)
+	public static void ShowUIPending(bool value)
 	{
 		if (MonoSingletonBase<MainUI>.instance)
 		{
-			MonoSingletonBase<MainUI>.instance.uiConnecting.SetActive(isShow); 			
+			MonoSingletonBase<MainUI>.instance.uiConnecting.SetActive(value); 			
 		}
 	}
 

@@ -11,7 +11,7 @@ using TGDataCommon;
 using TGServer;
 using TGServer.Libary;
 using TGServer.Server;
-using TGServer.Server.GameRoom;
+using static TGServer.Server.GameRoom;
 using TGServerCommon;
 using UnityEngine;
 using UnityEngine.UI;
@@ -380,7 +380,7 @@ public class TankClient3 : MonoBehaviour
 			port = WDebug.DEVPORT;
 		}
 
-		NetPeerConfiguration Config = new NetPeerConfiguration("TankGame",netGameConfiguration);
+		NetPeerConfiguration Config = new NetPeerConfiguration("TankGame") { LocalAddress = netGameConfiguration.Address };
         Config.EnableMessageType(NetIncomingMessageType.ConnectionApproval);
         Config.EnableMessageType(NetIncomingMessageType.DebugMessage);
         Config.EnableMessageType(NetIncomingMessageType.ConnectionLatencyUpdated);
@@ -398,7 +398,7 @@ public class TankClient3 : MonoBehaviour
 
 		messageCallback = new SendOrPostCallback(GotMessage);
 
-		Client = new NetClient(Config, netGameConfiguration);
+		Client = new NetClient(Config);
 		Client.RegisterReceivedCallback(messageCallback, null);
 		Client.Start();
 
@@ -531,6 +531,7 @@ public class TankClient3 : MonoBehaviour
 			{
 				DeSpawnPlayer(i);
 			}
+			destroyObject.Clear();
 
 			if (isReloading && myTank != null)
 			{
@@ -914,7 +915,7 @@ public class TankClient3 : MonoBehaviour
 		}
 		else
 		{
-			UIZhShareResult popup = UIPopupDlg.OpenDlg<UIZhShareResult>("UI/Popup/Prefabs/UIZhShareResult", -500);
+			UIZhShareMain popup = UIPopupDlg.OpenDlg<UIZhShareMain>("UI/Popup/Prefabs/UIZhShareResult", -500);
 			lastPopup.Push(popup);
 			popup.Open(UserData.LastLoginInfo.LastKill.ToString("D5"));
 		}
@@ -1533,6 +1534,7 @@ public class TankClient3 : MonoBehaviour
 						}
 
 					}
+					addItemBuffer.RemoveAll(ritem => ritem.gridid == gridid);
 
 				}
 
@@ -1628,7 +1630,7 @@ public class TankClient3 : MonoBehaviour
 						SetBestPlayer((int)killCount, nickName);
 					}
 
-					var flagIdx = inc.ReadInt32(8);
+					var flagIdx = (int)inc.ReadUInt32(8);
                     var level = 0;
 					float x = inc.ReadSignedSingle(8);
 					float y = inc.ReadSignedSingle(8);
@@ -1759,12 +1761,6 @@ public class TankClient3 : MonoBehaviour
 				if (myTank != null)
 				{
 					myTank.killcount = killcount;
-					bestScoreUpdated = MonoSingletonBase<GameData>.instance.userData.SetLastScore(myTank.curLEVEL, (short)killcount, string.Empty, myTank.curFlag);
-					if (bestScoreUpdated)
-					{
-						UserData.SaveLoginData();
-						SaveDataToServer();
-					}
 				}
 			}
 			else if (msgtype == 20)

@@ -139,7 +139,7 @@ public class UICouponPopup : UIPopupDlg
                     return;
                 }
 
-                TankUserInfo lastLogin = UserData.LastLoginInfo;
+                LoginInfo lastLogin = UserData.LastLoginInfo;
 
                 lastLogin.Gem += gem_reward;
                 lastLogin.Gold += gold_reward;

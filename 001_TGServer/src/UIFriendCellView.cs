@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class UIFriendCellView : MonoBehaviour
+public class UIFriendCellView : MonoBehaviour, IPointerClickHandler
 {
     public Image ProfileImg;
     public Image GenderImg;

@@ -262,7 +262,7 @@ public class UIFriendPopup : UIPopupDlg
 					if (isSuccess)
 					{
 						OnTabChanged(TabToggles[1], isSelected: true);
-						TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REMOVE_FRIEND_SUCCESS"), Color.white, 1.5f);
+						TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REMOVE_FRIEND_SUCCESS"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 					}
 				});
 			}
@@ -325,7 +325,7 @@ public class UIFriendPopup : UIPopupDlg
 		{
 			FriendDelete(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), list.ToArray(), delegate(bool isSuccess)
 			{
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_DECLINE_MSG"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_DECLINE_MSG"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 				MainUI.ShowUIPending(value: false);
 				if (isSuccess)
 				{
@@ -395,15 +395,15 @@ public class UIFriendPopup : UIPopupDlg
 		{
 			if (lastSearchID == UserData.LastLoginInfo.userid)
 			{
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_MYSELF"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_MYSELF"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			else if (!string.IsNullOrEmpty(temp.friend_uid) && temp.friend_agree_state == "W")
 			{
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			else if (!string.IsNullOrEmpty(temp.friend_uid) && temp.friend_agree_state == "F")
 			{
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_ALREADY"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_ALREADY"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			else
 			{
@@ -411,7 +411,7 @@ public class UIFriendPopup : UIPopupDlg
 				{
 					if (isSuccess)
 					{
-						TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND"), Color.white, 1.5f);
+						TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 						lastSearchCompleteID = lastSearchID;
 					}
 				});
@@ -705,7 +705,7 @@ public class UIFriendPopup : UIPopupDlg
 			catch (Exception ex)
 			{
 				Debug.Log((object)ex);
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			if (flag)
 			{
@@ -746,7 +746,7 @@ public class UIFriendPopup : UIPopupDlg
 			catch (Exception exception)
 			{
 				Debug.Log(exception);
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			if (onComplete != null)
 			{
@@ -772,12 +772,12 @@ public class UIFriendPopup : UIPopupDlg
 				Debug.Log((object)result);
 				UpdateLastFriend(result);
 				obj = true;
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_ACCEPT_MSG"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_ACCEPT_MSG"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			catch (Exception exception)
 			{
 				Debug.Log(exception);
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			if (onComplete != null)
 			{
@@ -810,7 +810,7 @@ public class UIFriendPopup : UIPopupDlg
 			catch (Exception exception)
 			{
 				Debug.Log(exception);
-				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f);
+				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			if (onComplete != null)
 			{

@@ -85,7 +85,7 @@ public class UIShopGemCellItem : MonoBehaviour {
             if (FrontEnd.CHANNELOPTIONS.sZYID == "zy130") {
 				AlvaRaShopData tempShopData = MonoSingletonBase<GameData>.instance.alvaraShopData.dataArray[dataID];
 				string parseMarketUnitKey = tempShopData.rwdQuantity + MonoSingletonBase<GameData>.instance.GetLanguage ("SHOP_" + tempShopData.rwdType + "_UNIT");
-				ItemKV foundKV = UserData.LastLoginInfo.GetItem (parseMarketUnitKey);
+				ItemKV foundKV = UserData.LastLoginInfo.GetItem (parseMarketUnitKey, true);
                 foundKV.value = orderid;
                 foundKV.type = "4399";// "4399" 을 캐시해둔것입니다.
             }

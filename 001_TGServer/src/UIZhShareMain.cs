@@ -42,9 +42,9 @@ public class UIZhShareMain : UIPopupDlg
 	void onShareSuccess()
 	{
 		int today_gold = PlayerPrefs.GetInt("SG"+UserData.LastLoginInfo.Userid,0);
-		string weekBegin = PlayerPrefs.GetString("SDW"+UserData.LastLoginInfo.Userid,DateTime.Today.ToString());
+		string weekBegin = PlayerPrefs.GetString("SDW"+UserData.LastLoginInfo.Userid,DateTime.MinValue.ToString());
 		int week_gold = PlayerPrefs.GetInt("SGW"+UserData.LastLoginInfo.Userid,0);
-		string dayBegin = PlayerPrefs.GetString("SD"+UserData.LastLoginInfo.Userid,DateTime.Today.ToString());
+		string dayBegin = PlayerPrefs.GetString("SD"+UserData.LastLoginInfo.Userid,DateTime.MinValue.ToString());
 		DateTime wBegin = DateTime.Parse(weekBegin);
 		DateTime dBegin = DateTime.Parse(dayBegin);
 		DateTime now = DateTime.Today;

@@ -164,6 +164,7 @@ public class UserData
                     PlayerPrefs.SetInt("LASTLANGUAGE", (int)value);
 
                     LocalizeText.LocalizeChange();
+                    LocalizeTMPText.LocalizeChange();
                     LocalizeImage.LocalizeChange();
                     LocalizeGOActivator.LocalizeChange();
                     LocalizeParticleSystem.LocalizeChange();
@@ -173,6 +174,7 @@ public class UserData
                 PlayerPrefs.SetInt("LASTLANGUAGE", (int)value);
 
                 LocalizeText.LocalizeChange();
+                LocalizeTMPText.LocalizeChange();
                 LocalizeImage.LocalizeChange();
                 LocalizeGOActivator.LocalizeChange();
                 LocalizeParticleSystem.LocalizeChange();
@@ -365,7 +367,7 @@ public class UserData
                 stream.Read(buf, 0, buf.Length);
                 stream.Seek(0, SeekOrigin.Begin);
 
-                buf = APIManager.AES_decrypt(buf);
+                buf = APIManager.AES_decrypt(buf, "abcdefghijklmnopqrstuvwxyz123456");
 
                 var ms = new MemoryStream(buf);
 

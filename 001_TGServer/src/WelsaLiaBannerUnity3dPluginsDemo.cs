@@ -27,7 +27,7 @@ public class WelsaLiaBannerUnity3dPluginsDemo : MonoBehaviour {
 		// one plugin call.
 		if(GUI.Button (new Rect(40, 44, 270, 120) , "init banner",myButtonStyle)){
 
-			WelsaLiaBannerUnity.initWelsaLiaView (WelsaLiaBannerUnity.AdViewYMType.kAdViewYMTypeNormalBanner, "YOUR_APP_ID",string.Empty,string.Empty,false,true);
+			WelsaLiaBannerUnity.initWelsaLiaView (WelsaLiaBannerUnity.AdViewYMType.AdViewYMTypeNormalBanner, "YOUR_APP_ID",string.Empty,string.Empty,false,true);
 		}
 
 		if(GUI.Button (new Rect(40, 174, 270, 120) , "init interstital",myButtonStyle)){

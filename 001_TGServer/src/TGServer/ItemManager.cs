@@ -239,7 +239,7 @@ using TGServer.Server;
                     if (yID > 0) {
                         ItemGridAllNetWrite(xID, yID - 1, player.player.peerConnection);
                     }
-                    if (xID > 0 && yID < 20) {
+                    if (xID > 0 && yID < 19) {
                         ItemGridAllNetWrite(xID - 1, yID + 1, player.player.peerConnection);
                     }
                     if (xID < 19 && yID < 19) {
@@ -279,7 +279,7 @@ using TGServer.Server;
                     if (lastXID < _curXID && 19 > _curXID) {
                         ItemGridAllNetWrite(_curXID + 1, _curYID, player.player.peerConnection);
                         removeExcludeIDList.Add(_curXID + 1 + _curYID * 20);
-                        removeIDList.Add(lastXID - 1 + _curYID * 20);
+                        removeIDList.Add(lastXID - 1 + lastYID * 20);
 
                         if (19 > _curYID) {
                             ItemGridAllNetWrite(_curXID + 1, _curYID + 1, player.player.peerConnection);
@@ -534,7 +534,7 @@ using TGServer.Server;
 
                     // The unit links the pickup into room.grid and is kept on the item so
                     // RemoveItemFlush can take it out.
-                    item.unit = new TGServer.Unit(room.grid, item.position.X, item.position.Y, room._server._mapRadius, item);
+                    item.unit = new Unit(room.grid, item.position.X, item.position.Y, room._server._mapRadius, item);
                     room.grid.Add(item.unit);
                     itemArray[item.uid] = item;
                 }

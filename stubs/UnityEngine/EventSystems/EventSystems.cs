@@ -24,14 +24,22 @@ namespace UnityEngine.EventSystems
 		public bool sendNavigationEvents = true;
 		protected override void OnEnable() { if (current == null) current = this; }
 		protected override void OnDisable() { if (current == this) current = null; }
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		// the old selection is sent OnDeselect, the new one OnSelect
+		public void SetSelectedGameObject(GameObject selected)
+		{
+			if (selected == currentSelectedGameObject) return;
+			var data = new BaseEventData(this);
+			ExecuteEvents.Execute(currentSelectedGameObject, data, ExecuteEvents.deselectHandler);
+			currentSelectedGameObject = selected;
+			ExecuteEvents.Execute(selected, data, ExecuteEvents.selectHandler);
+		}
 		public bool IsPointerOverGameObject() { return false; }
 		public bool IsPointerOverGameObject(int pointerId) { return false; }
 	}
 
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { currentInputModule = null; this.eventSystem = eventSystem; }
+		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
 		public EventSystem eventSystem;
 		public object currentInputModule;
 		public GameObject selectedObject;

@@ -108,8 +108,8 @@ namespace TGServer.Server
             /// </summary>
             public uint killcount;
             /// <summary>
-            /// Assigned, not OR-ed, from each shot that kills, so it reflects the last killing shot
-            /// resolved for this owner in the tick.
+            /// OR-ed from each shot that kills, so it is set when any of this owner's killing shots
+            /// in the tick killed a boss.
             /// </summary>
             public bool isBoosKill;
         }
@@ -898,9 +898,9 @@ namespace TGServer.Server
                 curData.flagidx = GeneralFunctions.GetRandomInt(142);
                 curData.tankid = 0;
                 curData.skinid = GeneralFunctions.GetRandomInt(12);
-                // Ranges grow with the index: bot 5 gets GetRandomInt(50) + GetRandomInt(10) as
-                // its level, so later entries trend stronger.
-                curData.startLevel = GeneralFunctions.GetRandomInt(i * 10) + GeneralFunctions.GetRandomInt(i + i);
+                // Ranges grow with the index: bot 5 gets GetRandomInt(50) + GetRandomInt(10) + 1 as
+                // its level, capped at 65, so later entries trend stronger.
+                curData.startLevel = Math.Min(GeneralFunctions.GetRandomInt(i * 10) + GeneralFunctions.GetRandomInt(i + i), 64) + 1;
                 // Kill count is a random value below i*10 multiplied by GetRandomInt(3, 5).
                 curData.startKillCount = GeneralFunctions.GetRandomInt(i * 10) * GeneralFunctions.GetRandomInt(3, 5);
                 curData.startHP = -1;
@@ -1151,8 +1151,8 @@ namespace TGServer.Server
             // Fixed-step loop: each pass adds real elapsed time, capped at 0.04 s, to currentTime
             // and runs a 0.05 s tick once enough has built up.
             double updateLastTime = NetTime.Now;
-            // Holds the timestamp of the previous pass; the first pass measures from NowF.
-            double accumulator = NetTime.NowF;
+            // Holds the timestamp of the previous pass; the first pass measures from Now.
+            double accumulator = NetTime.Now;
             double maxTimeStep = 0.05;
             double maxFrameTime = (double)0.04;
             double currentTime = 0;
@@ -1295,9 +1295,10 @@ namespace TGServer.Server
 						{
 							if (EntityArray[a] != null && EntityArray[a] != reservedObj && ((Tank)EntityArray[a]).willbedestroy)
 							{
+                                if (!RemoveTank(a))
+                                    continue;
                                 currentDeadPlayerCount++;
-                                deadPlayerList.Add(((Tank)EntityArray[a]).uid);
-                                RemoveTank(a);
+                                deadPlayerList.Add((uint)a);
 							}
 						}
 
@@ -1651,7 +1652,7 @@ namespace TGServer.Server
                                 killCountArray[curFire.owner.uid].owner = curFire.owner;
                             }
                             killCountArray[curFire.owner.uid].killcount += deathCnt;
-                            killCountArray[curFire.owner.uid].isBoosKill = isBosKill;
+                            killCountArray[curFire.owner.uid].isBoosKill |= isBosKill;
                         }
 
                         // Clean UP FireList

@@ -43,6 +43,13 @@ namespace TGServer.Server
                     result = new PlayerNameCommand(PacketType.PLAYERNAME);
 
                     break;
+                case PacketType.UPGRADE_DMG:
+                case PacketType.UPGRADE_RELOAD:
+                case PacketType.UPGRADE_HP:
+
+                    result = new UpgradeCommand(packetType);
+
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException("packetType -> " + packetType);
 

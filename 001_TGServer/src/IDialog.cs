@@ -1,0 +1,7 @@
+/*
+ * A dialog that DialogChain can close.
+ */
+public interface IDialog
+{
+    void Close();
+}

@@ -1,0 +1,10 @@
+namespace TGServer.Library.AI.Movement
+{
+    public enum Direction
+    {
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,42 @@
+#!/usr/bin/env bash
+# Start the game: builds, brings up the API and master stand-ins on loopback, runs the example, stops the stand-ins.
+#   ./run.sh [zw001|cn|<channel settings file>] [--frames N] [--seconds S]   (default: zw001 --seconds 30)
+# Settings: TG_DATA_PATH (save folder, default data/<channel>/persistent), TG_BUILD_ROOT (build output root).
+set -e
+cd "$(dirname "$0")"
+root=$PWD
+channel=zw001
+if [ $# -gt 0 ] && [ "${1#--}" = "$1" ]; then channel=$1; shift; fi
+[ $# -gt 0 ] || set -- --seconds 30
+settings=$channel
+[ -f "$settings" ] || settings=$root/stubs/settings/channel-$channel.json
+[ -f "$settings" ] || { echo "run.sh: no channel settings $settings" >&2; exit 2; }
+settings=$(cd "$(dirname "$settings")" && pwd)/$(basename "$settings")
+name=$(basename "$settings" .json)
+
+projects="example/example.csproj stubs/GameApi/GameApi.csproj stubs/MasterServer/MasterServer.csproj"
+for p in $projects; do dotnet build "$p" -nologo -v q -clp:ErrorsOnly; done
+dll() { dotnet msbuild "$1" -nologo -getProperty:TargetPath; }
+
+# Ports from the channel settings (the addresses there point at 127.0.0.1).
+setting() { sed -n 's/.*"'"$1"'" *: *"\{0,1\}\([^",]*\)"\{0,1\}.*/\1/p' "$settings" | head -n 1; }
+api_port=$(setting sAPISERVER_ADDRESS); api_port=${api_port##*:}
+master_port=$(setting iMASTERSERVER_PORT)
+
+pids=
+stop() { for p in $pids; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; }
+trap stop EXIT
+dotnet "$(dll stubs/GameApi/GameApi.csproj)" "$api_port" & pids="$pids $!"
+dotnet "$(dll stubs/MasterServer/MasterServer.csproj)" "$master_port" & pids="$pids $!"
+for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$api_port") 2>/dev/null && break; sleep 0.2; done
+
+hosts=
+for h in api.example gameapi.example cdkey.alvara.cn cdkey.coupon-service.example; do hosts="$hosts${hosts:+,}$h=127.0.0.1:$api_port"; done
+export TG_HOST_REDIRECT=$hosts
+export TG_CHANNEL_SETTINGS=$settings
+export TG_DATA_PATH=${TG_DATA_PATH:-$root/data/$name/persistent}
+mkdir -p "$TG_DATA_PATH"
+set +e
+dotnet "$(dll example/example.csproj)" "$@"
+rc=$?
+exit $rc
