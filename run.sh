@@ -18,24 +18,22 @@ projects="example/example.csproj stubs/GameApi/GameApi.csproj stubs/MasterServer
 for p in $projects; do dotnet build "$p" -nologo -v q -clp:ErrorsOnly; done
 dll() { dotnet msbuild "$1" -nologo -getProperty:TargetPath; }
 
-# Ports from the channel settings (the addresses there point at 127.0.0.1).
-setting() { sed -n 's/.*"'"$1"'" *: *"\{0,1\}\([^",]*\)"\{0,1\}.*/\1/p' "$settings" | head -n 1; }
-api_port=$(setting sAPISERVER_ADDRESS); api_port=${api_port##*:}
-master_port=$(setting iMASTERSERVER_PORT)
-
-pids=
-stop() { for p in $pids; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; }
-trap stop EXIT
-dotnet "$(dll stubs/GameApi/GameApi.csproj)" "$api_port" & pids="$pids $!"
-dotnet "$(dll stubs/MasterServer/MasterServer.csproj)" "$master_port" & pids="$pids $!"
-for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$api_port") 2>/dev/null && break; sleep 0.2; done
-
+# The API port from the channel settings (its addresses point at 127.0.0.1); the master reads them itself.
+api=$(sed -n 's/.*"sAPISERVER_ADDRESS" *: *"\([^"]*\)".*/\1/p' "$settings")
+api_port=${api##*:}
 hosts=
 for h in api.example gameapi.example cdkey.alvara.cn cdkey.coupon-service.example; do hosts="$hosts${hosts:+,}$h=127.0.0.1:$api_port"; done
 export TG_HOST_REDIRECT=$hosts
 export TG_CHANNEL_SETTINGS=$settings
 export TG_DATA_PATH=${TG_DATA_PATH:-$root/data/$name/persistent}
-mkdir -p "$TG_DATA_PATH"
+
+pids=
+stop() { for p in $pids; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/null || true; }
+trap stop EXIT
+dotnet "$(dll stubs/GameApi/GameApi.csproj)" "$api_port" & pids="$pids $!"
+TG_DATA_PATH=$root/data/$name/master dotnet "$(dll stubs/MasterServer/MasterServer.csproj)" & pids="$pids $!"
+for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$api_port") 2>/dev/null && break; sleep 0.2; done
+
 set +e
 dotnet "$(dll example/example.csproj)" "$@"
 rc=$?

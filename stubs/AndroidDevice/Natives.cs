@@ -16,6 +16,7 @@ namespace UnityEngine
 		static readonly SendFn s_Send = (obj, method, msg) => AndroidDevice.SendMessage(obj, method, msg);
 		static IntPtr s_Handle;
 
+#pragma warning disable CA2255 // the resolver must be in place before any script's first native call
 		[ModuleInitializer]
 		internal static void Register()
 		{

@@ -1,10 +1,9 @@
 // Stand-in for the game's master server: answers MasterServerManager's host-list request (Lidgren unconnected
 // messages, app id MasterServerManager.APPID) and hosts the listed game server itself, the project's own GameServer.
-// Addresses come from the channel options JSON (AndroidDevice.ChannelSettingsPath): the master listens on
+// Addresses come from the channel options the device stand-in gives the game: the master listens on
 // sMASTERSERVER_ADDRESS:iMASTERSERVER_PORT, the game server on the same address at iMASTERSERVER_PORT + 1.
 // "--no-servers" lists no server (the client then plays single-player). Runs until stopped.
 using System;
-using System.IO;
 using System.Net;
 using Lidgren.Network;
 using TGServer.Server;
@@ -16,7 +15,7 @@ static class MasterServer
 {
 	static void Main(string[] args)
 	{
-		AndroidConnectChannelOptions options = JsonUtility.FromJson<AndroidConnectChannelOptions>(File.ReadAllText(AndroidDevice.ChannelSettingsPath()));
+		AndroidConnectChannelOptions options = JsonUtility.FromJson<AndroidConnectChannelOptions>((string)AndroidDevice.Call("MainActivity", null, "GetAndroidConnectChannelOptions", typeof(string), null));
 		IPAddress address = NetUtility.Resolve(options.sMASTERSERVER_ADDRESS);
 		IPEndPoint gameEndPoint = null;
 

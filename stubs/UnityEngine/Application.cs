@@ -17,9 +17,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		internal static bool s_QuitRequested;
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		internal static void RaiseLog(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
 
 		static string Dir(string env, params string[] fallback)
 		{
@@ -37,12 +34,9 @@ namespace UnityEngine
 		public static string bundleIdentifier { get; set; } = "com.alvara.ClashTank";
 		public static string identifier => bundleIdentifier;
 		public static string productName => "ClashTank";
-		public static string unityVersion => "5.6.0f3";
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static bool isEditor => false;
 		public static bool isPlaying => true;
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
@@ -56,15 +50,12 @@ namespace UnityEngine
 		public static int height { get; private set; } = 720;
 		public static float dpi => 320;
 		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
 		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
 	}
 
 	public static class SystemInfo
 	{
 		public static string operatingSystem => "Android OS 8.0.0 / API-26";
-		public static string deviceModel => "Stand-in Device";
-		public static string deviceName => Environment.MachineName;
 		public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("TG_DEVICE_ID") ?? Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
 	}
 
@@ -75,6 +66,5 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) => m.value;
 		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 		public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
 	}
 }

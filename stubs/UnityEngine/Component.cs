@@ -48,7 +48,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_Awoken, m_Started, m_EnableCalled;
-		public bool useGUILayout { get; set; } = true;
 
 		public static void print(object message) => Debug.Log(message);
 

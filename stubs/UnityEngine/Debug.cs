@@ -7,12 +7,10 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		static void Write(LogType type, object message)
 		{
 			string text = message?.ToString() ?? "Null";
 			Console.WriteLine((type == LogType.Log ? "[Log] " : type == LogType.Warning ? "[Warning] " : "[Error] ") + text);
-			Application.RaiseLog(text, type);
 		}
 		public static void Log(object message) => Write(LogType.Log, message);
 		public static void Log(object message, Object context) => Write(LogType.Log, message);

@@ -35,7 +35,7 @@ namespace UnityEngine
 
 		public static void Post(Action action) => s_Posted.Enqueue(action);
 		internal static List<GameObject> Roots() => s_Objects.Where(g => g.transform.m_Parent == null).ToList();
-		static void Install()
+		internal static void Install()
 		{
 			s_MainThread = Thread.CurrentThread.ManagedThreadId;
 			if (SynchronizationContext.Current != s_Context) SynchronizationContext.SetSynchronizationContext(s_Context);
@@ -50,7 +50,7 @@ namespace UnityEngine
 			Time.Advance(dt);
 			for (int n = s_Posted.Count; n > 0 && s_Posted.TryDequeue(out var a); n--)
 				try { a(); } catch (Exception e) { Debug.LogException(e); }
-			OnFrameStart?.Invoke();
+			Hook(OnFrameStart);
 			var list = s_Behaviours.ToArray();
 			foreach (var b in list)
 				if (!b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled)
@@ -68,12 +68,15 @@ namespace UnityEngine
 			Coroutine.RunPass(false);
 			foreach (var b in list) if (b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled) Call(b, "LateUpdate");
 			Coroutine.RunPass(true);
-			OnFrameEnd?.Invoke();
-			foreach (var d in s_DestroyQueue.ToArray())
-				if (d.Key <= Time.time) { s_DestroyQueue.Remove(d); DestroyNow(d.Value); }
+			Hook(OnFrameEnd);
+			for (int i = 0; i < s_DestroyQueue.Count;)
+				if (s_DestroyQueue[i].Key <= Time.time) { var o = s_DestroyQueue[i].Value; s_DestroyQueue.RemoveAt(i); DestroyNow(o); }
+				else i++;
 			if (s_SceneLoad != null) { var load = s_SceneLoad; s_SceneLoad = null; load(); }
 			Input.EndFrame();
 		}
+
+		static void Hook(Action a) { try { a?.Invoke(); } catch (Exception e) { Debug.LogException(e); } }
 
 		public static int Run(int maxFrames, double maxSeconds)
 		{
@@ -206,6 +209,7 @@ namespace UnityEngine
 			var all = root.transform.GetComponentsInChildren<Transform>(true);
 			foreach (var t in all)
 			{
+				if (t.m_GameObject.m_InWorld) continue;
 				t.m_GameObject.m_InWorld = true;
 				s_Objects.Add(t.m_GameObject);
 				s_Behaviours.AddRange(t.m_GameObject.m_Components.OfType<MonoBehaviour>());
@@ -220,7 +224,7 @@ namespace UnityEngine
 		static void Activate(GameObject go)
 		{
 			if (!go.activeInHierarchy) return;
-			foreach (var c in go.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed) Awaken(mb);
+			foreach (var c in go.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed && go.activeInHierarchy) Awaken(mb);
 			foreach (var t in go.transform.m_Children.ToArray()) Activate(t.m_GameObject);
 		}
 		static void Deactivate(GameObject go)
@@ -243,7 +247,6 @@ namespace UnityEngine
 		internal static void ScheduleDestroy(Object o, float t)
 		{
 			if (Object.IsNull(o)) return;
-			if (o is GameObject g) g.m_DestroyPending = true;
 			s_DestroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, o));
 		}
 		internal static void DestroyNow(Object o)
@@ -259,8 +262,8 @@ namespace UnityEngine
 				go.transform.m_Parent?.m_Children.Remove(go.transform);
 				foreach (var g in all)
 				{
-					g.m_Destroyed = true;
 					s_Objects.Remove(g);
+					g.m_Destroyed = true;
 					foreach (var c in g.m_Components) Forget(c);
 				}
 				return;
@@ -281,9 +284,10 @@ namespace UnityEngine
 		}
 		static void Forget(Component c)
 		{
+			var mb = c as MonoBehaviour;
+			if (mb != null) s_Behaviours.Remove(mb);
 			c.m_Destroyed = true;
-			if (!(c is MonoBehaviour mb)) return;
-			s_Behaviours.Remove(mb);
+			if (mb == null) return;
 			mb.StopAllCoroutines();
 			s_Invokes.RemoveAll(i => ReferenceEquals(i.target, mb));
 		}

@@ -2,17 +2,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
-		internal bool m_ActiveSelf = true, m_InWorld, m_DontDestroy, m_DestroyPending;
+		internal bool m_ActiveSelf = true, m_InWorld, m_DontDestroy;
 		string m_Tag = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
@@ -25,12 +23,10 @@ namespace UnityEngine
 
 		public Transform transform => (Transform)m_Components[0];
 		public GameObject gameObject => this;
-		public Scene scene => SceneManager.GetActiveScene();
 		public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
 		public bool CompareTag(string t) => m_Tag == t;
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy { get { var p = transform.m_Parent; return m_ActiveSelf && m_InWorld && (p == null || p.m_GameObject.activeInHierarchy); } }
-		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 		public void SetActive(bool value)
 		{
 			if (m_ActiveSelf == value) return;

@@ -8,8 +8,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
 		public static int touchCount => 0;
-		public static bool anyKey => s_Held.Count > 0;
-		public static bool anyKeyDown => s_Down.Count > 0;
 
 		public static void SetKey(KeyCode key, bool pressed)
 		{

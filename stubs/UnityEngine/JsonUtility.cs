@@ -38,6 +38,7 @@ namespace UnityEngine
 			ContractResolver = new UnityRules(),
 			ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
+			DateParseHandling = DateParseHandling.None,
 			Error = (s, e) => { Debug.LogWarning("JsonUtility: " + e.ErrorContext.Error.Message); e.ErrorContext.Handled = true; },
 		};
 
@@ -49,9 +50,8 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(json)) return null;
 			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
 			var o = JsonConvert.DeserializeObject(json, type, s_Settings) ?? Serial.New(type);
-			if (!type.IsValueType) Serial.Fill(o, null, 0, new List<Type> { type });
+			Serial.Fill(o, null, 0, new List<Type> { type });
 			return o;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings);
 	}
 }

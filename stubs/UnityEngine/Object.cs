@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		string m_Name;
 		public virtual string name { get => m_Name; set => m_Name = value; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
 		internal Object ShallowCopy() => (Object)MemberwiseClone();
 
@@ -59,7 +58,5 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 }

@@ -19,7 +19,7 @@ namespace UnityEngine
 				if (s_Values != null) return s_Values;
 				s_Values = new Dictionary<string, object>();
 				if (File.Exists(FilePath))
-					foreach (var p in JObject.Parse(File.ReadAllText(FilePath)).Properties())
+					foreach (var p in ((JObject)PlainForm.Read(FilePath)).Properties())
 						s_Values[p.Name] = p.Value.Type == JTokenType.Integer ? (object)(int)p.Value : p.Value.Type == JTokenType.Float ? (object)(float)p.Value : (string)p.Value;
 				return s_Values;
 			}

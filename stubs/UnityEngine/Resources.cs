@@ -120,17 +120,8 @@ namespace UnityEngine
 			r.Complete();
 			return r;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		public static Object[] LoadAll(string path, Type type)
-		{
-			Files("");
-			string prefix = path.Trim('/');
-			var keys = s_Index.Keys.Where(k => prefix == "" || k.Equals(prefix, StringComparison.OrdinalIgnoreCase) || k.StartsWith(prefix + "/", StringComparison.OrdinalIgnoreCase)).ToArray();
-			return keys.Select(k => Load(k, type)).Where(o => o != null).ToArray();
-		}
 		public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
 		public static Object GetBuiltinResource(Type type, string path) => Placeholder(type, Path.GetFileNameWithoutExtension(path));
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 }

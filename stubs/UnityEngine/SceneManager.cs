@@ -18,7 +18,6 @@ namespace UnityEngine.SceneManagement
 		public string path => m_Name == null ? "" : "Assets/Scenes/" + m_Name + ".unity";
 		public bool isLoaded => m_Name != null;
 		public bool IsValid() => m_Name != null;
-		public int rootCount => GetRootGameObjects().Length;
 		public GameObject[] GetRootGameObjects() => m_Name == null ? new GameObject[0] : EngineLoop.Roots().Where(g => !g.m_DontDestroy).ToArray();
 	}
 
@@ -28,17 +27,14 @@ namespace UnityEngine.SceneManagement
 		static readonly List<Entry> s_Scenes = new List<Entry>();
 		internal static Scene s_Active;
 
-		public static int sceneCount => s_Active.IsValid() ? 1 : 0;
-		public static int sceneCountInBuildSettings => s_Scenes.Count;
 
 		// A scene file is a JSON array of root objects in the plain form.
 		public static void RegisterScene(int index, string name, string sceneFilePath) => Register(new Entry { index = index, name = name, file = sceneFilePath });
 		// build makes the roots in code; objects created meanwhile stay out of the world until the scene enters it.
 		public static void RegisterScene(int index, string name, Func<IEnumerable<GameObject>> build) => Register(new Entry { index = index, name = name, build = build });
-		static void Register(Entry e) { s_Scenes.RemoveAll(x => x.index == e.index || x.name == e.name); s_Scenes.Add(e); }
+		static void Register(Entry e) { EngineLoop.Install(); s_Scenes.RemoveAll(x => x.index == e.index || x.name == e.name); s_Scenes.Add(e); }
 
 		public static Scene GetActiveScene() => s_Active;
-		public static Scene GetSceneByBuildIndex(int index) { var e = s_Scenes.Find(x => x.index == index); return e == null ? default(Scene) : new Scene { m_Index = index, m_Name = e.name }; }
 
 		public static void LoadScene(int sceneBuildIndex) => Schedule(s_Scenes.Find(x => x.index == sceneBuildIndex), sceneBuildIndex.ToString());
 		public static void LoadScene(string sceneName) => Schedule(s_Scenes.Find(x => x.name == sceneName || Path.GetFileNameWithoutExtension(x.name) == sceneName), sceneName);
@@ -55,7 +51,7 @@ namespace UnityEngine.SceneManagement
 			foreach (var g in EngineLoop.Roots()) if (!g.m_DontDestroy) EngineLoop.DestroyNow(g);
 			s_Active = new Scene { m_Index = e.index, m_Name = e.name };
 			List<GameObject> roots;
-			if (e.file != null) roots = PlainForm.BuildScene(JArray.Parse(File.ReadAllText(e.file)));
+			if (e.file != null) roots = PlainForm.BuildScene((JArray)PlainForm.Read(e.file));
 			else
 			{
 				EngineLoop.s_Building++;

@@ -106,7 +106,7 @@ namespace UnityEngine
 			if (parent == null || worldStays) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
 			if (parent != null) t.SetParent(parent, worldStays);
 			if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-			if (parent == null || parent.m_GameObject.m_InWorld) EngineLoop.EnterWorld(root);
+			if (!EngineLoop.Building && (parent == null || parent.m_GameObject.m_InWorld)) EngineLoop.EnterWorld(root);
 			return original is Component oc ? map[oc] : root;
 		}
 		static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
@@ -217,10 +217,14 @@ namespace UnityEngine
 				return t;
 			}
 		}
+		// Referenced assemblies and those beside the program (the compiler drops references that no code uses).
 		static void LoadReferencedAssemblies()
 		{
 			var seen = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
 			var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+			foreach (var f in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+				if (seen.Add(System.IO.Path.GetFileNameWithoutExtension(f)))
+					try { queue.Enqueue(Assembly.LoadFrom(f)); } catch { }
 			while (queue.Count > 0)
 				foreach (var r in queue.Dequeue().GetReferencedAssemblies())
 					if (seen.Add(r.Name))

@@ -211,6 +211,7 @@ namespace UnityEngine
 	public static class Social
 	{
 		static ISocialPlatform s_Active;
+		static Social() { EngineLoop.OnReset += () => s_Active = null; }
 		public static ISocialPlatform Active { get { return s_Active ?? (s_Active = new Local()); } set { s_Active = value; } }
 		public static ILocalUser localUser { get { return Active.localUser; } }
 		public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { Active.LoadUsers(userIDs, callback); }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine (not the engine): UnityEngine.UI graphics. Nothing is drawn; each graphic keeps the
-// state the scripts set and read (text, sprite, colour, fill, material). OnPopulateMesh runs when a mesh is asked for.
+// Stand-in for UnityEngine (not the engine): UnityEngine.UI graphics. Nothing is drawn (no canvas rebuild calls
+// OnPopulateMesh); each graphic keeps the state the scripts set and read (text, sprite, colour, fill, material).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -38,30 +38,24 @@ namespace UnityEngine.UI
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] bool m_RaycastTarget = true;
 		[NonSerialized] RectTransform m_Rect;
-		[NonSerialized] int m_Dirty;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; SetMaterialDirty(); } }
-		public virtual Material materialForRendering { get { return material; } }
 		public virtual Texture mainTexture { get { return null; } }
 		public RectTransform rectTransform { get { return m_Rect ?? (m_Rect = GetComponent<RectTransform>()); } }
 		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-		public int depth { get { return transform.GetSiblingIndex(); } }
 
+		// nothing is rebuilt: marking dirty has no effect
 		public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
-		public virtual void SetVerticesDirty() { m_Dirty |= 1; }
-		public virtual void SetMaterialDirty() { m_Dirty |= 2; }
+		public virtual void SetVerticesDirty() { }
+		public virtual void SetMaterialDirty() { }
 		public virtual void SetLayoutDirty() { }
 		public virtual void SetNativeSize() { }
-		public virtual void Rebuild() { m_Dirty = 0; }
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = color; c.a = alpha; color = c; }
-		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled && raycastTarget; }
-
-		// What the canvas would call to draw: fills a VertexHelper through OnPopulateMesh.
-		public VertexHelper PopulateMesh() { VertexHelper vh = new VertexHelper(); OnPopulateMesh(vh); return vh; }
+		// these tween the canvas renderer's colour in Unity, not the graphic's: no effect here
+		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { }
+		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 
 		// The quad Unity draws by default for the graphic's rect.
 		protected virtual void OnPopulateMesh(VertexHelper vh)
@@ -76,16 +70,12 @@ namespace UnityEngine.UI
 			vh.AddTriangle(0, 1, 2);
 			vh.AddTriangle(2, 3, 0);
 		}
-
-		protected override void OnEnable() { SetAllDirty(); }
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
 		[SerializeField] bool m_Maskable = true;
 		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
-		public virtual void RecalculateMasking() { }
-		public virtual void RecalculateClipping() { }
 	}
 
 	public class Text : MaskableGraphic
@@ -110,9 +100,6 @@ namespace UnityEngine.UI
 		public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
 		public float lineSpacing { get { return m_LineSpacing; } set { m_LineSpacing = value; } }
 		public override Texture mainTexture { get { return m_Font != null ? m_Font.material != null ? m_Font.material.mainTexture : null : null; } }
-		// no glyph metrics: half the font size per character, one line per '\n'
-		public virtual float preferredWidth { get { float w = 0; foreach (string l in m_Text.Split('\n')) w = Mathf.Max(w, l.Length * m_FontSize * 0.5f); return w; } }
-		public virtual float preferredHeight { get { return m_Text.Split('\n').Length * m_FontSize * m_LineSpacing; } }
 	}
 
 	public class Image : MaskableGraphic
@@ -137,7 +124,6 @@ namespace UnityEngine.UI
 		public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; } }
 		public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
 		public override Texture mainTexture { get { return m_Sprite != null ? m_Sprite.texture : null; } }
-		public bool hasBorder { get { return false; } }
 
 		// the rect takes the sprite's size in pixels
 		public override void SetNativeSize()

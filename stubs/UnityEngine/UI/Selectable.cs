@@ -84,7 +84,6 @@ namespace UnityEngine.UI
 				m_IsOn = true;
 				m_Group.NotifyToggleOn(this);
 			}
-			if (graphic != null) graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, 0f, true);
 			if (sendCallback) onValueChanged.Invoke(m_IsOn);
 		}
 
