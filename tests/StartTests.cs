@@ -1,0 +1,19 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class StartTests
+	{
+		[Theory]
+		[InlineData("zw001")]
+		[InlineData("cn")]
+		public void StartReachesTheMainMenuSignedIn(string channel)
+		{
+			Game.Start(channel);
+			Game.RunUntil(() => Game.Find<MainUI>() != null && Game.Find<UILoadingPopup>() == null && AccountManager.isLoginStatus == 0, 60, "main menu");
+			Assert.Equal(channel == "zw001" ? "zw001" : "zy005", FrontEnd.CHANNELOPTIONS.sZYID);
+			Assert.False(string.IsNullOrEmpty(UserData.LastLoginInfo.userid));
+		}
+	}
+}
