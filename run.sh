@@ -15,7 +15,7 @@ settings=$(cd "$(dirname "$settings")" && pwd)/$(basename "$settings")
 name=$(basename "$settings" .json)
 
 projects="example/example.csproj stubs/GameApi/GameApi.csproj stubs/MasterServer/MasterServer.csproj"
-for p in $projects; do dotnet build "$p" -nologo -v q -clp:ErrorsOnly; done
+for p in $projects; do out=$(dotnet build "$p" -nologo -v q 2>&1) || { echo "$out"; exit 1; }; done
 dll() { dotnet msbuild "$1" -nologo -getProperty:TargetPath; }
 
 # The API port from the channel settings (its addresses point at 127.0.0.1); the master reads them itself.
@@ -32,7 +32,8 @@ stop() { for p in $pids; do kill "$p" 2>/dev/null || true; done; wait 2>/dev/nul
 trap stop EXIT
 dotnet "$(dll stubs/GameApi/GameApi.csproj)" "$api_port" & pids="$pids $!"
 TG_DATA_PATH=$root/data/$name/master dotnet "$(dll stubs/MasterServer/MasterServer.csproj)" & pids="$pids $!"
-for i in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$api_port") 2>/dev/null && break; sleep 0.2; done
+# Wait until the API answers (a plain GET, answered 404).
+for i in $(seq 100); do (exec 3<>"/dev/tcp/127.0.0.1/$api_port" && printf 'GET / HTTP/1.0\r\n\r\n' >&3 && cat <&3) >/dev/null 2>&1 && break; sleep 0.2; done
 
 set +e
 dotnet "$(dll example/example.csproj)" "$@"

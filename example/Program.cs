@@ -1,9 +1,11 @@
 // The start of the program, doing Unity's part only: registers the two scenes, loads scene 0 and runs the frame loop
-// until Application.Quit or the limit given: example [--frames N] [--seconds S] [--scenes folder] [--hierarchy depth]
-// (--hierarchy: at the end, list the active scene's active objects down to that depth).
+// until Application.Quit or the limit given: example [--frames N] [--seconds S] [--scenes folder].
+// At the end it lists the objects that came into the last loaded scene, or left it, after it was loaded.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -27,29 +29,48 @@ namespace Example
 		{
 			int frames = 0;
 			double seconds = 0;
-			int depth = 0;
 			string folder = Scenes.Folder;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--frames") frames = int.Parse(args[++i], CultureInfo.InvariantCulture);
 				else if (args[i] == "--seconds") seconds = double.Parse(args[++i], CultureInfo.InvariantCulture);
 				else if (args[i] == "--scenes") folder = args[++i];
-				else if (args[i] == "--hierarchy") depth = int.Parse(args[++i], CultureInfo.InvariantCulture);
 			}
 			Scenes.Register(folder);
 			SceneManager.LoadScene(0);
+			Dictionary<Transform, string> loaded = null;
+			string scene = null;
+			EngineLoop.OnFrameStart += () =>
+			{
+				if (scene == SceneManager.GetActiveScene().name) return;
+				scene = SceneManager.GetActiveScene().name;
+				loaded = Objects();
+			};
 			int n = EngineLoop.Run(frames, seconds);
-			Console.WriteLine("example: stopped after " + n + " frames in scene '" + SceneManager.GetActiveScene().name + "'");
-			if (depth > 0)
-				foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects()) Print(root.transform, 0, depth);
+			Console.WriteLine("example: stopped after " + n + " frames in scene '" + scene + "'");
+			if (loaded == null) return 0;
+			Dictionary<Transform, string> now = Objects();
+			Report("added  ", now, loaded);
+			Report("removed", loaded, now);
 			return 0;
 		}
 
-		static void Print(Transform t, int level, int depth)
+		// The objects of a missing from b, each subtree by its top.
+		static void Report(string what, Dictionary<Transform, string> a, Dictionary<Transform, string> b)
 		{
-			if (!t.gameObject.activeSelf || level >= depth) return;
-			Console.WriteLine(new string(' ', 2 * level) + t.name);
-			foreach (Transform child in t) Print(child, level + 1, depth);
+			var paths = new HashSet<string>(a.Where(o => !b.ContainsKey(o.Key)).Select(o => o.Value));
+			foreach (string p in paths)
+				if (!paths.Contains(p.Substring(0, Math.Max(0, p.LastIndexOf('/'))))) Console.WriteLine("example: " + what + " " + p);
+		}
+
+		// Every object of the active scene by its path.
+		static Dictionary<Transform, string> Objects()
+		{
+			var all = new Dictionary<Transform, string>(ReferenceEqualityComparer.Instance);
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+					all[t] = t.parent == null ? t.name : all[t.parent] + "/" + t.name;
+			return all;
 		}
 	}
 }

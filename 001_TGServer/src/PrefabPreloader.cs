@@ -1,6 +1,7 @@
 /*
  * Builds the shared pools at start: one per entry of poolIds (Resources path in poolPaths), one per
- * tank model (key tank id) and one per tank model and skin (key tank id + "_" + skin texture path).
+ * tank model (Resources tankModelPath + prefabName, key tank id) and one per tank model and skin
+ * (key tank id + "_" + skin texture path).
  * isPreloading turns true once all pools exist.
  */
 using System.Collections;
@@ -17,7 +18,6 @@ public class PrefabPreloader : MonoBehaviour
 	public string[] poolIds = { "item", "player", "audio", "destroy" };
 	public string[] poolPaths = { "InGame/TankItem", "InGame/TankPlayer2", "InGame/AudioPoolObject", "InGame/DestroyTank" };
 	public string tankModelPath = "Tanks/";
-	public string defaultTankModel = "TankModel";
 
 	IEnumerator Start()
 	{
@@ -31,10 +31,6 @@ public class PrefabPreloader : MonoBehaviour
 		foreach (TankData tank in gd.GetTankData())
 		{
 			GameObject model = Resources.Load<GameObject>(tankModelPath + tank.prefabName);
-			if (model == null)
-			{
-				model = Resources.Load<GameObject>(tankModelPath + defaultTankModel);
-			}
 			AddPool(tank.id, model);
 			foreach (var skin in gd.tankSkinData.dataArray)
 			{

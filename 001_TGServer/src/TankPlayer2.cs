@@ -152,7 +152,7 @@ public class TankPlayer2 : MonoBehaviour
 		fireRequested = true;
 	}
 
-	// Reads exactly the record Tank.NetWrite writes, 157 bits.
+	// Reads exactly the record Tank.NetWrite writes, 160 bits.
 	public void NetRead(ref NetBuffer inc, bool isMyTank)
 	{
 		uid = inc.ReadUInt32(9);

@@ -65,6 +65,7 @@ public class UIFlagSelectOnMainDlg : UIPopupDlg {
             var selectIndex = selectGameObject.transform.GetSiblingIndex();
 
             UserData.LastLoginInfo.LastFlag = selectIndex;
+            UserData.SaveLoginData();
 
             MainUI.instance.CheckFlag();
         }

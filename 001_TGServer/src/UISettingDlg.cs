@@ -261,6 +261,7 @@ public class UISettingDlg : UIPopupDlg
             // The sibling index becomes the saved flag, matching how AwakeLogic finds the child
             // again from LastFlag.
             UserData.LastLoginInfo.LastFlag = selectedTog.transform.GetSiblingIndex();
+            UserData.SaveLoginData();
             MonoSingletonBase<MainUI>.instance.CheckFlag();
         }
     }

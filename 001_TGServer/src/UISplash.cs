@@ -93,7 +93,6 @@ public class UISplash : MonoBehaviour
 		logoGame.SetActive(true);
 		logo.SetActive(true);
 
-		GameData gameData = GameData.instance;
         yield return new WaitForSeconds(splashTime);
 
         GoogleAnalyticsV4.s_bundleIdentifier = Application.bundleIdentifier;

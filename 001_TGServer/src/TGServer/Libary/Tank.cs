@@ -1334,8 +1334,8 @@ namespace TGServer.Libary
             return this.currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1].upgrade_dmg;
         }
         /// <summary>
-        /// Adds EXP and, if at least one level was gained, switches normal tanks to the new level's
-        /// projectile when one is defined, fully heals, and announces the upgrade info.
+        /// Adds EXP and, if at least one level was gained, switches normal tanks to the projectile of
+        /// the highest level gained that defines one, fully heals, and announces the upgrade info.
         /// </summary>
         public void GetEXP(int addExp)
         {
@@ -1347,7 +1347,11 @@ namespace TGServer.Libary
             {
                 if (!isBoss && !isPlayerBoss)
                 {
-                    var data = currentRoom._server.GameDataContainer.GetProjectileByLevel(curLEVEL);
+                    // The highest level gained that names a projectile, so a jump over several
+                    // levels keeps the weapon of a level passed on the way.
+                    ProjectileData data = null;
+                    for (int l = curLEVEL; data == null && l > curLEVEL - count; l--)
+                        data = currentRoom._server.GameDataContainer.GetProjectileByLevel(l);
                     if (data != null)
                     {
                         curProjectileData = data;

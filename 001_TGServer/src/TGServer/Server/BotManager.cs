@@ -1,7 +1,8 @@
 /*
  * Keeps the room populated. On its first update it brings back the bots saved in "/bc" (or a fresh
- * random roster when there is none); after that, while players and bots number fewer than
- * MAX_BOT, it adds one random bot per ADD_INTERVAL seconds.
+ * random roster when there is none) in the places the room still lacks up to MAX_BOT, so the
+ * population does not grow from one session to the next; after that, while players and bots
+ * number fewer than MAX_BOT, it adds one random bot per ADD_INTERVAL seconds.
  */
 using Lidgren.Network;
 
@@ -26,6 +27,8 @@ namespace TGServer.Server
             {
                 isRosterLoaded = true;
                 room.LoadBotData();
+                // The roster's tanks are built on the next tick; counting before then would add more.
+                return;
             }
 
             if (lastAddTime + ADD_INTERVAL > NetTime.Now)

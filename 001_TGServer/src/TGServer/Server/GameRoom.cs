@@ -1007,8 +1007,8 @@ namespace TGServer.Server
         }
 
         /// <summary>
-        /// Queues every bot listed in "/bc"; on any exception it logs, writes a new random roster
-        /// and calls itself again to load that roster.
+        /// Queues the bots listed in "/bc" until the room holds MAX_BOT; on any exception it logs,
+        /// writes a new random roster and calls itself again to load that roster.
         /// </summary>
         public void LoadBotData()
         {
@@ -1025,10 +1025,11 @@ namespace TGServer.Server
                 {
                     SaveDataBotPlayer curData = botplayerList.botPlayerList[i];
 
-                    // Stops at the first full-table result; the remaining entries are simply not
+                    // Stops once the table is full or the room holds MAX_BOT tanks, so the roster
+                    // only takes the places the room still lacks; the remaining entries are not
                     // loaded.
                     int slot = FindEmptyEntitySlot();
-                    if (slot < 0)
+                    if (slot < 0 || EntityArray.Count(e => e != null) >= MAX_BOT)
                     {
                         _logger.AddLogDebug("BOT ADD FAIL(SERVER FULL)");
                         return;
