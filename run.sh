@@ -1,18 +1,19 @@
 #!/usr/bin/env bash
 # Start the game: builds, brings up the API and master stand-ins on loopback, runs the example, stops the stand-ins.
 #   ./run.sh [zw001|cn|<channel settings file>] [--frames N] [--seconds S]   (default: zw001 --seconds 30)
-# Settings: TG_DATA_PATH (save folder, default data/<channel>/persistent), TG_BUILD_ROOT (build output root).
+# Settings: TG_CHANNEL_SETTINGS (used when no channel is given), TG_DATA_PATH (save folder, default
+# data/<channel>/persistent), TG_BUILD_ROOT (build output root).
 set -e
-cd "$(dirname "$0")"
-root=$PWD
-channel=zw001
+channel=${TG_CHANNEL_SETTINGS:-zw001}
 if [ $# -gt 0 ] && [ "${1#--}" = "$1" ]; then channel=$1; shift; fi
 [ $# -gt 0 ] || set -- --seconds 30
 settings=$channel
-[ -f "$settings" ] || settings=$root/stubs/settings/channel-$channel.json
+[ -f "$settings" ] || settings=$(dirname "$0")/stubs/settings/channel-$channel.json
 [ -f "$settings" ] || { echo "run.sh: no channel settings $settings" >&2; exit 2; }
 settings=$(cd "$(dirname "$settings")" && pwd)/$(basename "$settings")
-name=$(basename "$settings" .json)
+cd "$(dirname "$0")"
+root=$PWD
+name=$(basename "$settings" .json); name=${name#channel-}
 
 projects="example/example.csproj stubs/GameApi/GameApi.csproj stubs/MasterServer/MasterServer.csproj"
 for p in $projects; do out=$(dotnet build "$p" -nologo -v q 2>&1) || { echo "$out"; exit 1; }; done

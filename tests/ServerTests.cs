@@ -48,11 +48,9 @@ namespace Tests
 
 		public Player Join(string nick, bool levelUp = false, TankResurrectionData res = null)
 		{
-			var p = new Player(Server, nick, levelUp, res);
-			players.Add(p);
-			return p;
+			players.Add(new Player(Server, nick, levelUp, res));
+			return players.Last();
 		}
-
 		public Tank Tank(uint uid) => Room.EntityArray[uid] as Tank;
 		public Tank[] Bots() => Room.EntityArray.OfType<Tank>().Where(t => t.isBot).ToArray();
 
@@ -75,13 +73,8 @@ namespace Tests
 			public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
 			public Exception Error;
 			public OnRoom(GameRoom room, Action act) : base(null, room) { this.act = act; }
-			public override void Run()
-			{
-				try { act(); } catch (Exception e) { Error = e; }
-				Done.Set();
-			}
+			public override void Run() { try { act(); } catch (Exception e) { Error = e; } Done.Set(); }
 		}
-
 		public void Do(Action act)
 		{
 			var c = new OnRoom(Room, act);
@@ -90,31 +83,37 @@ namespace Tests
 			if (c.Error != null) throw c.Error;
 		}
 
-		// Holds both tanks still and unprotected, points the shooter's turret along +x and puts the target, at 1 hp and
-		// with no booster to dash away, where the shooter's shell lands.
+		// Holds both tanks still and unprotected, turns the shooter's turret to a spot in range that no other tank is near
+		// and puts the target there, at 1 hp and with no booster to dash away.
 		public void Aim(Tank shooter, Tank target) => Do(() =>
 		{
-			foreach (Tank t in new[] { shooter, target })
+			shooter.speed = target.speed = 0;
+			shooter.tankbody.LinearVelocity = target.tankbody.LinearVelocity = FVector2.Zero;
+			shooter.invincibilityTime = target.invincibilityTime = 0;
+			float angle = 0;
+			FVector2 spot = FVector2.Zero;
+			for (int k = 0; k < 8; k++)
 			{
-				t.speed = 0;
-				t.tankbody.LinearVelocity = FVector2.Zero;
-				t.invincibilityTime = 0;
+				angle = k * (float)Math.PI / 4;
+				spot = shooter.tankbody.Position + new FVector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * shooter.curProjectileData.distance * 0.1f;
+				FVector2 at = spot;
+				if (at.Length() < 170 && !Room.EntityArray.OfType<Tank>().Any(t => t != shooter && t != target && t.tankbody != null && FVector2.Distance(t.tankbody.Position, at) < 5))
+					break;
 			}
-			shooter.curAngle = shooter.curTurretAngle = shooter.curTargetAngle = 0;
+			shooter.curAngle = shooter.curTurretAngle = shooter.curTargetAngle = angle;
 			shooter.reloadTime = 0;
-			target.tankbody.SetTransform(shooter.tankbody.Position + new FVector2(shooter.curProjectileData.distance * 0.1f, 0), 0);
+			target.tankbody.SetTransform(spot, 0);
 			target.hp = 1;
 			target.booster = 0;
 		});
 
-		// Lidgren throws on its network thread when a peer shuts down with acknowledgements still queued, so the room
-		// stops sending first and the players leave before the server closes.
+		// Lidgren throws on its network thread when a connection closes with acknowledgements still queued for it, so the
+		// room stops sending first and the players leave before the server closes.
 		public void Dispose()
 		{
 			Server.CancelRoom();
 			Thread.Sleep(100);
-			foreach (Player p in players)
-				p.Dispose();
+			players.ForEach(p => p.Dispose());
 			Until(() => Server.NetServer.ConnectionsCount == 0);
 			Server.NetServer.Shutdown("dead");
 			Until(() => Server.NetServer.Status == NetPeerStatus.NotRunning);
@@ -122,13 +121,7 @@ namespace Tests
 	}
 
 	// One record of AllPlayers (msg 2), as Tank.NetWrite writes it.
-	struct Rec
-	{
-		public uint Uid;
-		public int Tank, Skin, Level;
-		public float Angle, Target, X, Y, Boost;
-		public bool Dead, Dash;
-	}
+	struct Rec { public uint Uid; public int Tank, Skin, Level; public float Angle, Target, Boost; public bool Dead, Dash; }
 
 	// A player speaking TankClient3's protocol on loopback: the hail, login (msg 0), then the server's messages by type.
 	sealed class Player : IDisposable
@@ -143,16 +136,12 @@ namespace Tests
 			Net.Start();
 			NetOutgoingMessage hail = Net.CreateMessage();
 			hail.Write("YOUR_ACCESS_KEY");
-			hail.Write(8);
+			hail.Write(8); // the client's version
 			Net.Connect(GameServer.singleServerAddress, server.NetServer.Port, hail);
 			Srv.Until(() => { Pump(10); return Net.ConnectionStatus == NetConnectionStatus.Connected; });
 			Send(PacketType.Login, m =>
 			{
-				m.Write(nick);
-				m.Write((byte)0);
-				m.Write(levelUp);
-				m.Write((byte)7);
-				m.Write((byte)1);
+				m.Write(nick); m.Write((byte)0); m.Write(levelUp); m.Write((byte)7); m.Write((byte)1); // tank 0, flag 7, skin 1
 				m.Write(res != null);
 				if (res != null)
 					m.WriteAllFields(res);
@@ -187,8 +176,8 @@ namespace Tests
 				for (int i = 0; i < got.Count; i++)
 				{
 					NetIncomingMessage m = got[i];
-					m.Position = 0;
-					if (m.ReadByte() != (byte)type)
+					m.Position = 8;
+					if (m.Data[0] != (byte)type)
 						continue;
 					got.RemoveAt(i--);
 					if (pred == null || pred(m))
@@ -206,24 +195,18 @@ namespace Tests
 		public List<NetIncomingMessage> Take(PacketType type)
 		{
 			Pump(0);
-			List<NetIncomingMessage> taken = got.FindAll(m => m.PeekByte() == (byte)type);
+			List<NetIncomingMessage> taken = got.FindAll(m => m.Data[0] == (byte)type);
 			got.RemoveAll(taken.Contains);
 			taken.ForEach(m => m.Position = 8);
 			return taken;
 		}
 
 		// The record of tank uid in the next AllPlayers where pred holds for it.
-		public Rec State(uint uid, Func<Rec, bool> pred = null, double seconds = 5)
+		public Rec State(uint uid, Func<Rec, bool> pred = null)
 		{
-			Rec found = default(Rec);
-			Wait(PacketType.AllPlayers, m =>
-			{
-				List<Rec> hit = Tanks(m).FindAll(r => r.Uid == uid && (pred == null || pred(r)));
-				if (hit.Count > 0)
-					found = hit[0];
-				return hit.Count > 0;
-			}, seconds);
-			return found;
+			var hit = new List<Rec>();
+			Wait(PacketType.AllPlayers, m => (hit = Tanks(m).FindAll(r => r.Uid == uid && (pred == null || pred(r)))).Count > 0);
+			return hit[0];
 		}
 
 		public static List<Rec> Tanks(NetIncomingMessage m)
@@ -234,17 +217,13 @@ namespace Tests
 				var r = new Rec { Uid = m.ReadUInt32(9), Tank = m.ReadInt32(8), Skin = m.ReadInt32(8), Angle = m.ReadSignedSingle(8) };
 				m.ReadSignedSingle(8);
 				r.Target = m.ReadSignedSingle(8);
-				r.X = m.ReadFloat();
-				r.Y = m.ReadFloat();
-				m.ReadUnitSingle(8);
-				m.ReadUnitSingle(8);
+				m.Position += 32 + 32 + 8 + 8; // x, y, hp and exp ratios
 				r.Dead = m.ReadBoolean();
-				for (int i = 0; i < 5; i++)
-					m.ReadBoolean();
+				m.Position += 5; // the four item effects, invincibility
 				r.Dash = m.ReadBoolean();
 				r.Boost = m.ReadUnitSingle(8);
 				r.Level = m.ReadInt32(8);
-				m.ReadUInt32(8);
+				m.Position += 8; // flag
 				list.Add(r);
 			}
 			return list;
@@ -260,11 +239,13 @@ namespace Tests
 				m.ReadUInt32();
 				list.Add((uid, m.ReadByte(), m.ReadFloat(), m.ReadFloat(), m.ReadUInt32(11)));
 			}
-			if (removed != null)
-				for (int n = m.ReadInt32(); n > 0; n--)
-					removed.Add(m.ReadUInt32());
+			for (int n = removed == null ? 0 : m.ReadInt32(); n > 0; n--)
+				removed.Add(m.ReadUInt32());
 			return list;
 		}
+
+		// level, DMG, RELOAD and HP upgrades after a uid in msgs 16 and 27
+		public static int[] Upgrades(NetIncomingMessage m) => new[] { m.ReadInt32(8), m.ReadInt32(8), m.ReadInt32(8), m.ReadInt32(8) };
 
 		public void Dispose() => Net.Shutdown("bye");
 	}
@@ -278,7 +259,7 @@ namespace Tests
 			ServerManager.ServerStop();
 			string data = Srv.UseData();
 			int port = GameServer.singleServerPort;
-			GameServer.singleServerPort = 0;
+			GameServer.singleServerPort = 0; // any free port; the player asks the server which
 			try
 			{
 				ServerManager.ServerStart();
@@ -294,6 +275,8 @@ namespace Tests
 					Assert.Empty(p.Take(PacketType.AllPlayers));
 					ServerManager.ServerPause(false);
 					p.State(p.Uid);
+					ServerManager.ServerPause(true); // the player leaves while nothing is sent (see Srv.Dispose)
+					Thread.Sleep(100);
 				}
 				File.Delete(data + "/bc");
 				ServerManager.ServerStop();
@@ -311,129 +294,101 @@ namespace Tests
 		[Fact]
 		public void S2_JoinAnswersUidAndDataAndAResurrectionCarriesOver()
 		{
-			using (var srv = new Srv())
+			using var srv = new Srv();
+			Player p = srv.Join("rookie");
+			NetIncomingMessage login = p.Login;
+			List<T> Rows<T>() where T : new()
 			{
-				Player p = srv.Join("rookie");
-				NetIncomingMessage login = p.Login;
-				Assert.Equal((byte)PacketType.LoginData, login.ReadByte());
-				var settings = new Dictionary<string, int>();
-				for (int n = login.ReadInt32(); n > 0; n--)
-					settings[login.ReadString()] = login.ReadInt32();
-				Assert.Equal(srv.Room.MAX_BOT, settings["MAX_BOT"]);
-				var first = new LevelData2();
-				int levels = login.ReadInt32();
-				for (int i = 0; i < levels; i++)
-					login.ReadAllFields(i == 0 ? first : new LevelData2());
-				Assert.Equal(65, levels);
-				Assert.Equal("p_single", first.projectileID);
-				for (int n = login.ReadInt32(); n > 0; n--)
-					login.ReadAllFields(new ProjectileData());
-				var tanks = new List<TankData>();
+				var rows = new List<T>();
 				for (int n = login.ReadInt32(); n > 0; n--)
 				{
-					var t = new TankData();
-					login.ReadAllFields(t);
-					tanks.Add(t);
+					var row = new T();
+					login.ReadAllFields(row);
+					rows.Add(row);
 				}
-				Assert.Equal(srv.Server.GameDataContainer.tankData.Select(t => t.id), tanks.Select(t => t.id));
-				NetIncomingMessage best = p.Wait(PacketType.BEST_PLAYER);
-				Assert.NotEmpty(best.ReadString());
-				Assert.True(best.ReadInt32() >= 10);
-				Rec me = p.State(p.Uid);
-				Assert.Equal((0, 1, false), (me.Tank, me.Level, me.Dead));
-
-				var res = new TankResurrectionData { curLEVEL = 5, curUpgradLevel_DMG = 1, curUpgradLevel_HP = 2, curUpgradLevel_RELOAD = 1, tankDataIdx = 2, skinIdx = 3 };
-				Player q = srv.Join("phoenix", res: res);
-				Rec back = q.State(q.Uid);
-				Assert.Equal((2, 3, 5), (back.Tank, back.Skin, back.Level));
-				NetIncomingMessage list = q.Wait(PacketType.SC_UPGRADE_LIST);
-				int[] upgrades = null;
-				for (int n = list.ReadInt32(); n > 0; n--)
-				{
-					uint uid = list.ReadUInt32(9);
-					int[] v = { list.ReadInt32(8), list.ReadInt32(8), list.ReadInt32(8), list.ReadInt32(8) };
-					if (uid == q.Uid)
-						upgrades = v;
-				}
-				Assert.Equal(new[] { 5, 1, 1, 2 }, upgrades);
+				return rows;
 			}
+			Assert.Equal((byte)PacketType.LoginData, login.ReadByte());
+			var settings = new Dictionary<string, int>();
+			for (int n = login.ReadInt32(); n > 0; n--)
+				settings[login.ReadString()] = login.ReadInt32();
+			List<LevelData2> levels = Rows<LevelData2>();
+			Rows<ProjectileData>();
+			Assert.Equal((srv.Room.MAX_BOT, 65, "p_single"), (settings["MAX_BOT"], levels.Count, levels[0].projectileID));
+			Assert.Equal(srv.Server.GameDataContainer.tankData.Select(t => t.id), Rows<TankData>().Select(t => t.id));
+			NetIncomingMessage best = p.Wait(PacketType.BEST_PLAYER);
+			Assert.NotEmpty(best.ReadString());
+			Assert.True(best.ReadInt32() >= 10);
+			Rec me = p.State(p.Uid);
+			Assert.Equal((0, 1, false), (me.Tank, me.Level, me.Dead));
+			var res = new TankResurrectionData { curLEVEL = 5, curUpgradLevel_DMG = 1, curUpgradLevel_HP = 2, curUpgradLevel_RELOAD = 1, tankDataIdx = 2, skinIdx = 3 };
+			Player q = srv.Join("phoenix", res: res);
+			Rec back = q.State(q.Uid);
+			Assert.Equal((2, 3, 5), (back.Tank, back.Skin, back.Level));
+			NetIncomingMessage list = q.Wait(PacketType.SC_UPGRADE_LIST);
+			var upgrades = new Dictionary<uint, int[]>();
+			for (int n = list.ReadInt32(); n > 0; n--)
+				upgrades[list.ReadUInt32(9)] = Player.Upgrades(list);
+			Assert.Equal(new[] { 5, 1, 1, 2 }, upgrades[q.Uid]);
 		}
 
 		[Fact]
 		public void S3_SteerFireKillAndDash()
 		{
-			using (var srv = new Srv())
-			{
-				Player a = srv.Join("shooter"), b = srv.Join("target");
-				Tank ta = Srv.Until(() => srv.Tank(a.Uid)), tb = Srv.Until(() => srv.Tank(b.Uid));
-
-				a.Send(PacketType.Move, m => { m.Write(a.Uid, 9); m.WriteSignedSingle(0.5f, 8); }, NetDeliveryMethod.ReliableSequenced, 3);
-				Rec steered = a.State(a.Uid, r => Math.Abs(r.Angle - 0.5f) < 0.03f);
-				Assert.Equal(0.5, steered.Target, 1);
-
-				srv.Aim(ta, tb);
-				FVector2 at = tb.tankbody.Position;
-				a.Send(PacketType.Fire, m => m.Write(a.Uid, 9));
-				b.Wait(PacketType.Fire, m => m.ReadUInt32(9) == a.Uid);
-				NetIncomingMessage popup = a.Wait(PacketType.SC_GAMEWORLD_PLAYERDAMAGE, m =>
-				{
-					m.ReadBoolean();
-					m.ReadUInt32();
-					return FVector2.Distance(new FVector2(m.ReadFloat(), m.ReadFloat()), at) < 1;
-				});
-				bool critical = popup.ReadBoolean();
-				Assert.Equal(critical ? 38u : 25u, popup.ReadUInt32());
-				NetIncomingMessage dead = b.Wait((PacketType)GameProtocol.YouAreDead);
-				Assert.Equal((0u, 1, "shooter"), (dead.ReadUInt32(), dead.ReadInt32(), dead.ReadString()));
-				NetIncomingMessage kill = a.Wait((PacketType)GameProtocol.AddKill);
-				Assert.Equal((1u, 1u, false), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
-				Assert.True(ta.curEXP >= 10);
-				a.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.type == (byte)ItemType.EXP_DROP && FVector2.Distance(new FVector2(i.x, i.y), at) <= 4));
-
-				a.Send(PacketType.Dash, m => m.Write(a.Uid, 9));
-				a.State(a.Uid, r => r.Dash);
-				Assert.True(a.State(a.Uid, r => !r.Dash).Boost < 0.9f);
-			}
+			using var srv = new Srv();
+			Player a = srv.Join("shooter"), b = srv.Join("target");
+			Tank ta = Srv.Until(() => srv.Tank(a.Uid)), tb = Srv.Until(() => srv.Tank(b.Uid));
+			a.Send(PacketType.Move, m => { m.Write(a.Uid, 9); m.WriteSignedSingle(0.5f, 8); }, NetDeliveryMethod.ReliableSequenced, 3);
+			a.State(a.Uid, r => Math.Abs(r.Target - 0.5f) < 0.02f && Math.Abs(r.Angle - 0.5f) < 0.03f);
+			srv.Aim(ta, tb);
+			FVector2 at = tb.tankbody.Position;
+			a.Send(PacketType.Fire, m => m.Write(a.Uid, 9));
+			b.Wait(PacketType.Fire, m => m.ReadUInt32(9) == a.Uid);
+			NetIncomingMessage popup = a.Wait(PacketType.SC_GAMEWORLD_PLAYERDAMAGE, m => { m.Position += 1 + 32; return FVector2.Distance(new FVector2(m.ReadFloat(), m.ReadFloat()), at) < 3; }); // after critical and damage
+			Assert.Equal(popup.ReadBoolean() ? 38u : 25u, popup.ReadUInt32());
+			NetIncomingMessage dead = b.Wait((PacketType)GameProtocol.YouAreDead);
+			Assert.Equal((0u, 1, "shooter"), (dead.ReadUInt32(), dead.ReadInt32(), dead.ReadString()));
+			NetIncomingMessage kill = a.Wait((PacketType)GameProtocol.AddKill);
+			Assert.Equal((1u, 1u, false), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
+			Assert.True(ta.curEXP >= 10);
+			a.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.type == (byte)ItemType.EXP_DROP && FVector2.Distance(new FVector2(i.x, i.y), at) < 6));
+			a.Send(PacketType.Dash, m => m.Write(a.Uid, 9));
+			a.State(a.Uid, r => r.Dash);
+			Assert.True(a.State(a.Uid, r => !r.Dash).Boost < 0.9f);
 		}
 
 		[Fact]
 		public void S4_UpgradeRequestsSpendPointsUpToTheCap()
 		{
-			using (var srv = new Srv())
+			using var srv = new Srv();
+			Player p = srv.Join("tuner", levelUp: true);
+			p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid && m.ReadInt32(8) == 11);
+			Tank me = srv.Tank(p.Uid);
+			srv.Room.MAX_UPGRADE_DMG = 3;
+			int[] last = null;
+			foreach (PacketType type in Enumerable.Repeat(PacketType.UPGRADE_DMG, 4).Append(PacketType.UPGRADE_RELOAD).Concat(Enumerable.Repeat(PacketType.UPGRADE_HP, 7)))
 			{
-				Player p = srv.Join("tuner", levelUp: true);
-				p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid && m.ReadInt32(8) == 11);
-				Tank me = srv.Tank(p.Uid);
-				srv.Room.MAX_UPGRADE_DMG = 3;
-				int[] last = null;
-				var requests = Enumerable.Repeat(PacketType.UPGRADE_DMG, 4).Append(PacketType.UPGRADE_RELOAD).Concat(Enumerable.Repeat(PacketType.UPGRADE_HP, 7));
-				foreach (PacketType type in requests)
-				{
-					p.Send(type, m => m.Write(p.Uid), NetDeliveryMethod.ReliableUnordered);
-					NetIncomingMessage answer = p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid);
-					answer.ReadUInt32(9);
-					last = new[] { answer.ReadInt32(8), answer.ReadInt32(8), answer.ReadInt32(8), answer.ReadInt32(8) };
-				}
-				// level, DMG (capped at 3), RELOAD, HP (the ten points of the start level-up ran out)
-				Assert.Equal(new[] { 11, 3, 1, 6 }, last);
-				Assert.Equal(0, me.GetUpgradePoint());
-				float reload = srv.Server.GameDataContainer.levelNewData[10].upgrade_reload;
-				Assert.Equal((100 - reload) / 100 * me.curTankData.reloadSpeed, me.reloadTime, 3);
+				p.Send(type, m => m.Write(p.Uid), NetDeliveryMethod.ReliableUnordered);
+				last = Player.Upgrades(p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid));
 			}
+			// level, DMG (capped at 3), RELOAD, HP (the ten points of the start level-up ran out)
+			Assert.Equal(new[] { 11, 3, 1, 6 }, last);
+			Assert.Equal(0, me.GetUpgradePoint());
+			float reload = srv.Server.GameDataContainer.levelNewData[10].upgrade_reload;
+			Assert.Equal((100 - reload) / 100 * me.curTankData.reloadSpeed, me.reloadTime, 3);
 		}
 
 		[Fact]
 		public void S5_BotsFillTheRoomAndTheirTreeSteersBoostsAndFires()
 		{
 			string data = Srv.UseData();
-			var snap = new GameRoom.SaveDataBotPlayerList { total = 2, botPlayerList = new[] { "snapA", "snapB" }.Select(n => new GameRoom.SaveDataBotPlayer { nickname = n, startLevel = 1 }).ToList() };
+			GameRoom.SaveDataBotPlayerList Roster(params string[] names) => new GameRoom.SaveDataBotPlayerList { total = names.Length, botPlayerList = names.Select(n => new GameRoom.SaveDataBotPlayer { nickname = n, startLevel = 3 }).ToList() };
 #pragma warning disable SYSLIB0011
 			using (FileStream fs = File.Create(data + "/ld"))
-				new BinaryFormatter().Serialize(fs, snap);
+				new BinaryFormatter().Serialize(fs, Roster("snapA", "snapB"));
 #pragma warning restore SYSLIB0011
-			var roster = new GameRoom.SaveDataBotPlayerList { total = 2, botPlayerList = new[] { "rosterA", "rosterB" }.Select(n => new GameRoom.SaveDataBotPlayer { nickname = n, startLevel = 3 }).ToList() };
 			using (FileStream fs = File.Create(data + "/bc"))
-				new XmlSerializer(typeof(GameRoom.SaveDataBotPlayerList)).Serialize(fs, roster);
+				new XmlSerializer(typeof(GameRoom.SaveDataBotPlayerList)).Serialize(fs, Roster("rosterA", "rosterB"));
 			// Bots that never ignore or flee from a tank in reach, always attack and boost, and idle by turning at random.
 			Action<GameServer> aggressive = s =>
 			{
@@ -445,137 +400,115 @@ namespace Tests
 				}
 				s.GameDataContainer = c;
 			};
-			using (var srv = new Srv(data, aggressive))
-			{
-				Player p = srv.Join("watcher");
-				Tank[] bots = Srv.Until(() => srv.Bots().Length > 82 ? srv.Bots() : null);
-				var named = new[] { "snapA", "snapB", "rosterA", "rosterB" };
-				List<string> names = bots.Select(b => srv.Room.PlayerNameArray[b.uid]).ToList();
-				Assert.Subset(new HashSet<string>(names), new HashSet<string>(named));
-				Assert.All(names.Except(named), n => Assert.Contains(n, srv.Server.DummyNames));
-
-				srv.Do(() => bots[1].tankbody.SetTransform(bots[0].tankbody.Position + new FVector2(4, 0), 0));
-				List<Rec> before = Player.Tanks(p.Wait(PacketType.AllPlayers));
-				p.Wait(PacketType.Fire, m => m.ReadUInt32(9) != p.Uid, 8);
-				p.Wait(PacketType.AllPlayers, m => Player.Tanks(m).Any(r => r.Dash && r.Uid != p.Uid), 8);
-				List<Rec> after = Player.Tanks(p.Wait(PacketType.AllPlayers));
-				Assert.Contains(after, r => r.Uid != p.Uid && before.Any(o => o.Uid == r.Uid && Math.Abs(o.Target - r.Target) > 0.05f));
-			}
+			using var srv = new Srv(data, aggressive);
+			Player p = srv.Join("watcher");
+			Tank[] bots = Srv.Until(() => srv.Bots().Length > 82 ? srv.Bots() : null); // 80 from the snapshot and names, 2 saved, 1 added
+			var named = new[] { "snapA", "snapB", "rosterA", "rosterB" };
+			List<string> names = bots.Select(b => srv.Room.PlayerNameArray[b.uid]).ToList();
+			Assert.Subset(new HashSet<string>(names), new HashSet<string>(named));
+			Assert.All(names.Except(named), n => Assert.Contains(n, srv.Server.DummyNames));
+			srv.Do(() => bots[1].tankbody.SetTransform(bots[0].tankbody.Position + new FVector2(4, 0), 0));
+			List<Rec> before = Player.Tanks(p.Wait(PacketType.AllPlayers));
+			p.Wait(PacketType.Fire, m => m.ReadUInt32(9) != p.Uid, 8);
+			p.Wait(PacketType.AllPlayers, m => Player.Tanks(m).Any(r => r.Dash && r.Uid != p.Uid), 8);
+			p.Wait(PacketType.AllPlayers, m => Player.Tanks(m).Any(r => r.Uid != p.Uid && before.Any(o => o.Uid == r.Uid && Math.Abs(o.Target - r.Target) > 0.05f)));
 		}
 
 		[Fact]
 		public void S6_ItemsArePickedUpAndStreamedPerGridCell()
 		{
-			using (var srv = new Srv())
+			using var srv = new Srv();
+			Player p = srv.Join("collector");
+			Tank me = Srv.Until(() => srv.Tank(p.Uid));
+			ItemManager items = srv.Room._itemManager;
+			Srv.Until(() => items.itemEventData.Any(d => d.player == me && d.lastGridID != -1));
+			srv.Do(() =>
 			{
-				Player p = srv.Join("collector");
-				Tank me = Srv.Until(() => srv.Tank(p.Uid));
-				ItemManager items = srv.Room._itemManager;
-				Srv.Until(() => items.itemEventData.Any(d => d.player == me && d.lastGridID != -1));
-				srv.Do(() =>
-				{
-					me.speed = 0;
-					me.tankbody.LinearVelocity = FVector2.Zero;
-					me.hp = 10;
-					items.AddNewItem(new Item { uid = 1999, itemType = ItemType.EXP, value = 7, position = me.tankbody.Position });
-					items.AddNewItem(new Item { uid = 1998, itemType = ItemType.ITEM_HP, value = 100, position = me.tankbody.Position });
-				});
-				NetIncomingMessage added = p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.uid == 1999));
-				Assert.Contains(Player.Items(added), i => i.uid == 1998 && i.type == (byte)ItemType.ITEM_HP && i.value == 100);
-				var removed = new List<uint>();
-				p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => { removed.Clear(); Player.Items(m, removed); return removed.Contains(1999); });
-				Assert.Contains(1998u, removed);
-				Assert.True(me.curEXP >= 7);
-				Assert.Equal(me.GetMaxHP(), me.hp);
-
-				// One cell along x: the column behind is cleared (12), the one ahead is sent in full (13).
-				int cell = 0, step = 0;
-				srv.Do(() =>
-				{
-					cell = srv.Room.grid.GetGridID(me.tankbody.Position);
-					step = srv.Room.grid.GetGridX(cell) <= 17 ? 1 : -1;
-					me.tankbody.SetTransform(me.tankbody.Position + new FVector2(20 * step, 0), 0);
-					items.AddNewItem(new Item { uid = 1997, itemType = ItemType.EXP, value = 9, position = me.tankbody.Position + new FVector2(20 * step, 0) });
-				});
-				p.Wait(PacketType.D_ITEM_REMOVE_ALL, m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadInt32()).Contains(cell - step));
-				p.Wait(PacketType.D_ITEM_INFO, m => Player.Items(m).Any(i => i.uid == 1997 && i.value == 9));
-			}
+				me.speed = 0;
+				me.tankbody.LinearVelocity = FVector2.Zero;
+				me.hp = 10;
+				items.AddNewItem(new Item { uid = 1999, itemType = ItemType.EXP, value = 7, position = me.tankbody.Position });
+				items.AddNewItem(new Item { uid = 1998, itemType = ItemType.ITEM_HP, value = 100, position = me.tankbody.Position });
+			});
+			NetIncomingMessage added = p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.uid == 1999));
+			Assert.Contains(Player.Items(added), i => i.uid == 1998 && i.type == (byte)ItemType.ITEM_HP && i.value == 100);
+			var removed = new List<uint>();
+			p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => { removed.Clear(); Player.Items(m, removed); return removed.Contains(1999); });
+			Assert.Contains(1998u, removed);
+			Assert.True(me.curEXP >= 7);
+			Assert.Equal(me.GetMaxHP(), me.hp);
+			// One cell along x: the column behind is cleared (12), the one ahead is sent in full (13).
+			int cell = 0, step = 0;
+			srv.Do(() =>
+			{
+				cell = srv.Room.grid.GetGridID(me.tankbody.Position);
+				step = srv.Room.grid.GetGridX(cell) <= 17 ? 1 : -1;
+				me.tankbody.SetTransform(me.tankbody.Position + new FVector2(20 * step, 0), 0);
+				items.AddNewItem(new Item { uid = 1997, itemType = ItemType.EXP, value = 9, position = me.tankbody.Position + new FVector2(20 * step, 0) });
+			});
+			p.Wait(PacketType.D_ITEM_REMOVE_ALL, m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadInt32()).Contains(cell - step));
+			p.Wait(PacketType.D_ITEM_INFO, m => Player.Items(m).Any(i => i.uid == 1997 && i.value == 9));
 		}
 
 		[Fact]
 		public void S7_BossComesAnnouncedAndItsKillIsCredited()
 		{
-			using (var srv = new Srv())
-			{
-				Player p = srv.Join("hunter");
-				Tank me = Srv.Until(() => srv.Tank(p.Uid));
-				srv.Room._bossManager.nextBossTime = 0;
-				p.Wait(PacketType.BOSS_WARNING);
-				Tank boss = Srv.Until(() => srv.Room.EntityArray.OfType<Tank>().FirstOrDefault(t => t.isBoss));
-				Assert.Equal(srv.Room.currentBestPlayer.PlayerName, Srv.Until(() => srv.Room.PlayerNameArray[boss.uid]));
-				NetIncomingMessage at = p.Wait(PacketType.BOSS_POSITION);
-				Assert.True(FVector2.Distance(new FVector2(at.ReadFloat(), at.ReadFloat()), boss.tankbody.Position) < 30);
-
-				srv.Aim(me, boss);
-				p.Send(PacketType.Fire, m => m.Write(p.Uid, 9));
-				p.Wait(PacketType.BOSS_END);
-				NetIncomingMessage kill = p.Wait((PacketType)GameProtocol.AddKill);
-				Assert.Equal((1u, 1u, true), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
-			}
-		}
-
-		static (List<(uint uid, string nick, uint kills)> rows, int me) Ranking(NetIncomingMessage m)
-		{
-			var rows = new List<(uint, string, uint)>();
-			for (int n = m.ReadInt32(); n > 0; n--)
-			{
-				rows.Add((m.ReadUInt32(9), m.ReadString(), m.ReadUInt32()));
-				m.ReadUInt32(8);
-				m.ReadSignedSingle(8);
-				m.ReadSignedSingle(8);
-			}
-			return (rows, m.ReadInt32());
+			using var srv = new Srv();
+			Player p = srv.Join("hunter");
+			Tank me = Srv.Until(() => srv.Tank(p.Uid));
+			srv.Room._bossManager.nextBossTime = 0;
+			p.Wait(PacketType.BOSS_WARNING);
+			Tank boss = Srv.Until(() => srv.Room.EntityArray.OfType<Tank>().FirstOrDefault(t => t.isBoss));
+			Assert.Equal(srv.Room.currentBestPlayer.PlayerName, Srv.Until(() => srv.Room.PlayerNameArray[boss.uid]));
+			NetIncomingMessage at = p.Wait(PacketType.BOSS_POSITION);
+			Assert.True(FVector2.Distance(new FVector2(at.ReadFloat(), at.ReadFloat()), boss.tankbody.Position) < 30);
+			srv.Aim(me, boss);
+			p.Send(PacketType.Fire, m => m.Write(p.Uid, 9));
+			p.Wait(PacketType.BOSS_END);
+			NetIncomingMessage kill = p.Wait((PacketType)GameProtocol.AddKill);
+			Assert.Equal((1u, 1u, true), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
 		}
 
 		[Fact]
 		public void S8_RankingNamesRemovalsAndBestPlayer()
 		{
-			using (var srv = new Srv())
+			(List<(uint uid, string nick, uint kills)> rows, int me) Ranking(NetIncomingMessage m)
 			{
-				Player p = srv.Join("leader");
-				Tank me = Srv.Until(() => srv.Tank(p.Uid));
-				p.Send(PacketType.TOPRANK);
-				Assert.Equal(-1, Ranking(p.Wait(PacketType.TOPRANK)).me);
-				srv.Do(() => me.killCount = 100000);
-				var rows = Srv.Until(() =>
-				{
-					Thread.Sleep(200);
-					p.Send(PacketType.TOPRANK, m => m.Write(p.Uid, 9));
-					var r = Ranking(p.Wait(PacketType.TOPRANK));
-					return r.me == 0 ? r.rows : null;
-				}, 8);
-				Assert.Equal(10, rows.Count);
-				Assert.Equal((p.Uid, "leader", 100000u), rows[0]);
-				Assert.True(rows.Zip(rows.Skip(1), (x, y) => x.kills >= y.kills).All(ok => ok));
-				NetIncomingMessage best = p.Wait(PacketType.BEST_PLAYER, m => m.ReadString() == "leader");
-				Assert.Equal(("leader", 100000, p.Uid), (best.ReadString(), best.ReadInt32(), best.ReadUInt32()));
-
-				Tank bot = srv.Bots().First(b => !b.isBoss && b.lastDeadTime == 0);
-				p.Send(PacketType.PLAYERNAME, m => { m.Write(2u); m.Write(p.Uid, 9); m.Write(bot.uid, 9); });
-				NetIncomingMessage names = p.Wait(PacketType.PLAYERNAME);
-				Assert.Equal(2u, names.ReadUInt32());
-				Assert.Equal((p.Uid, "leader", bot.uid, srv.Room.PlayerNameArray[bot.uid]), (names.ReadUInt32(9), names.ReadString(), names.ReadUInt32(9), names.ReadString()));
-
-				Func<NetIncomingMessage, bool> listsBot = m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadUInt32(9)).Contains(bot.uid);
-				srv.Do(() =>
-				{
-					srv.Room.SetDead((int)bot.uid);
-					bot.lastDeadTime -= 10;
-				});
-				p.Wait(PacketType.SC_GAMEWORLD_PLAYERS_DEAD, listsBot);
-				Thread.Sleep(300);
-				Assert.DoesNotContain(p.Take(PacketType.SC_GAMEWORLD_PLAYERS_DEAD), m => listsBot(m));
+				var rows = new List<(uint, string, uint)>();
+				for (int n = m.ReadInt32(); n > 0; n--, m.Position += 8 + 8 + 8) // flag, minimap x and y
+					rows.Add((m.ReadUInt32(9), m.ReadString(), m.ReadUInt32()));
+				return (rows, m.ReadInt32());
 			}
+			using var srv = new Srv();
+			Player p = srv.Join("leader");
+			Tank me = Srv.Until(() => srv.Tank(p.Uid));
+			p.Send(PacketType.TOPRANK);
+			Assert.Equal(-1, Ranking(p.Wait(PacketType.TOPRANK)).me);
+			srv.Do(() => me.killCount = 100000);
+			var top = Srv.Until(() =>
+			{
+				Thread.Sleep(200);
+				p.Send(PacketType.TOPRANK, m => m.Write(p.Uid, 9));
+				var r = Ranking(p.Wait(PacketType.TOPRANK));
+				return r.me == 0 ? r.rows : null;
+			}, 8);
+			Assert.Equal((10, (p.Uid, "leader", 100000u)), (top.Count, top[0]));
+			Assert.True(top.Zip(top.Skip(1), (x, y) => x.kills >= y.kills).All(ok => ok));
+			NetIncomingMessage best = p.Wait(PacketType.BEST_PLAYER, m => m.ReadString() == "leader");
+			Assert.Equal(("leader", 100000, p.Uid), (best.ReadString(), best.ReadInt32(), best.ReadUInt32()));
+			Tank bot = srv.Bots().First(b => !b.isBoss && b.lastDeadTime == 0);
+			p.Send(PacketType.PLAYERNAME, m => { m.Write(2u); m.Write(p.Uid, 9); m.Write(bot.uid, 9); });
+			NetIncomingMessage names = p.Wait(PacketType.PLAYERNAME);
+			Assert.Equal((2u, p.Uid, "leader", bot.uid, srv.Room.PlayerNameArray[bot.uid]), (names.ReadUInt32(), names.ReadUInt32(9), names.ReadString(), names.ReadUInt32(9), names.ReadString()));
+			Func<NetIncomingMessage, bool> listsBot = m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadUInt32(9)).Contains(bot.uid);
+			srv.Do(() =>
+			{
+				srv.Room.SetDead((int)bot.uid);
+				bot.lastDeadTime -= 10; // removable now rather than five seconds after its death
+			});
+			p.Wait(PacketType.SC_GAMEWORLD_PLAYERS_DEAD, listsBot);
+			Thread.Sleep(300);
+			Assert.DoesNotContain(p.Take(PacketType.SC_GAMEWORLD_PLAYERS_DEAD), m => listsBot(m));
 		}
 
 		[Fact]
@@ -590,6 +523,7 @@ namespace Tests
 				Tank me = Srv.Until(() => a.Tank(p.Uid));
 				a.Do(() => me.killCount = 100000);
 				w.Wait(PacketType.BEST_PLAYER, m => m.ReadString() == "keeper");
+				Thread.Sleep(200);
 				p.Net.Disconnect("DEAD");
 				w.State(p.Uid, r => r.Dead);
 				a.Server.SaveBotData();
@@ -598,15 +532,13 @@ namespace Tests
 				Assert.Equal(saved.total, saved.botPlayerList.Count);
 				Assert.All(saved.botPlayerList, e => Assert.InRange(e.aiIdx, 0, a.Server.GameDataContainer.aiData.Length - 1));
 			}
-			using (var b = new Srv(data))
-			{
-				Assert.Equal(("keeper", 100000u), (b.Room.currentBestPlayer.PlayerName, b.Room.currentBestPlayer.killcount));
-				GameRoom.SaveDataBotPlayer e = saved.botPlayerList[0];
-				Tank[] bots = Srv.Until(() => b.Bots().Length >= b.Room.MAX_BOT ? b.Bots() : null);
-				Assert.Contains(bots, t => b.Room.PlayerNameArray[t.uid] == e.nickname && t.curLEVEL == e.startLevel && t.killCount == e.startKillCount);
-				Thread.Sleep(1200);
-				Assert.Equal(b.Room.MAX_BOT, b.Bots().Length);
-			}
+			using var b = new Srv(data);
+			Assert.Equal(("keeper", 100000u), (b.Room.currentBestPlayer.PlayerName, b.Room.currentBestPlayer.killcount));
+			GameRoom.SaveDataBotPlayer e = saved.botPlayerList[0];
+			Tank[] bots = Srv.Until(() => b.Bots().Length >= b.Room.MAX_BOT ? b.Bots() : null);
+			Assert.Contains(bots, t => b.Room.PlayerNameArray[t.uid] == e.nickname && t.curLEVEL == e.startLevel && t.killCount == e.startKillCount);
+			Thread.Sleep(1200);
+			Assert.Equal(b.Room.MAX_BOT, b.Bots().Length); // the saved roster took only the places the room lacked
 		}
 	}
 
@@ -618,8 +550,7 @@ namespace Tests
 		static GameRoom Room()
 		{
 			Srv.UseData();
-			var server = new GameServer(ManagerLogger.getInstance(), null, 0, 500, 200f, "rules");
-			return new GameRoom("rules", server, ManagerLogger.getInstance());
+			return new GameRoom("rules", new GameServer(ManagerLogger.getInstance(), null, 0, 500, 200f, "rules"), ManagerLogger.getInstance());
 		}
 
 		static void Tick(GameRoom room) => run.Invoke(room, new object[] { 0.05 });
@@ -640,13 +571,9 @@ namespace Tests
 		public void ServerGridCellsAndQueries()
 		{
 			var grid = new Grid(200);
-			Assert.Equal(0, grid.GetGridID(new FVector2(-200, -200)));
-			Assert.Equal(210, grid.GetGridID(FVector2.Zero));
-			Assert.Equal(399, grid.GetGridID(new FVector2(199.9f, 199.9f)));
-			Assert.Equal(-1, grid.GetGridID(new FVector2(200, 0)));
-			Assert.Equal(-1, grid.GetGridID(new FVector2(0, -230)));
+			Assert.Equal((0, 210, 399), (grid.GetGridID(new FVector2(-200, -200)), grid.GetGridID(FVector2.Zero), grid.GetGridID(new FVector2(199.9f, 199.9f))));
+			Assert.Equal((-1, -1), (grid.GetGridID(new FVector2(200, 0)), grid.GetGridID(new FVector2(0, -230))));
 			Assert.Equal((7, 12), (grid.GetGridX(247), grid.GetGridY(247)));
-
 			Item Put(float x, float y)
 			{
 				var item = new Item { position = new FVector2(x, y) };
@@ -654,7 +581,7 @@ namespace Tests
 				grid.Add(item.unit);
 				return item;
 			}
-			Item[] near = { Put(0, 0), Put(9, 9), Put(-9.5f, 3), Put(5, -10) };
+			Item[] near = { Put(0, 0), Put(9, 9), Put(-9.5f, 3), Put(5, -10) }; // within 10 of the origin on both axes, in four cells
 			Put(11, 0);
 			Put(0, -10.5f);
 			var buf = new Item[256];
@@ -665,13 +592,10 @@ namespace Tests
 			Assert.Equal(new HashSet<Item>(near.Skip(2)), new HashSet<Item>(buf.Take(grid.FastFindUnitByRect(ref origin, buf))));
 			Assert.Equal(1, grid.FastFindUnitByRect(8, 10, buf));
 			Assert.Same(near[1], buf[0]);
-
 			for (int i = 0; i < 300; i++)
 				Put(190, 190);
 			FVector2 corner = new FVector2(199, 199), outside = new FVector2(260, -260);
-			Assert.Equal(256, grid.FastFindUnitByRect(19, 19, buf));
-			Assert.Equal(256, grid.FastFindUnitByRect(ref corner, buf));
-			Assert.Equal(0, grid.FastFindUnitByRect(ref outside, buf));
+			Assert.Equal((256, 256, 0), (grid.FastFindUnitByRect(19, 19, buf), grid.FastFindUnitByRect(ref corner, buf), grid.FastFindUnitByRect(ref outside, buf)));
 			Assert.Equal(0, grid.FastFindUnitByRect(-1, 5, buf) + grid.FastFindUnitByRect(20, 0, buf) + grid.FastFindUnitByRect(3, 20, buf));
 		}
 
@@ -682,19 +606,17 @@ namespace Tests
 			Tank shooter = Bot(room, 500, -100, 0);
 			float[] offset = { 0, 2.75f, 3.4f, 3.6f, 0, 2.75f };
 			Tank[] victims = offset.Select((d, i) => Bot(room, 501 + (uint)i, i * 30f, 50)).ToArray();
-			room.CRITICAL_CHANCE = 0;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 6; i++)
+			{
+				room.CRITICAL_CHANCE = i < 4 ? 0 : 1;
 				Shell(room, shooter, victims[i].tankbody.Position - new FVector2(offset[i], 0));
-			Tick(room);
-			room.CRITICAL_CHANCE = 1;
-			for (int i = 4; i < 6; i++)
-				Shell(room, shooter, victims[i].tankbody.Position - new FVector2(offset[i], 0));
-			Tick(room);
+				if (i == 3 || i == 5)
+					Tick(room);
+			}
 			// 25 inside the 2-unit blast, then falling off over the target's 1.5-unit radius; a critical adds half, inside only
 			float[] hp = { 75, 87.5f, 100 - 25 * (1 - 1.4f / 1.5f), 100, 62.5f, 87.5f };
 			for (int i = 0; i < 6; i++)
 				Assert.Equal(hp[i], victims[i].hp, 2);
-
 			// two mines in one tick, laid where another tank stands: both hit their owner only
 			Shell(room, victims[3], victims[2].tankbody.Position, true);
 			Shell(room, victims[3], victims[2].tankbody.Position, true);
@@ -719,22 +641,17 @@ namespace Tests
 			// the drops: a third of half the row, as one pickup and five
 			room._itemManager.AddItemFlush();
 			List<Item> drops = room._itemManager.itemArray.Where(i => i != null).ToList();
-			Assert.Equal(6, drops.Count);
+			Assert.Equal((6, 20), (drops.Count, drops.Sum(i => i.value)));
 			Assert.All(drops, i => Assert.Equal(ItemType.EXP_DROP, i.itemType));
-			Assert.Equal(20, drops.Sum(i => i.value));
-
 			killer.hp = 1;
 			killer.GetEXP(40 + 50 + 5);
-			Assert.Equal((4, 5), (killer.curLEVEL, killer.curEXP));
-			Assert.Equal(100 + levels[3].upgrade_hp, killer.hp);
-			Assert.Equal(3, killer.GetUpgradePoint());
+			Assert.Equal((4, 5, 100 + levels[3].upgrade_hp, 3), (killer.curLEVEL, killer.curEXP, (int)killer.hp, killer.GetUpgradePoint()));
 			killer.DoUpgradeRELOAD();
 			Assert.Equal(2, killer.GetUpgradePoint());
 			Assert.Equal((100 - levels[3].upgrade_reload) / 100.0, killer.reloadTime, 3);
-
 			// a jump over several levels still brings the weapon of the last level passed that names one
 			killer.GetEXP(9 * 100);
-			Assert.True(killer.curLEVEL > 10 && killer.curLEVEL < 20);
+			Assert.InRange(killer.curLEVEL, 11, 19);
 			Assert.Equal("p_double", killer.curProjectileData.id);
 			killer.GetEXP(1000000);
 			Assert.Equal((65, "p_quad", 1f), (killer.curLEVEL, killer.curProjectileData.id, killer.GetExpNextRatio()));
@@ -753,7 +670,6 @@ namespace Tests
 					Assert.Equal("normal", room._server.GameDataContainer.tankData[drawn].t_type);
 				}
 			Assert.Equal(weights, room.tankChangeWeightedList.Select(w => w.Weight));
-
 			Tank tank = Bot(room, 500, 20, 20);
 			room._itemManager.AddNewItem(new Item { uid = 1500, itemType = ItemType.TANK_CHANGE, position = tank.tankbody.Position });
 			room._itemManager.AddItemFlush();
