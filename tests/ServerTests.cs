@@ -369,7 +369,9 @@ namespace Tests
 			foreach (PacketType type in Enumerable.Repeat(PacketType.UPGRADE_DMG, 4).Append(PacketType.UPGRADE_RELOAD).Concat(Enumerable.Repeat(PacketType.UPGRADE_HP, 7)))
 			{
 				p.Send(type, m => m.Write(p.Uid), NetDeliveryMethod.ReliableUnordered);
-				last = Player.Upgrades(p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid));
+				NetIncomingMessage answer = p.Wait(PacketType.SC_UPGRADE_UPDATE, m => m.ReadUInt32(9) == p.Uid);
+				answer.Position += 9;
+				last = Player.Upgrades(answer);
 			}
 			// level, DMG (capped at 3), RELOAD, HP (the ten points of the start level-up ran out)
 			Assert.Equal(new[] { 11, 3, 1, 6 }, last);

@@ -194,7 +194,7 @@ public class AccountManager : MonoBehaviour
         }
 
         Debug.Log("LoginSuccess " + info);
-        string[] e = info.Split(';');
+        string[] e = { info.Substring(0, info.LastIndexOf(';')), info.Substring(info.LastIndexOf(';') + 1) };
         //1;{"userid":"1000000034","username":"1000000034","usersnsid":"1000000034","user_sgkey":"1000000034","platformid":0}
 
         LoginInfo numsTest = JsonUtility.FromJson<LoginInfo>(e[0]);

@@ -922,7 +922,7 @@ public class TankClient3 : MonoBehaviour
 	}
 	public void OpenQuitPopup()
 	{
-		if (isConnecting)
+		if (isConnecting || clientStat != ClientStat.LOGIN_SUCCESS)
 			return;
 		UIPopupDlg popup = UIPopupDlg.OpenDlg<UICommonPopup>("UI/Popup/Prefabs/UICommonPopup", -500);
 		lastPopup.Push(popup);

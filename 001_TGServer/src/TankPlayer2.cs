@@ -336,9 +336,11 @@ public class TankPlayer2 : MonoBehaviour
 
 	// The stick is a press on the stick's half of the screen (left when controllerSetting is set),
 	// steered by the pointer's offset from the press; fire is the reload button or Space, dash Left Shift.
+	// Fire counts only once reloaded and out of spawn protection: the server refuses other shots, and the
+	// button TankClient3 disables on fire comes back only with the shot's echo.
 	public bool InputProc(out float targetAngle, out bool fire, out bool dash, bool controllerSetting)
 	{
-		fire = fireRequested || Input.GetKeyDown(KeyCode.Space);
+		fire = (fireRequested || Input.GetKeyDown(KeyCode.Space)) && !isInvincible && GetReloadLeftTime() <= 0f;
 		fireRequested = false;
 		dash = Input.GetKeyDown(KeyCode.LeftShift);
 		targetAngle = clientTargetAngle;
