@@ -247,7 +247,13 @@ namespace Tests
 		// level, DMG, RELOAD and HP upgrades after a uid in msgs 16 and 27
 		public static int[] Upgrades(NetIncomingMessage m) => new[] { m.ReadInt32(8), m.ReadInt32(8), m.ReadInt32(8), m.ReadInt32(8) };
 
-		public void Dispose() => Net.Shutdown("bye");
+		// closed first, as GameServer.CancelRoom does: Lidgren 1.0.2's Shutdown of a live connection can throw on its thread
+		public void Dispose()
+		{
+			Net.Disconnect("bye");
+			Srv.Until(() => Net.ConnectionsCount == 0);
+			Net.Shutdown("bye");
+		}
 	}
 
 	// One test a job (S1-S9 in shared/JOBS.md).

@@ -124,10 +124,19 @@ namespace TGServer.Server
             Room.SaveBotData();
         }
 
+        /// <summary>
+        /// Also closes the connections and waits until they are gone: Lidgren 1.0.2's Shutdown resets a live
+        /// connection's channels and then handles the acks still queued for it, and a late ack of a channel's first
+        /// message throws on its network thread, which ends the process. A closed connection is dropped safely.
+        /// </summary>
         public void CancelRoom()
         {
             isCancel = true;
             Room.CancelRoom();
+            foreach (NetConnection conn in NetServer.Connections)
+                conn.Disconnect("dead");
+            for (int i = 0; i < 100 && NetServer.ConnectionsCount > 0; i++)
+                Thread.Sleep(10);
         }
 
         /// <summary>
