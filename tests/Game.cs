@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Example;
 using GameApi;
 using Newtonsoft.Json.Linq;
@@ -20,6 +21,7 @@ namespace Tests
 		// channel: "zw001" or "cn"; edit may change the channel options; keepData keeps the saves and API users of the last start.
 		public static void Start(string channel = "zw001", Action<JObject> edit = null, bool keepData = false)
 		{
+			NewProcess();
 			EngineLoop.Reset();
 			if (!keepData || ApiPort == 0)
 			{
@@ -43,6 +45,24 @@ namespace Tests
 			EngineLoop.Throttle = false;
 			Scenes.Register(Scenes.Folder);
 			SceneManager.LoadScene(0);
+		}
+
+		// A new process starts with no embedded server, singletons, toasts, SDK listeners or Play Games state of the last run.
+		static void NewProcess()
+		{
+			if (ServerManager.currentServer != null)
+			{
+				var net = ServerManager.currentServer.NetServer;
+				ServerManager.ServerStop();
+				for (int i = 0; i < 500 && net.Status != Lidgren.Network.NetPeerStatus.NotRunning; i++) System.Threading.Thread.Sleep(10);
+			}
+			foreach (Type t in typeof(GameData).Assembly.GetTypes())
+				if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(MonoSingletonBase<>))
+					t.BaseType.GetField("singleTonObject", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			UICommonNotification.AllNotify.Clear();
+			foreach (FieldInfo f in typeof(AlvaraHandlerManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+			typeof(GooglePlayGames.PlayGamesPlatform).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 
 		// Runs frames until the condition holds; fails the test after the given real seconds.
