@@ -47,7 +47,6 @@ namespace Tests
 
 		static void Menu(string channel = "zw001", Action<JObject> edit = null)
 		{
-			UICommonNotification.AllNotify.Clear();
 			PrefabPreloader.isPreloading = false;
 			Game.Start(channel, edit);
 			Game.RunUntil(() => Game.Find<MainUI>() != null && Game.Find<UILoadingPopup>() == null && AccountManager.isLoginStatus == 0 && PrefabPreloader.isPreloading, 60, "main menu");

@@ -25,10 +25,6 @@ namespace Tests
 
 		static void Menu(string channel = "zw001", Action<JObject> edit = null, bool keep = false)
 		{
-			// a new process starts with no toasts and no SDK listeners left by popups of the last run
-			UICommonNotification.AllNotify.Clear();
-			foreach (var f in typeof(AlvaraHandlerManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-				f.SetValue(null, null);
 			Game.Start(channel, edit, keep);
 			Game.RunUntil(() => Game.Find<MainUI>() != null && Game.Find<UILoadingPopup>() == null && AccountManager.isLoginStatus == 0
 				&& AlvaraHandler.isShareRequestCompleted && AlvaraHandlerManager.lastShareData != null, 60, "main menu");
