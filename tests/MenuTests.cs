@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using GameApi;
 using GooglePlayGames;
 using Newtonsoft.Json;
