@@ -45,7 +45,7 @@ namespace Tests
 			Environment.SetEnvironmentVariable("TG_ADS_FAIL", null);
 		}
 
-		static void Menu(string channel = "zw001", Action<JObject> edit = null)
+		internal static void Menu(string channel = "zw001", Action<JObject> edit = null)
 		{
 			PrefabPreloader.isPreloading = false;
 			Game.Start(channel, edit);
@@ -83,7 +83,7 @@ namespace Tests
 		// Until the client has logged in and shows the own tank.
 		static void Connected() => RealUntil(() => !TC.isConnecting && TC.clientStat == ClientStat.LOGIN_SUCCESS && TC.GameStatePlayer.TryGetValue(TC.readyMyUID, out var t) && t == Me, 20, "own tank");
 
-		static void PlaySingle()
+		internal static void PlaySingle()
 		{
 			MainUI.instance.uiGamePlayInfo.btnPlaySingle.onClick.Invoke();
 			Connected();
@@ -104,7 +104,7 @@ namespace Tests
 			}
 		}
 
-		static Tank ServerTank(uint uid) => (Tank)Server.Room.EntityArray[uid];
+		internal static Tank ServerTank(uint uid) => (Tank)Server.Room.EntityArray[uid];
 
 		static T Popup<T>(double seconds = 20) where T : Component
 		{
@@ -129,7 +129,7 @@ namespace Tests
 		static void Submit(InputField field) => ExecuteEvents.Execute(field.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 
 		// Raises the own tank to the level through the server's EXP rule and waits for the client to show it.
-		static void LevelUp(int level)
+		internal static void LevelUp(int level)
 		{
 			var rows = TC.GameDataContainer.levelNewData;
 			OnRoom.Do(() => { var t = ServerTank(TC.readyMyUID); t.GetEXP(Enumerable.Range(t.curLEVEL, level - t.curLEVEL).Sum(l => rows[l].needEXP)); });
@@ -356,6 +356,11 @@ namespace Tests
 				result.btnShare.onClick.Invoke();
 				var zhShare = Popup<UIZhShareMain>();
 				Assert.Equal(Login.LastKill.ToString("D5"), zhShare.BestKillCountText.text);
+				string photo = Application.persistentDataPath + UIZhShareMain.kPhotoFilename;
+				RealUntil(() => System.IO.File.Exists(photo), 5, "share photo");
+				System.IO.File.Delete(photo);
+				zhShare.ShareBtn.onClick.Invoke();
+				RealUntil(() => UICommonNotification.AllNotify.Any(n => n != null && n.LocText.ThisText.text == "分享失败"), 5, "share failed");
 				zhShare.btnClose.onClick.Invoke();
 				var server = Server;
 				result.btnRetry.onClick.Invoke();
@@ -367,7 +372,7 @@ namespace Tests
 			Game.RunUntil(() => AlvaraHandler.isInitShare, 10, "share ready");
 			result.btnShare.onClick.Invoke();
 			var share = Popup<UISharePopup>();
-			share.OnClickCopyLink();
+			share.CopyLinkBtn.onClick.Invoke();
 			Assert.Equal("IMG_TXT_SHARE_COPYCOMPLETE", UICommonNotification.AllNotify.Last().LocImage.lang_Key);
 			share.btnClose.onClick.Invoke();
 			result.btnHome.onClick.Invoke();

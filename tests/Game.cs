@@ -47,7 +47,10 @@ namespace Tests
 			SceneManager.LoadScene(0);
 		}
 
-		// A new process starts with no embedded server, singletons, toasts, SDK listeners or Play Games state of the last run.
+		static readonly FieldInfo[] FrontEndStatics = typeof(FrontEnd).GetFields(BindingFlags.Public | BindingFlags.Static);
+		static readonly object[] FrontEndFresh = Array.ConvertAll(FrontEndStatics, f => f.GetValue(null));
+
+		// A new process starts with no embedded server, singletons, channel settings (FrontEnd), toasts, SDK listeners or Play Games state of the last run.
 		static void NewProcess()
 		{
 			if (ServerManager.currentServer != null)
@@ -60,6 +63,7 @@ namespace Tests
 				if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(MonoSingletonBase<>))
 					t.BaseType.GetField("singleTonObject", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			UICommonNotification.AllNotify.Clear();
+			for (int i = 0; i < FrontEndStatics.Length; i++) if (!FrontEndStatics[i].IsLiteral) FrontEndStatics[i].SetValue(null, FrontEndFresh[i]);
 			foreach (FieldInfo f in typeof(AlvaraHandlerManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 			typeof(GooglePlayGames.PlayGamesPlatform).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

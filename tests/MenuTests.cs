@@ -18,11 +18,11 @@ namespace Tests
 	// Handlers that the first commit wires only in the inspector (no AddListener in code) are called by name.
 	public class MenuTests
 	{
-		static MainUI UI => MainUI.instance;
-		static LoginInfo Me => UserData.LastLoginInfo;
+		internal static MainUI UI => MainUI.instance;
+		internal static LoginInfo Me => UserData.LastLoginInfo;
 		static UserData Prefs => GameData.instance.userData;
 
-		static void Menu(string channel = "zw001", Action<JObject> edit = null, bool keep = false)
+		internal static void Menu(string channel = "zw001", Action<JObject> edit = null, bool keep = false)
 		{
 			Game.Start(channel, edit, keep);
 			Game.RunUntil(() => Game.Find<MainUI>() != null && Game.Find<UILoadingPopup>() == null && AccountManager.isLoginStatus == 0
@@ -30,7 +30,7 @@ namespace Tests
 			Game.Frames(60);
 		}
 
-		static void Click(Component c)
+		internal static void Click(Component c)
 		{
 			Assert.True(c.gameObject.activeInHierarchy, c.name + " is not shown");
 			ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
@@ -44,7 +44,7 @@ namespace Tests
 			ExecuteEvents.Execute(field.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 		}
 
-		static T Popup<T>(Action open) where T : UIPopupDlg
+		internal static T Popup<T>(Action open) where T : UIPopupDlg
 		{
 			open();
 			Game.RunUntil(() => Game.Find<T>() != null, 10, typeof(T).Name);
@@ -56,7 +56,7 @@ namespace Tests
 
 		static bool Toast(string text) => UICommonNotification.AllNotify.Any(n => n != null && n.LocText.ThisText.text == text);
 
-		static bool Called(int from, string call) => AndroidDevice.Calls.Skip(from).Any(c => c.Contains(call));
+		internal static bool Called(int from, string call) => AndroidDevice.Calls.Skip(from).Any(c => c.Contains(call));
 
 		static void Esc()
 		{
@@ -80,7 +80,7 @@ namespace Tests
 		static long ItemCount(JObject save, string id) => (long)save["item"].First(i => (string)i["id"] == id)["count"];
 
 		// Binds the guest through the bind popup's QQ button (Chinese channel, login type 1).
-		static void Bind()
+		internal static void Bind()
 		{
 			var bind = Popup<UIBindAccountPopup>(() => Click(AccountManager.instance.loginButton));
 			Click(bind.LoginBtn_zhQQ);
@@ -89,7 +89,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MenuM1SignInPanelGuestButtonSignsIn()
+		public void MenuM1SignInPanelGuestAndWeChatButtonsSignIn()
 		{
 			Game.Start("cn", o => o["iLOGIN_SUPPORT_PLATFORM"] = 0);
 			Game.RunUntil(() => Game.Find<FrontLogin>() != null, 30, "sign-in panel");
@@ -102,6 +102,15 @@ namespace Tests
 			Assert.True(AccountManager.instance.loginButton.gameObject.activeSelf);
 			Assert.Equal("Player" + Me.userid, AccountManager.instance.txtGuestID.text);
 			Game.RunUntil(() => (string)MyInfo()["muid"] == Me.userid, 10, "user registered");
+			string guest = Me.userid;
+			Game.Start("cn", o => o["iLOGIN_SUPPORT_PLATFORM"] = 0, true);
+			Game.RunUntil(() => Game.Find<FrontLogin>() != null, 30, "sign-in panel");
+			Game.Frames(30);
+			Click(Game.Find<FrontLogin>().btnLoginWeChat[0]);
+			Game.RunUntil(() => AccountManager.isLoginStatus == 0 && Game.Find<FrontLogin>() == null, 30, "WeChat sign-in");
+			Assert.Equal(AlvaraPlatformType.AlvaraWeChatPlatform, Me.platform);
+			Assert.NotEqual(guest, Me.userid);
+			Assert.True(AccountManager.instance.profileRoot.activeSelf);
 		}
 
 		[Fact]
@@ -133,9 +142,9 @@ namespace Tests
 			Assert.Equal(Me.lastNickName, profile.NicknameText.text);
 			Assert.Equal(Me.BestKill.ToString(), profile.BestKillText.text);
 			Assert.Equal("1", profile.BestKillRatioText.text);
-			profile.OnClickCustomerCenter();
+			Click(profile.btnUsercenter);
 			Assert.EndsWith("AlvaraOnlineUserCenter()", AndroidDevice.Calls.Last());
-			var feedback = Popup<UICustomerFeedbackPopup>(profile.OnClickCustomerFeedback);
+			var feedback = Popup<UICustomerFeedbackPopup>(() => Click(profile.btnFeedback));
 			Type(feedback.content, "tank stuck");
 			Click(feedback.btnSend);
 			Assert.EndsWith("AlvaraOnlineOnAlvaraUserFeedback(" + Me.userid + ", tank stuck)", AndroidDevice.Calls.Last());
@@ -147,7 +156,7 @@ namespace Tests
 			Assert.False(AccountManager.instance.profileRoot.activeSelf);
 		}
 
-		static UIShopCellItem Cell(UIShopDlg shop, int view) => shop.ItemsRoot.transform.GetChild(view).GetChild(0).GetComponent<UIShopCellItem>();
+		internal static UIShopCellItem Cell(UIShopDlg shop, int view) => shop.ItemsRoot.transform.GetChild(view).GetChild(0).GetComponent<UIShopCellItem>();
 
 		[Theory]
 		[InlineData("zw001")]
@@ -241,12 +250,11 @@ namespace Tests
 			Click(settings.btnMapchange);
 			Assert.True(UI.mainGroundChanger.groundSets[1].activeSelf);
 			Assert.False(UI.mainGroundChanger.groundSets[0].activeSelf);
-			settings.OnControllerChange();
+			Click(settings.controllerLeft.transform.parent);
 			Assert.True(settings.controllerLeft.enabled);
-			settings.ShowFlagSelect(true);
+			Click(settings.btnSelectFlag);
 			var flag = settings.goFlagSelect.transform.GetChild(3).GetComponent<Toggle>();
 			Click(flag);
-			settings.OnSelectFlag(flag.isOn);
 			Assert.Equal("flag_03", UI.imgMainFlag.sprite.name);
 			Click(settings.btnsDlgClose[2]);
 			Click(settings.btnsDlgClose[0]);
@@ -261,9 +269,8 @@ namespace Tests
 			Assert.False(Prefs.LastControllerSetting);
 			Assert.Equal(3, Me.LastFlag);
 			Assert.Equal("flag_03", UI.imgMainFlag.sprite.name);
-			var main = Popup<UIFlagSelectOnMainDlg>(UI.OnClickFlagMain);
+			var main = Popup<UIFlagSelectOnMainDlg>(() => Click(UI.imgMainFlag.GetComponent<Button>()));
 			Click(main.flagToggleGroup.transform.GetChild(5).GetComponent<Toggle>());
-			main.OnSelectFlag(true);
 			Assert.Equal(5, Me.LastFlag);
 			Assert.Equal("flag_05", UI.imgMainFlag.sprite.name);
 			Menu(keep: true);
@@ -350,6 +357,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MenuM8AchievementUnlocksItsLockedTankWithTheNewTankPopup()
+		{
+			Menu();
+			var shop = Popup<UIShopDlg>(() => Click(UI.btnShop));
+			Click(shop.transform.Find("Root/Tanks/tank02").GetComponent<Button>());
+			var info = UI.uiGamePlayInfo;
+			Assert.False(info.btnPlay.gameObject.activeSelf);
+			Assert.Equal(string.Format(GameData.instance.GetLanguage("ACHIEVEMENT_MINE_DESC"), 3), info.txtLockMsg.text);
+			// a match hides the main menu and ends through UserData.SetLastScore (TankClient3)
+			UI.gameObject.SetActive(false);
+			Me.TotalMineDeath = 2;
+			Prefs.SetLastScore(1, 0, "mine", 3);
+			var popup = Popup<UINewTankPopup>(() => UI.gameObject.SetActive(true));
+			Assert.StartsWith("tank02 ", popup.curTankModel.name);
+			Click(info.btnPlay);
+			Assert.Equal("tank02", Prefs.lastPlayedTank);
+		}
+
+		[Fact]
 		public void MenuM9HallOfFameListsDailyChampionsOnceADayAndByButton()
 		{
 			Game.Start();
@@ -364,7 +390,7 @@ namespace Tests
 			Closed<UIHallOfFameDlg>();
 			Menu(keep: true);
 			Assert.Null(Game.Find<UIHallOfFameDlg>());
-			hall = Popup<UIHallOfFameDlg>(UI.OnClickHallOfFame);
+			hall = Popup<UIHallOfFameDlg>(() => Click(UI.btnHallOfFame));
 			Assert.Single(hall.LayoutRoot.GetComponentsInChildren<UIHallOfFameItem>());
 		}
 
@@ -408,17 +434,21 @@ namespace Tests
 			Assert.Equal(20, Me.Gold);
 			var daily = Game.Find<UISimpleSharePopup>();
 			Assert.Contains("20", daily.GoldText.text);
+			int calls = AndroidDevice.Calls.Count;
+			Click(daily.ShareBtn);
+			Click(daily.CopyLinkBtn);
+			Assert.True(Called(calls, "AlvaraShareSDKshareLink()") && Called(calls, "AlvaraShareSDKcopyShareLink()"));
 			Click(daily.btnClose);
 			Closed<UISimpleSharePopup>();
 			Game.RunUntil(() => ItemCount(SavedOnServer(), "gold") == 20, 10, "reward saved on server");
-			var share = Popup<UISharePopup>(UI.OnClickShare);
+			var share = Popup<UISharePopup>(() => Click(UI.btnShare));
 			Assert.Equal("http://share.example/" + Me.userid, share.URLText.text);
-			share.OnClickShare();
+			Click(share.ShareBtn);
 			Assert.EndsWith("AlvaraShareSDKshareLink()", AndroidDevice.Calls.Last());
 
 			Menu("cn");
 			long gold = Me.Gold;
-			var zh = Popup<UIZhShareMain>(UI.OnClickShare);
+			var zh = Popup<UIZhShareMain>(() => Click(UI.btnShare));
 			Game.RunUntil(() => File.Exists(Application.persistentDataPath + UIZhShareMain.kPhotoFilename), 5, "share photo");
 			Click(zh.ShareBtn);
 			Game.RunUntil(() => Me.Gold == gold + 2, 5, "share gold");
@@ -450,7 +480,7 @@ namespace Tests
 
 			Menu("cn");
 			Assert.True(UI.btnNotice.gameObject.activeSelf);
-			UI.OnNotice();
+			Click(UI.btnNotice);
 			Assert.EndsWith("AlvaraGGShow()", AndroidDevice.Calls.Last());
 			Esc();
 			Assert.EndsWith("AlvaraOnlineOnQuit()", AndroidDevice.Calls.Last());
@@ -549,7 +579,7 @@ namespace Tests
 			Menu("cn");
 			string u = Me.userid;
 			long gold = Me.Gold;
-			var zh = Popup<UIZhShareMain>(UI.OnClickShare);
+			var zh = Popup<UIZhShareMain>(() => Click(UI.btnShare));
 			Action<long> share = expected => { Click(zh.ShareBtn); Game.Frames(5); Assert.Equal(expected, Me.Gold); };
 			PlayerPrefs.SetInt("SG" + u, 96);
 			PlayerPrefs.SetInt("SGW" + u, 200);

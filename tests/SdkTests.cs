@@ -264,13 +264,22 @@ namespace Tests
 				Assert.Contains(reply, log);
 
 			var test = UnityEngine.Object.FindObjectOfType<TestAlvaRaAndroidTest>();
-			test.Grid.transform.Find("_AlvaraOnlineOnAlvaraUserFeedback").GetComponent<Button>().onClick.Invoke();
-			Game.Frames(1);
-			test.Popup.Grid.transform.Find("title/InputField").GetComponent<InputField>().text = "t";
-			test.Popup.Grid.transform.Find("content/InputField").GetComponent<InputField>().text = "c";
-			test.Popup.CloseBtn.onClick.Invoke();
+			var buttons = test.Grid.GetComponentsInChildren<Button>();
+			Assert.Equal(19, buttons.Length);
+			foreach (Button button in buttons)      // each field typed as its parameter's type
+			{
+				button.onClick.Invoke();
+				Game.Frames(1);
+				foreach (var p in typeof(_AndroidCallback).GetMethod(button.name).GetParameters())
+					test.Popup.Grid.transform.Find(p.Name + "/InputField").GetComponent<InputField>().text = p.ParameterType == typeof(int) ? "2" : p.ParameterType == typeof(bool) ? "True" : p.Name.Substring(0, 1);
+				test.Popup.CloseBtn.onClick.Invoke();
+				Game.Frames(2);
+			}
 			LocalPushPlugin.SetLocalPush(7, "fuel", TimeSpan.FromMinutes(1));
-			Assert.Equal(new[] { "com.alvara.ClashTank.main.MainActivity.AlvaraOnlineOnAlvaraUserFeedback(t, c)", "net.lorvoro.plugin.WLocalPush.SetLocalPush(7, fuel, 60000)" }, AndroidDevice.Calls);
+			Assert.All(buttons, b => Assert.Contains(AndroidDevice.Calls, c => c.StartsWith("com.alvara.ClashTank.main.MainActivity." + b.name.Substring(1) + "(")));
+			foreach (string call in new[] { "AlvaraOnlineOnAlvaraUserFeedback(t, c)", "AlvaraOnlineUnifiedLogin(2)", "AlvaraShareSDKsetShareDebug(True)" })
+				Assert.Contains("com.alvara.ClashTank.main.MainActivity." + call, AndroidDevice.Calls);
+			Assert.Equal("net.lorvoro.plugin.WLocalPush.SetLocalPush(7, fuel, 60000)", AndroidDevice.Calls.Last());
 		}
 	}
 }

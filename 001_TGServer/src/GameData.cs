@@ -172,6 +172,7 @@ public class GameData : MonoSingletonBase<GameData> {
                     if(!UserInventory.HasItem(achievementData.dataArray[i].id)) {
                         TankAnalytics.LogEventUnlockTank(achievementData.dataArray[i].reward_tank);
                         UserInventory.SetItem(achievementData.dataArray[i].id, "1");
+                        MainUI.instance.newUnlockTank.Enqueue(achievementData.dataArray[i].reward_tank);
                     }
                 }
             }

@@ -76,6 +76,7 @@ public class TankPlayer2 : MonoBehaviour
 	private float viewTurretAngle;
 	private float lastFireTime;
 	private bool fireRequested;
+	private bool dashRequested;
 	private bool isStickHeld;
 	private Vector3 stickOrigin;
 	private GameObject model;
@@ -140,16 +141,24 @@ public class TankPlayer2 : MonoBehaviour
 	{
 		isMyTank = isMine;
 		targetController.gameObject.SetActive(isMine);
+		Button dashBtn = TankClient3.instance.Ingame.transform.Find("DashBtn").GetComponent<Button>();
 		TankClient3.instance.reloadBtn.onClick.RemoveListener(OnClickFire);
+		dashBtn.onClick.RemoveListener(OnClickDash);
 		if (isMine)
 		{
 			TankClient3.instance.reloadBtn.onClick.AddListener(OnClickFire);
+			dashBtn.onClick.AddListener(OnClickDash);
 		}
 	}
 
 	void OnClickFire()
 	{
 		fireRequested = true;
+	}
+
+	void OnClickDash()
+	{
+		dashRequested = true;
 	}
 
 	// Reads exactly the record Tank.NetWrite writes, 160 bits.
@@ -335,14 +344,15 @@ public class TankPlayer2 : MonoBehaviour
 	}
 
 	// The stick is a press on the stick's half of the screen (left when controllerSetting is set),
-	// steered by the pointer's offset from the press; fire is the reload button or Space, dash Left Shift.
+	// steered by the pointer's offset from the press; fire is the reload button or Space, dash the in-game view's DashBtn or Left Shift.
 	// Fire counts only once reloaded and out of spawn protection: the server refuses other shots, and the
 	// button TankClient3 disables on fire comes back only with the shot's echo.
 	public bool InputProc(out float targetAngle, out bool fire, out bool dash, bool controllerSetting)
 	{
 		fire = (fireRequested || Input.GetKeyDown(KeyCode.Space)) && !isInvincible && GetReloadLeftTime() <= 0f;
 		fireRequested = false;
-		dash = Input.GetKeyDown(KeyCode.LeftShift);
+		dash = dashRequested || Input.GetKeyDown(KeyCode.LeftShift);
+		dashRequested = false;
 		targetAngle = clientTargetAngle;
 
 		Vector3 pointer = Input.mousePosition;

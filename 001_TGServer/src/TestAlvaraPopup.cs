@@ -74,10 +74,9 @@ public class TestAlvaRaPopup : MonoBehaviour {
 			fields.Add(newGO.transform.Find("InputField").GetComponent<InputField>());
 		}
 
-		// The arguments are always strings, so a method with a non-string parameter makes
-		// MethodInfo.Invoke throw an ArgumentException.
+		// Each text is converted to its parameter's type.
 		CloseBtn.onClick.AddListener (() => {
-			mi.Invoke (andCBInst, fields.Select (s => s.text).ToArray ());			
+			mi.Invoke (andCBInst, fields.Select ((s, i) => System.Convert.ChangeType (s.text, pinfos[i].ParameterType)).ToArray ());			
 		});
 	}
 

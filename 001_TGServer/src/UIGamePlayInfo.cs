@@ -152,6 +152,8 @@ public class UIGamePlayInfo : MonoBehaviour {
 
             textBestKill.text = "0";
         }
+
+        UpdateBuyButton();
     }
 
     internal void SetBuyButton(ShopData shopData) {

@@ -93,6 +93,7 @@ public class UISplash : MonoBehaviour
 		logoGame.SetActive(true);
 		logo.SetActive(true);
 
+		GameData gameData = GameData.instance;
         yield return new WaitForSeconds(splashTime);
 
         GoogleAnalyticsV4.s_bundleIdentifier = Application.bundleIdentifier;

@@ -258,11 +258,11 @@ public class _AndroidCallback : MonoBehaviour {
             AlvaraHandlerManager.init.AlvaraScocialSharePlatformSuccess();
         }
         /// <summary>
-        /// Error and cancel are only logged, so the game gets no notice that a share did not
-        /// finish.
+        /// Cancel is only logged, so the game gets no notice that a share was cancelled.
         /// </summary>
         public void _cbAlvaraShareCallbackError(string arg) {
             Debug.LogWarning("_cbAlvaraShareCallbackError "+arg);
+            AlvaraHandlerManager.init.AlvaraScocialSharePlatformFailed();
         }
 
         public void _cbAlvaraShareCallbackCancel(string arg) {

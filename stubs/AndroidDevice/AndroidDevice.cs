@@ -31,7 +31,9 @@ namespace UnityEngine
 			case "AlvaraOnlineInitSDK": Reply("_cbAlvaraReferCurrentProductIDWithPrice", "0"); break;
 			case "AlvaraOnlineLogin":
 			case "AlvaraOnlineUnifiedLogin":
-			case "AlvaraOnlineOnAlvaraSwitchUser": Reply("_cbAlvaraOnlineLoginCallbackResult", LocalUser() + ";0"); break;
+			case "AlvaraOnlineOnAlvaraSwitchUser":
+				int platform = method == "AlvaraOnlineUnifiedLogin" ? (int)args[0] : 0;
+				Reply("_cbAlvaraOnlineLoginCallbackResult", LocalUser(platform) + ";" + platform); break;
 			case "AlvaraOnlineUnifiedBind": Reply("_cbAlvaraOnlineBindCallbackResult", LocalUser() + ";" + args[0]); break;
 			case "AlvaraOnlineLogout": Reply("_cbAlvaraOnlineLogoutCallbackSuccess", ""); break;
 			case "AlvaraOnlineDoPay": Pay((string)args[0]); break;
@@ -42,8 +44,8 @@ namespace UnityEngine
 				goto case "AlvaraShareSDKgetShareLink";
 			case "AlvaraShareSDKgetShareLink":
 				Reply("_cbAlvaraShareLinkCallbackSuccess", "{\"share_link\":\"http://share.example/" + UserId() + "\",\"total_reward\":0,\"day_reward\":0}"); break;
-			case "AlvaraShareSDKshareLink":
-			case "AlvaraShareSDKsharePhoto": Reply("_cbAlvaraShareCallbackSuccess", ""); break;
+			case "AlvaraShareSDKshareLink": Reply("_cbAlvaraShareCallbackSuccess", ""); break;
+			case "AlvaraShareSDKsharePhoto": Reply(File.Exists((string)args[0]) ? "_cbAlvaraShareCallbackSuccess" : "_cbAlvaraShareCallbackError", ""); break;
 			case "AlvaraCreatUserQRCode":
 				string png = Path.Combine(Application.persistentDataPath, "qrcode_" + UserId() + ".png");
 				File.WriteAllBytes(png, new Texture2D(1, 1).EncodeToPNG());
@@ -101,17 +103,17 @@ namespace UnityEngine
 			return File.Exists(path) ? path : Path.Combine("stubs", "settings", "channel-zw001.json");
 		}
 
-		// the device's guest account, kept in the data folder
-		static string UserId()
+		// the device's account on a sign-in platform (0: guest), kept in the data folder
+		static string UserId(int platform = 0)
 		{
-			string file = Path.Combine(Application.persistentDataPath, "alvara_guest");
+			string file = Path.Combine(Application.persistentDataPath, platform == 0 ? "alvara_guest" : "alvara_user" + platform);
 			if (!File.Exists(file)) File.WriteAllText(file, new System.Random().Next(100000000, 999999999).ToString());
 			return File.ReadAllText(file);
 		}
 
-		static string LocalUser()
+		static string LocalUser(int platform = 0)
 		{
-			string id = UserId();
+			string id = UserId(platform);
 			return "{\"userid\":\"" + id + "\",\"username\":\"" + id + "\",\"usersnsid\":\"" + id + "\",\"user_sgkey\":\"" + id + "\"}";
 		}
 	}
