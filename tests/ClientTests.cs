@@ -360,7 +360,7 @@ namespace Tests
 				RealUntil(() => System.IO.File.Exists(photo), 5, "share photo");
 				System.IO.File.Delete(photo);
 				zhShare.ShareBtn.onClick.Invoke();
-				RealUntil(() => UICommonNotification.AllNotify.Any(n => n != null && n.LocText.ThisText.text == "分享失败"), 5, "share failed");
+				RealUntil(() => MenuTests.Toast("分享失败"), 5, "share failed");
 				zhShare.btnClose.onClick.Invoke();
 				var server = Server;
 				result.btnRetry.onClick.Invoke();

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
 	// Jobs M1-M13 from the main menu through the scene's buttons, then the rules they rest on.
-	// Handlers that the first commit wires only in the inspector (no AddListener in code) are called by name.
+	// Handlers that the first commit wires only in the inspector are pressed through their controls' persistent calls.
 	public class MenuTests
 	{
 		internal static MainUI UI => MainUI.instance;
@@ -52,9 +52,9 @@ namespace Tests
 			return Game.Find<T>();
 		}
 
-		static void Closed<T>() where T : UIPopupDlg => Game.RunUntil(() => Game.Find<T>() == null, 10, typeof(T).Name + " closed");
+		internal static void Closed<T>() where T : UIPopupDlg => Game.RunUntil(() => Game.Find<T>() == null, 10, typeof(T).Name + " closed");
 
-		static bool Toast(string text) => UICommonNotification.AllNotify.Any(n => n != null && n.LocText.ThisText.text == text);
+		internal static bool Toast(string text) => UICommonNotification.AllNotify.Any(n => n != null && n.LocText.ThisText.text == text);
 
 		internal static bool Called(int from, string call) => AndroidDevice.Calls.Skip(from).Any(c => c.Contains(call));
 

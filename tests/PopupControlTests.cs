@@ -18,7 +18,7 @@ namespace Tests
 			int calls = AndroidDevice.Calls.Count;
 			Click(profile.btnSwitchUser);
 			Assert.True(Called(calls, "AlvaraOnlineOnAlvaraSwitchUser()"));
-			Game.RunUntil(() => Game.Find<UIMyStatsInfoPopup>() == null, 10, "profile closed by the new sign-in");
+			Closed<UIMyStatsInfoPopup>();  // by the new sign-in
 		}
 
 		[Fact]
@@ -31,7 +31,7 @@ namespace Tests
 			Assert.Equal("tank01", GameData.instance.userData.selectedTankID);
 			Assert.Same(PrefabPreloader.preload_pooler["tank01_" + GameData.instance.tankSkinData.dataArray[Me.SelectedSkin].texturePath], UI.curTankModelPooler);
 			Assert.True(UI.curTankModel.activeInHierarchy);
-			Game.RunUntil(() => Game.Find<UIShopDlg>() == null, 10, "shop closed");
+			Closed<UIShopDlg>();
 		}
 
 		[Fact]
