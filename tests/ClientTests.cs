@@ -172,7 +172,7 @@ namespace Tests
 			MainUI.instance.uiGamePlayInfo.btnPlay.onClick.Invoke();
 			var loading = Popup<UILoadingPopup>();
 			if (listed)
-				Game.RunUntil(() => loading.textServerName.text == "Connecting to 'TankGame " + (port + 1) + "'", 10, "server name");
+				RealUntil(() => loading.textServerName.text == "Connecting to 'TankGame " + (port + 1) + "'", 10, "server name");
 			Connected();
 			Assert.Equal(!listed, Server != null);
 			Assert.Contains(TC.GameStatePlayer.Values, t => t != Me);

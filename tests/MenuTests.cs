@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -392,6 +393,14 @@ namespace Tests
 			Assert.Null(Game.Find<UIHallOfFameDlg>());
 			hall = Popup<UIHallOfFameDlg>(() => Click(UI.btnHallOfFame));
 			Assert.Single(hall.LayoutRoot.GetComponentsInChildren<UIHallOfFameItem>());
+			// a record with a short date is listed with it, before the later ones
+			TankClient3.instance.SetUserDayRanks(new[] { new RANKLISTDATA.USERDAYRANK { gamedate = DateTime.Now.ToString("yyyyMMdd"), nickname = "Ace" },
+				new RANKLISTDATA.USERDAYRANK { gamedate = "2017", nickname = "Old" } });
+			Click(hall.btnClose);
+			Closed<UIHallOfFameDlg>();
+			hall = Popup<UIHallOfFameDlg>(() => Click(UI.btnHallOfFame));
+			Assert.Equal(new[] { "Old", "Ace" }, hall.LayoutRoot.GetComponentsInChildren<UIHallOfFameItem>().Select(i => i.NickLabel.text));
+			Assert.Equal("2017", hall.LayoutRoot.GetComponentInChildren<UIHallOfFameItem>().DateLabel.text);
 		}
 
 		[Fact]
@@ -464,14 +473,17 @@ namespace Tests
 			Esc();
 			Closed<UIHallOfFameDlg>();
 			Click(UI.btnHelp);
+			var masks = new List<Texture>();
 			for (int step = 0; step < 3; step++)
 			{
 				Game.Frames(2);
 				Assert.True(UI.HelpScreenFront.transform.GetChild(step).gameObject.activeSelf);
+				masks.Add(Assert.IsAssignableFrom<Texture2D>(UI.HelpMaskRawImage.texture));
 				Esc();
 			}
 			Assert.False(UI.HelpScreenBack.transform.parent.gameObject.activeSelf);
 			Game.Frames(2);
+			Assert.All(masks, m => Assert.True(m == null));  // each step's mask shot is destroyed
 			Esc();
 			var quit = Game.Find<UICommonPopup>();
 			Assert.Equal(GameData.instance.GetLanguage("MAIN_01"), quit.textMessageBox.text);

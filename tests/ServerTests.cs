@@ -456,6 +456,17 @@ namespace Tests
 			});
 			p.Wait(PacketType.D_ITEM_REMOVE_ALL, m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadInt32()).Contains(cell - step));
 			p.Wait(PacketType.D_ITEM_INFO, m => Player.Items(m).Any(i => i.uid == 1997 && i.value == 9));
+			// Into the edge column 0: column 2 is still cleared; a drop beyond the grid frees its slot.
+			float r = srv.Room.grid.mapRadius;
+			srv.Do(() => me.tankbody.SetTransform(new FVector2(-r + 30, 10), 0));
+			Srv.Until(() => items.itemEventData.Any(d => d.player == me && d.lastGridID == 1 + (int)(r / 20) * 20));
+			srv.Do(() =>
+			{
+				me.tankbody.SetTransform(new FVector2(-r + 10, 10), 0);
+				items.AddNewItem(new Item { uid = 1996, itemType = ItemType.EXP, value = 5, position = new FVector2(r + 30, 0) });
+			});
+			p.Wait(PacketType.D_ITEM_REMOVE_ALL, m => Enumerable.Range(0, m.ReadInt32()).Select(i => m.ReadInt32()).Contains(2 + (int)(r / 20) * 20));
+			Srv.Until(() => items.itemArray[1996] == null);
 		}
 
 		[Fact]
@@ -467,6 +478,9 @@ namespace Tests
 			srv.Room._bossManager.nextBossTime = 0;
 			p.Wait(PacketType.BOSS_WARNING);
 			Tank boss = Srv.Until(() => srv.Room.EntityArray.OfType<Tank>().FirstOrDefault(t => t.isBoss));
+			float hp = 0, full = -1;
+			srv.Do(() => { hp = boss.hp; full = boss.GetMaxHP(); });
+			Assert.Equal(full, hp);
 			Assert.Equal(srv.Room.currentBestPlayer.PlayerName, Srv.Until(() => srv.Room.PlayerNameArray[boss.uid]));
 			NetIncomingMessage at = p.Wait(PacketType.BOSS_POSITION);
 			Assert.True(FVector2.Distance(new FVector2(at.ReadFloat(), at.ReadFloat()), boss.tankbody.Position) < 30);

@@ -2,8 +2,8 @@
  * Loads and shows YuMi interstitials through static state shared by all callers. Init builds the
  * instance, which copies its IDs from FrontEnd. It then subscribes the static handlers to the
  * WelsaLiaBannerManager events and creates the YumiUnityAdUtils wrapper, so it must run before any
- * request or show. A static isLoaded flag is cleared on each request and set by the received
- * event, and a show plays only while the flag is set.
+ * request or show. A static isLoaded flag is cleared on each request and on close and set by the
+ * received event, and a show plays only while the flag is set.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,8 +15,8 @@ public class AdYumiInterstitialManager
 	public string adVerId  = string.Empty;
 
 	/// <summary>
-	/// Set only by HandleInterstitialLoaded and cleared only by RequestInterstitial, so it stays
-	/// true after the ad is shown until the next request.
+	/// Set by HandleInterstitialLoaded and cleared by RequestInterstitial and by
+	/// HandleInterstitialClosed, so a shown ad is not shown again.
 	/// </summary>
 	private static bool isLoaded = false ;
 	private static AdYumiInterstitialManager instance;
@@ -131,6 +131,7 @@ public class AdYumiInterstitialManager
 	// 광고가 닫혔을 때 출력될 log를 정의
 	public static void HandleInterstitialClosed()
 	{
+		isLoaded = false;
 		Debug.Log("HandleInterstitialClosed event received");
 	}
 	

@@ -181,7 +181,7 @@ public class AlvaraHandler
 
     public static void UnifiedAndroidChinaBind(int bindType)
     {
-        _AndroidCallback.instance._AlvaraOnlineUnifiedLogin(bindType);
+        _AndroidCallback.instance._AlvaraOnlineUnifiedBind(bindType);
     }
     public static void AndroidChinaLogin()
     {        

@@ -17,7 +17,8 @@ public class EventTriggerHandle : MonoBehaviour {
 
     void Awake()
     {
-        evtTrigger =  transform.gameObject.GetComponent<EventTrigger>() ?? transform.gameObject.AddComponent<EventTrigger>();      
+        evtTrigger =  transform.gameObject.GetComponent<EventTrigger>();
+        if (evtTrigger == null) evtTrigger = transform.gameObject.AddComponent<EventTrigger>();
     }
 
 	/// <summary>

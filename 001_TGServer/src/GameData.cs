@@ -78,7 +78,7 @@ public class GameData : MonoSingletonBase<GameData> {
     public string GetLastLanuageKey()
     {
         int idx = GetLanguageIdx(userData.LastLanguage);
-        return languageDict["LANGUAGE_KEY"].languages[idx];
+        return languageDict["LANGUAGE_KEY"].languages[idx > -1 ? idx : 1];
     }
 
     public string GetLanguage(string key)

@@ -71,10 +71,10 @@ public class MainUI : MonoSingletonBase<MainUI>
 	public void OnOpenHelp(){
 
 
-		if(null != HelpScreenMask.texture)
+		if(null != HelpMaskRawImage.texture)
 		{
-			UnityEngine.Object.Destroy(HelpScreenMask.texture); 
-			HelpScreenMask.texture = null;
+			UnityEngine.Object.Destroy(HelpMaskRawImage.texture); 
+			HelpMaskRawImage.texture = null;
 		}
 
 		int totalHelpScreenCount = 3;
@@ -889,6 +889,7 @@ public class MainUI : MonoSingletonBase<MainUI>
                 FrontEnd.IS_COUPON_OPEN = ("1" == result.isOpen);
             }
         }
+        www.Dispose();
         btnCoupon.gameObject.SetActive(FrontEnd.IS_COUPON_OPEN);
     }
 }

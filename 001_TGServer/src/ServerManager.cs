@@ -31,6 +31,7 @@ public class ServerManager
         {
 
             UnityEngine.Debug.Log(e);
+            return;
         }
 
 

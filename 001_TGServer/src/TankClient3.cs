@@ -138,6 +138,7 @@ public class TankClient3 : MonoBehaviour
 	private bool bestScoreUpdated;
 	private int lastTodayBestScore;
 	private Queue<uint> RequestPlayerNameQueue = new Queue<uint>();
+	private Action<UIPopupDlg> onPopupClosed;
 
     public static int MyLastRank = -1;
 
@@ -148,7 +149,7 @@ public class TankClient3 : MonoBehaviour
 		DATAPATH = Application.persistentDataPath;
 		btnClose.onClick.AddListener(OpenQuitPopup);
 
-		UIPopupDlg.OnPopupClosed += (popup) =>
+		UIPopupDlg.OnPopupClosed += onPopupClosed = (popup) =>
 		{
 			if (0 < lastPopup.Count 
 				&& popup == lastPopup.Peek())
@@ -163,6 +164,7 @@ public class TankClient3 : MonoBehaviour
 	}
 	void OnDestroy()
 	{
+		UIPopupDlg.OnPopupClosed -= onPopupClosed;
 		if (Client != null)
 		{
 			Client.Disconnect(String.Empty);
@@ -1596,8 +1598,15 @@ public class TankClient3 : MonoBehaviour
 					for (int i = 0; i < cnt; i++)
 				{
 					uint uid = inc.ReadUInt32();
-					PrefabPreloader.preload_pooler["item"].FastDespawn(ItemArray[uid].gameObject);
-					ItemArray.Remove(uid);
+					if (ItemArray.ContainsKey(uid))
+					{
+						PrefabPreloader.preload_pooler["item"].FastDespawn(ItemArray[uid].gameObject);
+						ItemArray.Remove(uid);
+					}
+					else
+					{
+						addItemBuffer.RemoveAll(ritem => ritem.uid == uid);
+					}
 				}
 			}
 			else if (msgtype == 5)
@@ -1790,7 +1799,7 @@ public class TankClient3 : MonoBehaviour
 				{
 					LeanTween.delayedCall(5f, () =>
 					{
-						Client.Disconnect("DEAD");
+						if (Client != null) Client.Disconnect("DEAD");
 					});
 				}
 			}
@@ -1858,15 +1867,15 @@ public class TankClient3 : MonoBehaviour
 
 		if (lastestPlayerDataSaveTime + 3f < Time.time)
 		{
+			List<SaveDataBotPlayer> players = lastestPlayerData.Values.ToList();
 			Loom.RunAsync(() =>
 			{
 				try
 				{
 					SaveDataBotPlayerList saveList = new SaveDataBotPlayerList();
-					List<SaveDataBotPlayer> players = lastestPlayerData.Values.ToList();
 					if (players.Count > 300)
 					{
-						players.Sort((p1, p2) => p1.updatetime.CompareTo(p2.updatetime));
+						players.Sort((p1, p2) => p2.updatetime.CompareTo(p1.updatetime));
 						players.RemoveRange(300, players.Count - 300);
 					}
 					saveList.total = players.Count;

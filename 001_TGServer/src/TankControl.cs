@@ -1,5 +1,5 @@
 /*
- * Keeps every tank in one shared static list so that selecting a tank hides the selection marker
+ * Keeps every live tank in one shared static list so that selecting a tank hides the selection marker
  * on all the others. A tank is moved by giving a point to its NavMeshAgent.
  */
 using System.Collections.Generic;
@@ -40,6 +40,9 @@ public class TankControl : MonoBehaviour, ControlFunction {
         // Runs before the tank joins the list, so each new tank starts unselected.
         SetSelected (false);
         listTankControls.Add (this);
+    }
+    void OnDestroy () {
+        listTankControls.Remove (this);
     }
 	void Start () {
 		

@@ -16,7 +16,7 @@ public class TrackTexAnimator : MonoBehaviour {
 				colors[i] = mf.mesh.colors[i];
 				colors[i].a = Mathf.Floor(Mathf.Repeat(Time.time * 10, 2));
 			}
-			colors.CopyTo(mf.mesh.colors, 0);
+			mf.mesh.colors = colors;
 			yield return 0;
 		}
 	}

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 
 //게임 전체에서 사용하는 상단 공통 노티 메세지
@@ -139,7 +140,7 @@ public class UICommonNotification : UIPopupDlg
         base.Open();
     }
     void DequeueNoti() {
-        AllNotify.Dequeue();
+        AllNotify = new Queue<UICommonNotification>(AllNotify.Where(n => n != this));
         TankClient3.instance.CommonNotificationPool.FastDespawn(this.gameObject);
     }
     public override bool Close()

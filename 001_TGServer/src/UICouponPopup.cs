@@ -73,11 +73,13 @@ public class UICouponPopup : UIPopupDlg
         MainUI.ShowUIPending(false);
         if(www.isError) {
             Debug.Log(www.error);
+            TankClient3.instance.ShowNotifyMessage(www.error, Color.white, 1.5f, NotificationType.KEYISTEXT);
         }
         else {
             OnCouponData(www.downloadHandler.text);
             Debug.Log("Form upload complete!");
         }
+        www.Dispose();
     }
 
     void OnCouponData(string json) {

@@ -113,8 +113,8 @@ public class UIHallOfFameDlg : UIPopupDlg
     }
 
     /// <summary>
-    /// Children are gathered before any are destroyed. Destroy takes effect at frame end, so the
-    /// old items still exist while the new ones are added this frame.
+    /// Children are gathered before any are destroyed. Destroy takes effect at frame end, so each
+    /// old item is first taken out of the layout, leaving only the new ones beside the spacer.
     /// </summary>
     private void onResetUI() {
         List<GameObject> childs = new List<GameObject>();
@@ -123,6 +123,7 @@ public class UIHallOfFameDlg : UIPopupDlg
         }
 
         for(int index = 0; index < childs.Count; ++index) {
+            childs[index].transform.SetParent(null);
             Destroy(childs[index]);
         }
     }

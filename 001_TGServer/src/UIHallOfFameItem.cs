@@ -30,9 +30,8 @@ public class UIHallOfFameItem : MonoBehaviour {
             data.nation = 0;
         }
 
-        // gamedate needs at least eight characters and is shown as year.month.day; a shorter
-        // string makes Substring throw.
-        DateLabel.text = data.gamedate.Substring(0, 4) + "." + data.gamedate.Substring(4, 2) + "." + data.gamedate.Substring(6, 2);
+        // gamedate is shown as year.month.day; a missing or shorter one is shown as it is.
+        DateLabel.text = data.gamedate == null || data.gamedate.Length < 8 ? data.gamedate : data.gamedate.Substring(0, 4) + "." + data.gamedate.Substring(4, 2) + "." + data.gamedate.Substring(6, 2);
 
         TankIcon.sprite = AtlasDatabase.instance.GetSkinSprite(MonoSingletonBase<GameData>.instance.tankSkinData.dataArray[data.tankskin].shopIconPath);
 

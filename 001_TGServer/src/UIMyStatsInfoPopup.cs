@@ -75,6 +75,8 @@ public class UIMyStatsInfoPopup : UIPopupDlg
         {
             if(FrontEnd.CHANNELOPTIONS.bLOGOUT)
             {
+                AlvaraHandlerManager.platformLogoutSuccess -= OnLogoutSuccess;
+                AlvaraHandlerManager.platformLogoutFail -= OnLogoutFail;
                 AlvaraHandlerManager.platformLogoutSuccess += OnLogoutSuccess;
                 AlvaraHandlerManager.platformLogoutFail += OnLogoutFail;
                 

@@ -23,7 +23,7 @@ public class UISharePopup : UIPopupDlg
 
 	public void Open(string killCount, Action<int> onResult = null)
     {
-		base.Open ();
+		Open ();
 	}
 
 	public override void Open ()

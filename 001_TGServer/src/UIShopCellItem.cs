@@ -126,8 +126,9 @@ public class UIShopCellItem : MonoBehaviour
                 else
                 {
                     // When funds are short, the dialog is told to select the currently equipped
-                    // skin again, and then a prompt to get more gold is shown.
-                    UIShopDlgInst.ForceRefreshSkinItem(UserData.LastLoginInfo.SelectedSkin);
+                    // skin again once the click's own refresh has ended, and a prompt to get more
+                    // gold is shown.
+                    LateUpdaterLastOrder.AddAction(() => UIShopDlgInst.ForceRefreshSkinItem(UserData.LastLoginInfo.SelectedSkin));
                     UIShopDlgInst.ShowGetGoldPopup(true, true);
                 }
             }
@@ -151,7 +152,7 @@ public class UIShopCellItem : MonoBehaviour
                 }
                 else
                 {
-                    UIShopDlgInst.ForceRefreshSkinItem(UserData.LastLoginInfo.SelectedSkin);
+                    LateUpdaterLastOrder.AddAction(() => UIShopDlgInst.ForceRefreshSkinItem(UserData.LastLoginInfo.SelectedSkin));
                     UIShopDlgInst.ShowGetGemPopup(true);
                 }
             }

@@ -22,7 +22,7 @@ public class UISimpleSharePopup : UIPopupDlg
 
     public void Open(string killCount, Action<int> onResult = null)
     {
-        base.Open();
+        Open();
     }
 
     public override void Open()
@@ -38,7 +38,8 @@ public class UISimpleSharePopup : UIPopupDlg
     public override bool Close()
     {
         //增加金币的API调用
-        APIManager.ProductBuy("", "SHARE_GET_GOLD", "GOLD", AlvaraHandlerManager.lastInitData.incr_reward.ToString(), "GOLD");
+        if (AlvaraHandlerManager.lastInitData != null)
+            APIManager.ProductBuy("", "SHARE_GET_GOLD", "GOLD", AlvaraHandlerManager.lastInitData.incr_reward.ToString(), "GOLD");
 
         UserData.SaveLoginData();
         TankClient3.instance.SaveDataToServer();

@@ -31,7 +31,7 @@ public class WorldUnityManager : MonoBehaviour
     {
         foreach (SimTank tank in bodyList)
         {
-            tank.tank.SetActive(isPause);
+            tank.tank.SetActive(!isPause);
         }
     }
 

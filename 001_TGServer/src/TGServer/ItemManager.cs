@@ -271,12 +271,13 @@ using TGServer.Server;
                 // On a cell change, each axis the player moved along sends the newly entered row
                 // or column and lists the opposite one for removal. Example, moving from x 5 to 6
                 // at y 3: cells (7,2), (7,3) and (7,4) are sent, and grid id 4 + 3 * 20 = 64 is
-                // listed. A diagonal move runs two branches.
+                // listed. A diagonal move runs two branches. Entering an edge cell sends nothing
+                // for the cells beyond the grid, but still lists the abandoned row or column.
                 if (player.lastGridID != curGridID) {
                     var _curXID = xID;
                     var _curYID = yID;
 
-                    if (lastXID < _curXID && 19 > _curXID) {
+                    if (lastXID < _curXID) {
                         ItemGridAllNetWrite(_curXID + 1, _curYID, player.player.peerConnection);
                         removeExcludeIDList.Add(_curXID + 1 + _curYID * 20);
                         removeIDList.Add(lastXID - 1 + lastYID * 20);
@@ -292,7 +293,7 @@ using TGServer.Server;
                             removeIDList.Add(lastXID - 1 + (lastYID - 1) * 20);
                         }
                     }
-                    if (lastYID < _curYID && 19 > _curYID) {
+                    if (lastYID < _curYID) {
                         ItemGridAllNetWrite(_curXID, _curYID + 1, player.player.peerConnection);
                         removeExcludeIDList.Add(_curXID + (_curYID + 1) * 20);
                         removeIDList.Add(lastXID + (lastYID - 1) * 20);
@@ -307,7 +308,7 @@ using TGServer.Server;
                             removeIDList.Add(lastXID - 1 + (lastYID - 1) * 20);
                         }
                     }
-                    if (lastXID > _curXID && 0 < _curXID) {
+                    if (lastXID > _curXID) {
                         ItemGridAllNetWrite(_curXID - 1, _curYID, player.player.peerConnection);
                         removeExcludeIDList.Add(_curXID - 1 + _curYID * 20);
                         removeIDList.Add(lastXID + 1 + lastYID * 20);
@@ -322,7 +323,7 @@ using TGServer.Server;
                             removeIDList.Add(lastXID + 1 + (lastYID - 1) * 20);
                         }
                     }
-                    if (lastYID > _curYID && 0 < _curYID) {
+                    if (lastYID > _curYID) {
                         ItemGridAllNetWrite(_curXID, _curYID - 1, player.player.peerConnection);
                         removeExcludeIDList.Add(_curXID + (_curYID - 1) * 20);
                         removeIDList.Add(lastXID + (lastYID + 1) * 20);
@@ -518,7 +519,7 @@ using TGServer.Server;
         /// <summary>
         /// Cells are 20 units wide starting from -mapRadius. With a radius of 200, an X of -190
         /// lands in column 0 and 199 in column 19. Pickups outside the 20 x 20 range are not put in
-        /// the grid.
+        /// the grid, and their slot is freed.
         /// </summary>
         public void AddItemFlush() {
             int addNewItemCount = addNewItems.Count;
@@ -526,11 +527,10 @@ using TGServer.Server;
                 foreach (var item in addNewItems) {
                     int xID = (int)((item.position.X  + room.grid.mapRadius) / 20f);
                     int yID = (int)((item.position.Y + room.grid.mapRadius) / 20f);
-                    if (xID < 0 || xID >= 20)
+                    if (xID < 0 || xID >= 20 || yID < 0 || yID >= 20) {
+                        itemArray[item.uid] = null;
                         continue;
-
-                    if (yID < 0 || yID >= 20)
-                        continue;
+                    }
 
                     // The unit links the pickup into room.grid and is kept on the item so
                     // RemoveItemFlush can take it out.

@@ -24,6 +24,7 @@ namespace TGServer
             this.radius = previousProjectileEvent.radius;
             this.damage = previousProjectileEvent.damage;
             this.owner = previousProjectileEvent.owner;
+            this.isMine = previousProjectileEvent.isMine;
         }
 
     }

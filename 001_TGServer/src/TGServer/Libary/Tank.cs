@@ -814,7 +814,8 @@ namespace TGServer.Libary
 
         /// <summary>
         /// Resets a tank to its starting state. AI memory is cleared, level and kill count are set,
-        /// tank data is reloaded for that level, hp is set to the base tank hp, EXP is zeroed, and
+        /// tank data is reloaded for that level, hp is set to the base tank hp (a boss keeps the full
+        /// heal of SetTankData), EXP is zeroed, and
         /// the booster is filled to the level's cap.
         /// </summary>
         private void InitData(int startLevel = 1, int startKillCount = 0, int startUpgradLevel_DMG = 0, int startUpgradLevel_HP = 0, int startUpgradLevel_RELOAD = 0)
@@ -828,7 +829,7 @@ namespace TGServer.Libary
             this.curLEVEL = startLevel;
 
             this.SetTankData(tankDataIdx); // <== 스폰 datas 
-            hp = (int)curTankData.hp;
+            if (!isBoss) hp = (int)curTankData.hp;
             curUpgradLevel_DMG = startUpgradLevel_DMG;
             curUpgradLevel_HP = startUpgradLevel_HP;
             curUpgradLevel_RELOAD = startUpgradLevel_RELOAD;

@@ -10,11 +10,13 @@ namespace TGServer.Library
 {
     public class Enemy : Entity
     {
+        private static readonly Random IdRandom = new Random();
         public Enemy(int enemyId, Position position) : base(position)
         {
             EnemyId = enemyId;
-            // Creates a new Random on each call. Ids fall in 0 to 89999 and can repeat.
-            UniqueId = new Random().Next(0, 90000);
+            // One shared Random, so enemies made in the same tick draw different ids. Ids fall in 0
+            // to 89999 and can repeat.
+            UniqueId = IdRandom.Next(0, 90000);
             // RandomMovement gets the same Position object, so its changes move this enemy.
             BaseMovement = new RandomMovement(Position);
         }

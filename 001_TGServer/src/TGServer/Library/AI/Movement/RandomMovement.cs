@@ -19,9 +19,8 @@ namespace TGServer.Library.AI.Movement
             _frequency = 200;
             _count = 0;
             _rnd = new Random();
-            // Next(0, 3) yields 0, 1 or 2, so the direction is the Direction value with one of
-            // those numbers.
-            _direction = (Direction)_rnd.Next(0, 3);
+            // Next(0, 4) yields 0 to 3, one number for each Direction value.
+            _direction = (Direction)_rnd.Next(0, 4);
             Speed = 1;
         }
 
@@ -33,7 +32,7 @@ namespace TGServer.Library.AI.Movement
             // 200 time units.
             if (_count > _frequency)
             {
-                _direction = (Direction)_rnd.Next(0, 3);
+                _direction = (Direction)_rnd.Next(0, 4);
                 _count = 0;
             }
 
