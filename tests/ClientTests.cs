@@ -6,7 +6,7 @@ using System.Threading;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Newtonsoft.Json.Linq;
-using TGServer.Libary;
+using TGServer.Library;
 using TGServer.Server;
 using TGServer.Server.Commands;
 using UnityEngine;

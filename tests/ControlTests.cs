@@ -1,5 +1,5 @@
 using System;
-using TGServer.Libary;
+using TGServer.Library;
 using UnityEngine.UI;
 using Xunit;
 

@@ -12,7 +12,7 @@ using Microsoft.Xna.Framework;
 using Newtonsoft.Json;
 using TGDataCommon;
 using TGServer;
-using TGServer.Libary;
+using TGServer.Library;
 using TGServer.Server;
 using TGServer.Server.Commands;
 using TGServer.Server.Managers;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using TGServer.Libary;
+using TGServer.Library;
 public class SimTank
 {
     public GameObject tank;

@@ -9,7 +9,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using TGDataCommon;
 using TGServer;
-using TGServer.Libary;
+using TGServer.Library;
 using TGServer.Server;
 using static TGServer.Server.GameRoom;
 using TGServerCommon;

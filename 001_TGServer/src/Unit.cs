@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TGServer;
-using TGServer.Libary;
+using TGServer.Library;
 
 public class Unit
 {   

@@ -13,7 +13,7 @@ using Lidgren.Network;
 using UnityEngine;
 using TGDataCommon;
 using Microsoft.Xna.Framework;
-using TGServer.Libary;
+using TGServer.Library;
 using TGServer.Library.Utils;
 using TGServer.Server;
 

@@ -10,7 +10,7 @@ namespace TGServer
         public FVector2 pos;
         public float radius;
         public float damage;
-        public TGServer.Libary.Tank owner;
+        public TGServer.Library.Tank owner;
         public bool isMine;
 
         public ProjectileEvent() { }

@@ -7,7 +7,7 @@
  */
 using System;
 using Lidgren.Network;
-using TGServer.Libary;
+using TGServer.Library;
 
 namespace TGServer.Server
 {

@@ -24,7 +24,6 @@ using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using TGDataCommon;
 using TGServer.Library;
-using TGServer.Libary;
 using TGServer.Library.Utils;
 using TGServer.Server.Commands;
 using TGServer.Server.Managers;

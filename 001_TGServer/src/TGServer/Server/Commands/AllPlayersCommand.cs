@@ -1,5 +1,5 @@
 using Lidgren.Network;
-using TGServer.Libary;
+using TGServer.Library;
 
 namespace TGServer.Server.Commands
 {

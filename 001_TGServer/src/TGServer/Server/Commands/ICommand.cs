@@ -3,7 +3,7 @@
  * payload (read position just past the type byte), and the room thread calls Run.
  */
 using Lidgren.Network;
-using TGServer.Libary;
+using TGServer.Library;
 using TGServer.Server.Managers;
 
 namespace TGServer.Server.Commands

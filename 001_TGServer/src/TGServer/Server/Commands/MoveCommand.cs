@@ -1,5 +1,5 @@
 using Microsoft.Xna.Framework;
-using TGServer.Libary;
+using TGServer.Library;
 
 namespace TGServer.Server.Commands
 {

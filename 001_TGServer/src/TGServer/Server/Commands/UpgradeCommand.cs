@@ -1,4 +1,4 @@
-using TGServer.Libary;
+using TGServer.Library;
 
 namespace TGServer.Server.Commands
 {

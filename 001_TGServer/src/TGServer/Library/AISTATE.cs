@@ -1,4 +1,4 @@
-namespace TGServer.Libary
+namespace TGServer.Library
 {
     public enum AISTATE
     {

@@ -23,7 +23,7 @@ using TGServer.Library;
 using TGServer.Library.Utils;
 using TGDataCommon;
 using FluentBehaviourTree;
-namespace TGServer.Libary
+namespace TGServer.Library
 {
     /// <summary>
     /// Takes uid and peerConnection from Entity; the physics body's UserData points back to this
