@@ -357,7 +357,7 @@ namespace Tests
 			NetIncomingMessage kill = a.Wait((PacketType)GameProtocol.AddKill);
 			Assert.Equal((1u, 1u, false), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
 			Assert.True(ta.curEXP >= 10);
-			a.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.type == (byte)ItemType.EXP_DROP && FVector2.Distance(new FVector2(i.x, i.y), at) < 6));
+			a.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.type == (byte)ItemType.EXP_TANK && FVector2.Distance(new FVector2(i.x, i.y), at) < 6));
 			a.Send(PacketType.Dash, m => m.Write(a.Uid, 9));
 			a.State(a.Uid, r => r.Dash);
 			Assert.True(a.State(a.Uid, r => !r.Dash).Boost < 0.9f);
@@ -436,10 +436,10 @@ namespace Tests
 				me.tankbody.LinearVelocity = FVector2.Zero;
 				me.hp = 10;
 				items.AddNewItem(new Item { uid = 1999, itemType = ItemType.EXP, value = 7, position = me.tankbody.Position });
-				items.AddNewItem(new Item { uid = 1998, itemType = ItemType.ITEM_HP, value = 100, position = me.tankbody.Position });
+				items.AddNewItem(new Item { uid = 1998, itemType = ItemType.REPAIR, value = 100, position = me.tankbody.Position });
 			});
 			NetIncomingMessage added = p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => Player.Items(m).Any(i => i.uid == 1999));
-			Assert.Contains(Player.Items(added), i => i.uid == 1998 && i.type == (byte)ItemType.ITEM_HP && i.value == 100);
+			Assert.Contains(Player.Items(added), i => i.uid == 1998 && i.type == (byte)ItemType.REPAIR && i.value == 100);
 			var removed = new List<uint>();
 			p.Wait(PacketType.D_ITEM_ADD_REMOVE, m => { removed.Clear(); Player.Items(m, removed); return removed.Contains(1999); });
 			Assert.Contains(1998u, removed);
@@ -664,7 +664,7 @@ namespace Tests
 			room._itemManager.AddItemFlush();
 			List<Item> drops = room._itemManager.itemArray.Where(i => i != null).ToList();
 			Assert.Equal((6, 20), (drops.Count, drops.Sum(i => i.value)));
-			Assert.All(drops, i => Assert.Equal(ItemType.EXP_DROP, i.itemType));
+			Assert.All(drops, i => Assert.Equal(ItemType.EXP_TANK, i.itemType));
 			killer.hp = 1;
 			killer.GetEXP(40 + 50 + 5);
 			Assert.Equal((4, 5, 100 + levels[3].upgrade_hp, 3), (killer.curLEVEL, killer.curEXP, (int)killer.hp, killer.GetUpgradePoint()));

@@ -1092,19 +1092,19 @@ public class TankClient3 : MonoBehaviour
 
 	public GameObject GetItemEffectPrefab(ItemType iType)
 	{
-		if (iType == ItemType.EXP || iType == ItemType.EXP_BIG)
+		if (iType == ItemType.EXP || iType == ItemType.EXP_TANK)
 		{
 			return itemEffectPrefab[0];
 		}
-		if (iType == ItemType.HP)
+		if (iType == ItemType.REPAIR)
 		{
 			return itemEffectPrefab[2];
 		}
-		if (iType == ItemType.SPEED)
+		if (iType == ItemType.TANK_CHANGE)
 		{
 			return itemEffectPrefab[3];
 		}
-		if (iType == ItemType.UPGRADE)
+		if (iType == ItemType.LEVELUP)
 		{
 			return itemEffectPrefab[4];
 		}

@@ -51,7 +51,7 @@ public class TankItem : MonoBehaviour
         items[0].SetActive(false);
         items[1].SetActive(false);
         items[2].SetActive(false);
-        if (itemType == ItemType.ITEM_POTION_HP || itemType == ItemType.ITEM_POTION_CR)
+        if (itemType == ItemType.EXP || itemType == ItemType.EXP_TANK)
         {
             itemMesh.SetActive(false);
             items[0].SetActive(true);
@@ -61,12 +61,12 @@ public class TankItem : MonoBehaviour
             var scaleM = Mathf.Clamp(Convert.ToInt32(value) - 10, 0, 200) / 200f * 3 + 1;
             items[0].transform.localScale = Vector3.one * scaleM;
         }
-        else if (itemType == ItemType.ITEM_POTION_SH)
+        else if (itemType == ItemType.REPAIR)
         {
             itemMesh.SetActive(true);
             items[1].SetActive(true);
         }
-        else if (itemType == ItemType.ITEM_POTION_MS)
+        else if (itemType == ItemType.TANK_CHANGE)
         {
             itemMesh.SetActive(true);
             items[2].SetActive(true);

@@ -115,7 +115,7 @@ using TGServer.Server;
             itemEventData.RemoveAll(p => p.player == tank);
         }
         /// <summary>
-        /// Scatters pickups worth about value as EXP_DROP around a death point. Example with value
+        /// Scatters pickups worth about value as EXP_TANK around a death point. Example with value
         /// 300 and level 5: exp = 100 and range = max(3, 1.25) + 1 = 4, giving one pickup of 100,
         /// five of 20, then 100 / 14 = 7 of 14, for 298 in all. With the defaults (10, 1), exp is
         /// 3, which gives one pickup of 3 and nothing else.
@@ -131,7 +131,7 @@ using TGServer.Server;
             int dropCount = exp / (10 + playerLevel - 1);
 
             for (int i = 0; i < dropCount; i++)
-                DropItem(deadPosition, 10 + playerLevel - 1, ItemType.EXP_DROP, range);
+                DropItem(deadPosition, 10 + playerLevel - 1, ItemType.EXP_TANK, range);
 
         }
 
@@ -143,7 +143,7 @@ using TGServer.Server;
             int dividedExp = exp / divide;
             if (dividedExp > 0) {
                 for (int i = 0; i < divide; i++)
-                    DropItem(pos, dividedExp, ItemType.EXP_DROP, range);
+                    DropItem(pos, dividedExp, ItemType.EXP_TANK, range);
             }
         }
 
@@ -457,10 +457,10 @@ using TGServer.Server;
                         if (i == 4) {
                             // Range -1 keeps the exact spot. AddNewItem fills the slot with the
                             // placeholder right away, so the next tick does not drop it again.
-                            DropItem(FVector2.Zero, 100, ItemType.ITEM_HP, -1f, Convert.ToInt32(index));
+                            DropItem(FVector2.Zero, 100, ItemType.REPAIR, -1f, Convert.ToInt32(index));
                         }
                         else {
-                            DropItem(RotateFVector2(FVector2.UnitX, MathHelper.ToRadians(45 + i * 90)) * _radiusDraw, 100, ItemType.ITEM_HP, -1f, Convert.ToInt32(index));
+                            DropItem(RotateFVector2(FVector2.UnitX, MathHelper.ToRadians(45 + i * 90)) * _radiusDraw, 100, ItemType.REPAIR, -1f, Convert.ToInt32(index));
                         }
                     }
                 }
@@ -557,7 +557,7 @@ using TGServer.Server;
                     var yID = room.grid.GetGridY(gridID);
                     if (item.itemType == ItemType.EXP)
                         currentItemRandomCount--;
-                    if (item.itemType == ItemType.ITEM_HP || item.itemType == ItemType.TANK_CHANGE)
+                    if (item.itemType == ItemType.REPAIR || item.itemType == ItemType.TANK_CHANGE)
                         itemSpecialDict[item.uid] = NetTime.Now;
 
                     item.unit.Remove();
@@ -576,7 +576,7 @@ using TGServer.Server;
         private FVector2 _pos;
         /// <summary>
         /// Collects every live pickup closer than radius + 0.5 to pos; radius 2, for example,
-        /// reaches 2.5. EXP and EXP_DROP values add to totalExp, ITEM_HP values add to totalHP, and
+        /// reaches 2.5. EXP and EXP_TANK values add to totalExp, REPAIR values add to totalHP, and
         /// TANK_CHANGE sets tankChanger. Collected pickups are queued for removal and stay in the
         /// grid until the next UpdateItem.
         /// </summary>
@@ -603,9 +603,9 @@ using TGServer.Server;
 
                 if (distance < _radius + 0.5f) {
                     if (!foundBuffer[i].willBeDestroy) {
-                        if (foundBuffer[i].itemType == ItemType.EXP || foundBuffer[i].itemType == ItemType.EXP_DROP)
+                        if (foundBuffer[i].itemType == ItemType.EXP || foundBuffer[i].itemType == ItemType.EXP_TANK)
                             _totalExp += foundBuffer[i].value;
-                        else if (foundBuffer[i].itemType == ItemType.ITEM_HP)
+                        else if (foundBuffer[i].itemType == ItemType.REPAIR)
                             _totalHP += foundBuffer[i].value;
                         else if (foundBuffer[i].itemType == ItemType.TANK_CHANGE)
                             _tankChanger = true;
@@ -642,9 +642,9 @@ using TGServer.Server;
 
             if (distance < _radius + 0.5f) {
                 if (!item.willBeDestroy) {
-                    if (item.itemType == ItemType.EXP || item.itemType == ItemType.EXP_DROP)
+                    if (item.itemType == ItemType.EXP || item.itemType == ItemType.EXP_TANK)
                         _totalExp += item.value;
-                    else if (item.itemType == ItemType.ITEM_HP)
+                    else if (item.itemType == ItemType.REPAIR)
                         _totalHP += item.value;
                     else if (item.itemType == ItemType.TANK_CHANGE)
                         _tankChanger = true;
