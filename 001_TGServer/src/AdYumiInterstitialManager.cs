@@ -75,7 +75,7 @@ public class AdYumiInterstitialManager
 		WelsaLiaBannerManager.YuMIInterstitialDidReceiveAdEvent += HandleInterstitialLoaded;
          // The YuMi failure event is routed to the failed-to-load handler, and the click event to
          // the left-application handler.
-         WelsaLiaBannerManager.YuMIInterstitialEvent += HandleInterstitialFailedToLoad;
+         WelsaLiaBannerManager.YuMIInterstitialDidFailToReceiveAdEvent += HandleInterstitialFailedToLoad;
         WelsaLiaBannerManager.YuMIInterstitialDidDismissScreenEvent += HandleInterstitialClosed;
         WelsaLiaBannerManager.YuMIInterstitialClickAdEvent += HandleInterstitialLeftApplication;
 		// The wrapper is constructed with the IDs and the bundle version, then its interstitial is

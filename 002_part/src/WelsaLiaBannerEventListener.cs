@@ -29,7 +29,7 @@ public class WelsaLiaBannerEventListener: MonoBehaviour
 
 
         WelsaLiaBannerManager.YuMIInterstitialDidReceiveAdEvent += YuMIInterstitialDidReceiveAdEvent;
-        WelsaLiaBannerManager.YuMIInterstitialEvent += YuMIInterstitialEvent;
+        WelsaLiaBannerManager.YuMIInterstitialDidFailToReceiveAdEvent += YuMIInterstitialDidFailToReceiveAdEvent;
         WelsaLiaBannerManager.YuMIInterstitialDidDismissScreenEvent += YuMIInterstitialDidDismissScreenEvent;
         WelsaLiaBannerManager.YuMIInterstitialClickAdEvent += YuMIInterstitialClickAdEvent;
     }
@@ -44,7 +44,7 @@ public class WelsaLiaBannerEventListener: MonoBehaviour
 
 
         WelsaLiaBannerManager.YuMIInterstitialDidReceiveAdEvent -= YuMIInterstitialDidReceiveAdEvent;
-        WelsaLiaBannerManager.YuMIInterstitialEvent -= YuMIInterstitialEvent;
+        WelsaLiaBannerManager.YuMIInterstitialDidFailToReceiveAdEvent -= YuMIInterstitialDidFailToReceiveAdEvent;
         WelsaLiaBannerManager.YuMIInterstitialDidDismissScreenEvent -= YuMIInterstitialDidDismissScreenEvent;
         WelsaLiaBannerManager.YuMIInterstitialClickAdEvent -= YuMIInterstitialClickAdEvent;
     }
@@ -84,7 +84,7 @@ public class WelsaLiaBannerEventListener: MonoBehaviour
     /// Handles the interstitial failure event. The error text from onInterstitialPreparedFailed
     /// arrives here.
     /// </summary>
-    void YuMIInterstitialEvent(string error)
+    void YuMIInterstitialDidFailToReceiveAdEvent(string error)
     {
         Debug.Log("interstital, DidFailToReceiveAd");
     }

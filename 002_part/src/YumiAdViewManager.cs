@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using UnityEngine.UI;
 using Assets.YumiUnityAdUtils;
 
 /// <summary>
@@ -32,7 +31,7 @@ public class WelsaLiaBannerManager: MonoBehaviour,InterstitialAdCallbackListener
     public static event Action adYuMiDeleteAdEvent;
 
     public static event Action YuMIInterstitialDidReceiveAdEvent;
-    public static event Action<string> YuMIInterstitialEvent;
+    public static event Action<string> YuMIInterstitialDidFailToReceiveAdEvent;
     public static event Action YuMIInterstitialDidDismissScreenEvent;
     public static event Action YuMIInterstitialClickAdEvent;
 
@@ -102,9 +101,9 @@ public class WelsaLiaBannerManager: MonoBehaviour,InterstitialAdCallbackListener
 
     public void YuMIInterstitial(string error)
     {
-        if (YuMIInterstitialEvent!= null)
+        if (YuMIInterstitialDidFailToReceiveAdEvent!= null)
         {
-            YuMIInterstitialEvent(error);
+            YuMIInterstitialDidFailToReceiveAdEvent(error);
         }
     }
 
@@ -117,7 +116,8 @@ public class WelsaLiaBannerManager: MonoBehaviour,InterstitialAdCallbackListener
     }
 
     /// <summary>
-    /// The SDK's failure payload goes on unchanged as the error text of YuMIInterstitialEvent.
+    /// The SDK's failure payload goes on unchanged as the error text of
+    /// YuMIInterstitialDidFailToReceiveAdEvent.
     /// </summary>
     public void onInterstitialPreparedFailed(string data)
     {
@@ -274,16 +274,4 @@ public class WelsaLiaBannerUnity
     {
         _startDebugging();
     }
-
-  void Start ()
-	{
-		
-	}
-	
-	void Update ()
-	{
-		
-	}
-	
-
 }
