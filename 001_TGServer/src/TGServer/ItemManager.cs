@@ -123,7 +123,7 @@ using TGServer.Server;
         public void ItemMakeOnDead(FVector2 deadPosition, int value = 10, int playerLevel = 1) {
 
             int exp = value / 3;
-            float range = Math.Max(3f, (float)playerLevel / 4f) + 1;
+            float range = Math.Max(3f, playerLevel / 4f) + 1;
 
             DropExpDivideItem(deadPosition, exp, 1, range);
             DropExpDivideItem(deadPosition, exp, 5, range);
@@ -441,9 +441,9 @@ using TGServer.Server;
         private void MakeSpecialItem(GameServer server) {
             // Example: ITEM_POSITION 50 with map radius 200 gives 100, so the 45-degree pickup
             // sits near (70.7, 70.7).
-            float _radiusDraw = (float)ITEM_POSITION / 100f * (float)server._mapRadius;
-            double repairCool = (double)ITEM_REPAIR;
-            double changeCool = (double)ITEM_CHANGE;
+            float _radiusDraw = ITEM_POSITION / 100f * server._mapRadius;
+            double repairCool = ITEM_REPAIR;
+            double changeCool = ITEM_CHANGE;
             for (uint i = 0; i < 5; i++) {
                 uint index = MaxItemCount + i;
                 if (itemArray[index] == null) {
@@ -473,8 +473,8 @@ using TGServer.Server;
         /// and at or above max none.
         /// </summary>
         private void MakeRandomItem(float mapRadius) {
-            int itemSlot = (int)((1f - (float)currentItemRandomCount / (float)MaxItemRandomCount) * 50);
-            for (int i = 0; i < itemSlot; i++) {
+            int spawnCount = (int)((1f - (float)currentItemRandomCount / (float)MaxItemRandomCount) * 50);
+            for (int i = 0; i < spawnCount; i++) {
                 // Distance falls in (0, 0.9 R] and is uniform in distance rather than area, so
                 // pickups are denser near the centre. The angle falls in [0, 2π).
                 double dis = (1d - rand.NextDouble()) * mapRadius * 0.9f;
@@ -742,8 +742,8 @@ using TGServer.Server;
         /// Rotates counter-clockwise about the origin; UnitX turned by 90 degrees gives (0, 1).
         /// </summary>
         public static FVector2 RotateFVector2(FVector2 point, float radians) {
-            var cos = (float)Math.Cos((double)radians);
-            var sin = (float)Math.Sin((double)radians);
+            var cos = (float)Math.Cos(radians);
+            var sin = (float)Math.Sin(radians);
             return new FVector2(point.X * cos - point.Y * sin,
                                 point.X * sin + point.Y * cos);
         }

@@ -376,8 +376,7 @@ namespace TGServer.Library
                         // 바. 무시각도 검사
                         if (aiData.t_ignore / 100f >= GeneralFunctions.GetRandomFloat())
                         {
-                            float test = MathHelper.TwoPi * GeneralFunctions.GetRandomFloat();
-                            this.curTargetAngle = test;
+                            this.curTargetAngle = MathHelper.TwoPi * GeneralFunctions.GetRandomFloat();
                             AICoolTime = NetTime.Now + 0.5;
                             return BehaviourTreeStatus.Failure;
                         }
@@ -465,11 +464,11 @@ namespace TGServer.Library
                     })
                     .Do("지뢰회피", t =>
                     {
-                        var mapcenter = tankbody.Position;
+                        var myposition = tankbody.Position;
                         // For a vector v, atan2(v.X, -v.Y) - 1.5π gives the heading opposite to v.
                         // Here v is the position, so the bot turns toward the map centre: at (10,
                         // 0) the result is π/2 - 1.5π = -π, a heading of (-1, 0).
-                        float target_angle = (float)Math.Atan2(mapcenter.X, -mapcenter.Y) - (MathHelper.Pi * 1.5f);
+                        float target_angle = (float)Math.Atan2(myposition.X, -myposition.Y) - (MathHelper.Pi * 1.5f);
                         curTargetAngle = target_angle;
                         AICoolTime = NetTime.Now + 0.5f;
                         aiState = AISTATE.NORMAL;
@@ -922,12 +921,12 @@ namespace TGServer.Library
 
             var length = tankbody.Position.Length();
             // Leaving the map radius kills the tank immediately.
-            if (length > (float)(room._server._mapRadius))
+            if (length > room._server._mapRadius)
             {
                 OnDead("OUT OF RANGE");
                 return;
             }
-            else if (length > (float)(room._server._mapRadius * 0.9f) && invincibilityTime <= 0)
+            else if (length > room._server._mapRadius * 0.9f && invincibilityTime <= 0)
             {
                 // In the outer ring, each full second of accumulated time has a 50% chance of
                 // dropping a fire mine worth 34% of max HP, so a tank with 300 max HP drops one
@@ -1099,9 +1098,9 @@ namespace TGServer.Library
         {
             outmsg.Write(this.uid, 9); // up to 511 players (기존 8비트, 사용량 256)
 
-            outmsg.Write((int)this.tankDataIdx, 8);
+            outmsg.Write(this.tankDataIdx, 8);
 
-            outmsg.Write((int)this.skinIdx, 8);
+            outmsg.Write(this.skinIdx, 8);
 
             // An angle is encoded as degrees over 180, so π/2 becomes 90° and is sent as 0.5.
             outmsg.WriteSignedSingle((MathHelper.ToDegrees(MathHelper.WrapAngle(this.curAngle)) / 180f), 8);
@@ -1145,9 +1144,9 @@ namespace TGServer.Library
         {
             outmsg.Write(this.uid, 9); // up to 511 players (기존 8비트, 사용량 256)
 
-            outmsg.Write((int)this.tankDataIdx, 8);
+            outmsg.Write(this.tankDataIdx, 8);
 
-            outmsg.Write((int)this.skinIdx, 8);
+            outmsg.Write(this.skinIdx, 8);
 
             outmsg.WriteSignedSingle((MathHelper.ToDegrees(MathHelper.WrapAngle(this.curAngle)) / 180f), 8);
 
@@ -1200,31 +1199,31 @@ namespace TGServer.Library
         }
 
         /// <summary>
-        /// Interpolates from nowrap toward wraps the short way round the circle, where lerp is the
+        /// Interpolates from current toward target the short way round the circle, where amount is the
         /// fraction to move (MathHelper.Lerp does not clamp it). For example, from 3.0 toward -3.0
         /// the target becomes 3.283, only 0.283 away instead of 6.0, so the angle moves past π and
-        /// is wrapped. Equal angles return nowrap.
+        /// is wrapped. Equal angles return current.
         /// </summary>
-        float AngleLerp(float nowrap, float wraps, float lerp)
+        float AngleLerp(float current, float target, float amount)
         {
-            float fixedwraps = 0;
-            if (wraps < nowrap)
+            float shiftedTarget = 0;
+            if (target < current)
             {
-                fixedwraps = wraps + MathHelper.TwoPi;
-                if (fixedwraps - nowrap > nowrap - wraps)
-                    return MathHelper.WrapAngle(MathHelper.Lerp(nowrap, wraps, lerp));
+                shiftedTarget = target + MathHelper.TwoPi;
+                if (shiftedTarget - current > current - target)
+                    return MathHelper.WrapAngle(MathHelper.Lerp(current, target, amount));
                 else
-                    return MathHelper.WrapAngle(MathHelper.Lerp(nowrap, fixedwraps, lerp));
+                    return MathHelper.WrapAngle(MathHelper.Lerp(current, shiftedTarget, amount));
             }
-            else if (wraps > nowrap)
+            else if (target > current)
             {
-                fixedwraps = wraps - MathHelper.TwoPi;
-                if (wraps - nowrap > nowrap - fixedwraps)
-                    return MathHelper.WrapAngle(MathHelper.Lerp(nowrap, fixedwraps, lerp));
+                shiftedTarget = target - MathHelper.TwoPi;
+                if (target - current > current - shiftedTarget)
+                    return MathHelper.WrapAngle(MathHelper.Lerp(current, shiftedTarget, amount));
                 else
-                    return MathHelper.WrapAngle(MathHelper.Lerp(nowrap, wraps, lerp));
+                    return MathHelper.WrapAngle(MathHelper.Lerp(current, target, amount));
             }
-            return nowrap;
+            return current;
         }
 
         /// <summary>

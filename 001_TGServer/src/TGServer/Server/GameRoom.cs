@@ -524,15 +524,15 @@ namespace TGServer.Server
                 ICommand command = PacketFactory.GetCommand(packetType);
                 // The bytes go into a fresh NetBuffer that the queued command owns, because the
                 // command runs later on the update loop, after this call has returned.
-                NetBuffer _inc = new NetBuffer();
-                _inc.Data = new byte[inc.Data.Length];
-                Buffer.BlockCopy(inc.Data, 0, _inc.Data, 0, inc.Data.Length);
+                NetBuffer payload = new NetBuffer();
+                payload.Data = new byte[inc.Data.Length];
+                Buffer.BlockCopy(inc.Data, 0, payload.Data, 0, inc.Data.Length);
                 // Keeps the read position just past the type byte so the command starts reading at
                 // its own fields.
-                _inc.Position = inc.Position;
-                _inc.LengthBytes = inc.LengthBytes;
+                payload.Position = inc.Position;
+                payload.LengthBytes = inc.LengthBytes;
 
-                command.Init(_logger, _server, _inc, inc.SenderConnection, this);
+                command.Init(_logger, _server, payload, inc.SenderConnection, this);
                 lock (commandQueue)
                 {
                     commandQueue.Enqueue(command);
@@ -990,13 +990,13 @@ namespace TGServer.Server
             // default holder named FINALBOSS with 10 kills and flag 0.
             try
             {
-                BestPlayer e;
+                BestPlayer bestPlayer;
                 XmlSerializer serializer = new XmlSerializer(typeof(BestPlayer));
                 using (FileStream fs = new FileStream(TankClient3.DATAPATH + "/bp", FileMode.Open))
                 {
-                    e = ( BestPlayer)serializer.Deserialize(fs);
+                    bestPlayer = ( BestPlayer)serializer.Deserialize(fs);
                 }
-                currentBestPlayer = e;
+                currentBestPlayer = bestPlayer;
             }
             catch (Exception)
             {
@@ -1148,14 +1148,14 @@ namespace TGServer.Server
         // 메인 업데이트 루프
         public void Update()
         {
-            // Fixed-step loop: each pass adds real elapsed time, capped at 0.04 s, to currentTime
+            // Fixed-step loop: each pass adds real elapsed time, capped at 0.04 s, to accumulatedTime
             // and runs a 0.05 s tick once enough has built up.
             double updateLastTime = NetTime.Now;
             // Holds the timestamp of the previous pass; the first pass measures from Now.
-            double accumulator = NetTime.Now;
+            double previousTime = NetTime.Now;
             double maxTimeStep = 0.05;
-            double maxFrameTime = (double)0.04;
-            double currentTime = 0;
+            double maxFrameTime = 0.04;
+            double accumulatedTime = 0;
             double time = 0;
             double gameTime = maxTimeStep;
             
@@ -1170,18 +1170,18 @@ namespace TGServer.Server
                     double newTime = NetTime.Now;
 					// Because of the cap, a 1-second stall adds only 0.04 s, so the simulation
 					// falls behind rather than running catch-up ticks.
-					double frameTime = (newTime - accumulator);
+					double frameTime = (newTime - previousTime);
 					if (frameTime > maxFrameTime)
 						frameTime = maxFrameTime;
-					accumulator = newTime;
-					currentTime += frameTime;
+					previousTime = newTime;
+					accumulatedTime += frameTime;
 
-					// With passes about 0.03 s apart, currentTime reaches 0.03 and then 0.06, a
+					// With passes about 0.03 s apart, accumulatedTime reaches 0.03 and then 0.06, a
 					// tick runs, and 0.01 s carries over.
-					if (currentTime >= gameTime)
+					if (accumulatedTime >= gameTime)
 					{
 						time += gameTime;
-						currentTime -= gameTime;
+						accumulatedTime -= gameTime;
 
 						switch (_roomState)
 						{
@@ -1254,10 +1254,10 @@ namespace TGServer.Server
                         if (NewPlayers.Count > 0)
 						{
 							// Takes a snapshot and clears the shared list before building tanks.
-							List<NewPlayer> _NewPlayers = new List<NewPlayer>(NewPlayers);
+							List<NewPlayer> pendingPlayers = new List<NewPlayer>(NewPlayers);
                             NewPlayers.Clear();
 
-							foreach (var _NetInput in _NewPlayers)
+							foreach (var newPlayer in pendingPlayers)
 							{
                                 // Spawn point: the GetRandomCircle() vector scaled by 0.8 of the
                                 // map radius and by (1 - random float).
@@ -1265,26 +1265,26 @@ namespace TGServer.Server
                                 // With a random float from 0 to 1, the heading spans -180 to 180.
                                 float angle = (180.0f - GeneralFunctions.GetRandomFloat() * 360.0f);
 
-                                Tank shooter = new Tank(_NetInput.tankid, _NetInput.skinid, world, rndPosition, angle, _NetInput.muid, _NetInput.reserved_uid, _NetInput.isBot, this,_NetInput.aiData , _NetInput.startLevel , _NetInput.startKillCount ,_NetInput.startHP , _NetInput.startUpgradLevel_DMG , _NetInput.startUpgradLevel_HP , _NetInput.startUpgradLevel_RELOAD , _NetInput.isLoadBot ) { ver = _NetInput.ver };
-							    shooter.peerConnection = _NetInput.incConnection;
-							    shooter.flagidx = _NetInput.flagidx;
+                                Tank tank = new Tank(newPlayer.tankid, newPlayer.skinid, world, rndPosition, angle, newPlayer.muid, newPlayer.reserved_uid, newPlayer.isBot, this,newPlayer.aiData , newPlayer.startLevel , newPlayer.startKillCount ,newPlayer.startHP , newPlayer.startUpgradLevel_DMG , newPlayer.startUpgradLevel_HP , newPlayer.startUpgradLevel_RELOAD , newPlayer.isLoadBot ) { ver = newPlayer.ver };
+							    tank.peerConnection = newPlayer.incConnection;
+							    tank.flagidx = newPlayer.flagidx;
 							    // Replaces the reservation; SetEntity leaves the slot unchanged if
 							    // it holds anything other than null or reservedObj.
-							    SetEntity(_NetInput.reserved_uid, shooter);
-                                PlayerNameArray[_NetInput.reserved_uid] = _NetInput.nickname;
-                                if (_NetInput.isLvlUp)
+							    SetEntity(newPlayer.reserved_uid, tank);
+                                PlayerNameArray[newPlayer.reserved_uid] = newPlayer.nickname;
+                                if (newPlayer.isLvlUp)
                                 {
                                     _logger.AddLogDebug("Level UP + 10");
-                                    shooter.isStartLevelUP = true;
+                                    tank.isStartLevelUP = true;
                                 }
 
                                 // Only human tanks are registered with the item manager.
-                                if(!_NetInput.isBot)
+                                if(!newPlayer.isBot)
                                 {
-                                    _itemManager.AddPlayer(shooter);
+                                    _itemManager.AddPlayer(tank);
                                 }
 
-                                _logger.AddLogDebug("New Player Added : " + _NetInput.reserved_uid);
+                                _logger.AddLogDebug("New Player Added : " + newPlayer.reserved_uid);
 							}
 						}
 						
@@ -1566,7 +1566,7 @@ namespace TGServer.Server
                                 continue;
                             float damage = 0.0f;
                             bool isCritical = false;
-                            float radius = 0;
+                            float damageRatio = 0;
                             FVector2 otherPos = fireCollisionBuffer[a].Position;
                             float distance = FVector2.Distance(curFire.pos, otherPos);
                             // Inside the blast radius a hit gets full damage and may be critical;
@@ -1578,13 +1578,13 @@ namespace TGServer.Server
                                 {
                                     isCritical = true;
                                 }
-                                radius = 1;
+                                damageRatio = 1;
                             }
                             else if (curFire.radius + other.curTankData.radius >= distance)
                             {
                                 // Blast radius 1.0, target radius 2.0 and distance 2.0 give 1 -
                                 // (1.0 / 2.0) = 0.5, so 40 base damage deals 20.
-                                radius = 1 - ((distance - curFire.radius) / other.curTankData.radius);
+                                damageRatio = 1 - ((distance - curFire.radius) / other.curTankData.radius);
                             }
                             else
                             {
@@ -1593,7 +1593,7 @@ namespace TGServer.Server
 
                             // A critical adds base damage times CRITICAL_DAMAGE on top: 40 base
                             // with 0.5 deals 60.
-                            damage = radius * curFire.damage + (isCritical ? (curFire.damage * CRITICAL_DAMAGE) : 0);
+                            damage = damageRatio * curFire.damage + (isCritical ? (curFire.damage * CRITICAL_DAMAGE) : 0);
 
                             DamageEvent dmgEvent = new DamageEvent();
                             dmgEvent.isCritical = isCritical;
