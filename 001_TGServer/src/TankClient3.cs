@@ -484,7 +484,7 @@ public class TankClient3 : MonoBehaviour
 			if (lastRequestPlayerNameTime + 1f < Time.time)
 			{
 				NetOutgoingMessage rankMsg = Client.CreateMessage();
-				rankMsg.Write((byte)28);
+				rankMsg.Write((byte)PacketType.TOPRANK);
 				if (myTank != null)
 				{
 					rankMsg.Write(myTank.uid, 9);
@@ -501,7 +501,7 @@ public class TankClient3 : MonoBehaviour
 				if (requestCount > 0)
 				{
 					NetOutgoingMessage nameMsg = Client.CreateMessage();
-					nameMsg.Write((byte)29);
+					nameMsg.Write((byte)PacketType.PLAYERNAME);
 					nameMsg.Write(requestCount);
 					for (int i = 0; i < requestCount; i++)
 					{
@@ -825,9 +825,9 @@ public class TankClient3 : MonoBehaviour
 		}
 
 		float targetAngle;
-		bool isBoosting;
-		bool isShooting;
-		if (myTank.InputProc(out targetAngle, out isBoosting, out isShooting, curControllerSetting))
+		bool isFiring;
+		bool isDashing;
+		if (myTank.InputProc(out targetAngle, out isFiring, out isDashing, curControllerSetting))
 		{
 			float normalized_angle = targetAngle + 180;
 			if (normalized_angle > 180)
@@ -842,7 +842,7 @@ public class TankClient3 : MonoBehaviour
             if (lastSendMoveTime + fSendPeriod < Time.time)
 			{
 				NetOutgoingMessage outmsg = Client.CreateMessage();
-				outmsg.Write((byte)8);
+				outmsg.Write((byte)PacketType.Move);
 				outmsg.Write(myTank.uid, 9);
                 outmsg.WriteSignedSingle(normalized_angle / 180f, 8);
                 Client.SendMessage(outmsg, NetDeliveryMethod.ReliableSequenced, 3);
@@ -852,21 +852,21 @@ public class TankClient3 : MonoBehaviour
 			myTank.clientTargetAngle = targetAngle;
 		}
 
-		if (isShooting)
+		if (isDashing)
 		{
 			NetOutgoingMessage outmsg = Client.CreateMessage();
-			outmsg.Write((byte)22);
+			outmsg.Write((byte)PacketType.Dash);
 			outmsg.Write(myTank.uid, 9);
 			Client.SendMessage(outmsg, NetDeliveryMethod.ReliableSequenced);
 		}
 
-		if (isBoosting)
+		if (isFiring)
 		{
 			reloadBtn.interactable = false;
 			myTank.targetController.ShowParticleEffect(false);
 
 			NetOutgoingMessage outmsg = Client.CreateMessage();
-			outmsg.Write((byte)9);
+			outmsg.Write((byte)PacketType.Fire);
 			outmsg.Write(myTank.uid, 9);
 			Client.SendMessage(outmsg, NetDeliveryMethod.ReliableSequenced);
 		}
@@ -962,11 +962,11 @@ public class TankClient3 : MonoBehaviour
 
 	public TankPlayer2 SpawnPlayer(int tankDataID)
     {
-		GameObject o = PrefabPreloader.preload_pooler["player"].FastSpawn(Vector3.zero, Quaternion.identity);
+		GameObject playerObject = PrefabPreloader.preload_pooler["player"].FastSpawn(Vector3.zero, Quaternion.identity);
 
-		TankPlayer2 TP2 = o.GetComponent<TankPlayer2>();
-		TP2.initViewUI(PlayerGaugeUIRoot);
-		return TP2;
+		TankPlayer2 player = playerObject.GetComponent<TankPlayer2>();
+		player.initViewUI(PlayerGaugeUIRoot);
+		return player;
 	}
 	public void DeSpawnItem(uint uid)
     {
@@ -999,17 +999,17 @@ public class TankClient3 : MonoBehaviour
 			NetOutgoingMessage outmsg = Client.CreateMessage(1);
 			if (idx == 0)
 			{
-				outmsg.Write((byte)17);
+				outmsg.Write((byte)PacketType.UPGRADE_DMG);
 				myTank.curUpgradLevel_DMG++;
 			}
 			else if (idx == 1)
 			{
-				outmsg.Write((byte)18);
+				outmsg.Write((byte)PacketType.UPGRADE_RELOAD);
 				myTank.curUpgradLevel_RELOAD++;
 			}
 			else if (idx == 2)
 			{
-				outmsg.Write((byte)19);
+				outmsg.Write((byte)PacketType.UPGRADE_HP);
 				myTank.curUpgradLevel_HP++;
 			}
 			else
@@ -1195,7 +1195,7 @@ public class TankClient3 : MonoBehaviour
 
 					byte msgtype = inc.ReadByte();
 
-					if (msgtype == 0)
+					if (msgtype == (byte)PacketType.Login)
 					{
 						PacketLogin(inc);
 					}
@@ -1203,7 +1203,7 @@ public class TankClient3 : MonoBehaviour
 					{
 						if (clientStat >= ClientStat.LOGIN_SUCCESS)
 						{
-							if(msgtype == 20 && appIsPause == true)
+							if(msgtype == (byte)GameProtocol.YouAreDead && appIsPause == true)
 							{
 								Client.Disconnect("DEAD");
 							}
@@ -1275,7 +1275,7 @@ public class TankClient3 : MonoBehaviour
 		clientStat = ClientStat.CONNECTED;
 
 		NetOutgoingMessage outmsg = Client.CreateMessage();
-		outmsg.Write((byte)0);
+		outmsg.Write((byte)PacketType.Login);
 		outmsg.Write(UserData.LastLoginInfo.lastNickName);
 		outmsg.Write((byte)TankDataID);
 		outmsg.Write(MonoSingletonBase<GameData>.instance.userData.IsLevelUP);
@@ -1311,7 +1311,7 @@ public class TankClient3 : MonoBehaviour
 		UnityEngine.Debug.Log("readyMyUID " + readyMyUID);
 
 		byte packetType = inc.ReadByte();
-		if (packetType == 15)
+		if (packetType == (byte)PacketType.LoginData)
 		{
 			TGDatacontainer gdataContainer = new TGDatacontainer();
 			List<LevelData2> levelList = new List<LevelData2>();
@@ -1386,7 +1386,7 @@ public class TankClient3 : MonoBehaviour
 
 	private void PacketDataInGame(NetBuffer inc, byte msgtype)
 	{
-		if (msgtype == 2)
+		if (msgtype == (byte)PacketType.AllPlayers)
 		{
 			int amountOfPlayers = 0;
 			amountOfPlayers = inc.ReadInt32();
@@ -1479,7 +1479,7 @@ public class TankClient3 : MonoBehaviour
 				}
 			}
 		}
-		else if(msgtype == 21)
+		else if(msgtype == (byte)PacketType.SC_GAMEWORLD_PLAYERDAMAGE)
         {
             bool isNegative = inc.ReadBoolean();
             uint damage = inc.ReadUInt32();
@@ -1491,24 +1491,24 @@ public class TankClient3 : MonoBehaviour
 			UIDamageText comScript = go.GetComponent<UIDamageText>();
 			comScript.Init(isNegative, damage.ToString(), damageTextRoot, new Vector2(xpos,ypos));
         }
-			else if (msgtype == 9)
+			else if (msgtype == (byte)PacketType.Fire)
 			{
-				uint uidd = inc.ReadUInt32(9);
-				if (GameStatePlayer.ContainsKey(uidd))
+				uint uid = inc.ReadUInt32(9);
+				if (GameStatePlayer.ContainsKey(uid))
 				{
-					GameStatePlayer[uidd].Fire();
-					if (GameStatePlayer[uidd] == myTank)
+					GameStatePlayer[uid].Fire();
+					if (GameStatePlayer[uid] == myTank)
 					{
 						isReloading = true;
 					}
 
 				}
 			}
-			else if (msgtype == 8)
+			else if (msgtype == (byte)PacketType.Move)
 			{
                 myTank.curTargetAngle = inc.ReadSignedSingle(8) * 180f + 180f;
 			}
-			else if (msgtype == 12)
+			else if (msgtype == (byte)PacketType.D_ITEM_REMOVE_ALL)
 			{
 				var cnt = inc.ReadInt32();
 				var tList = ItemArray.Values.ToList();
@@ -1543,7 +1543,7 @@ public class TankClient3 : MonoBehaviour
 			}
 
 			else
-				if (msgtype == 11)
+				if (msgtype == (byte)PacketType.D_ITEM_ADD_REMOVE)
 			{
 					var cnt = inc.ReadInt32();
 					for (int i = 0; i < cnt; i++)
@@ -1576,7 +1576,7 @@ public class TankClient3 : MonoBehaviour
 					}
 				}
 			}
-			else if (msgtype == 13)
+			else if (msgtype == (byte)PacketType.D_ITEM_INFO)
 				{
 					var cnt = inc.ReadInt32();
 					for (int i = 0; i < cnt; i++)
@@ -1615,7 +1615,7 @@ public class TankClient3 : MonoBehaviour
 					float midY = inc.ReadFloat();
 					debugCube.position = new Vector3(midX, midY, 0);
 				}
-			else if (msgtype == 29)
+			else if (msgtype == (byte)PacketType.PLAYERNAME)
 			{
 				var len = inc.ReadUInt32();
 				for (var i = 0u; i < len; i++)
@@ -1624,7 +1624,7 @@ public class TankClient3 : MonoBehaviour
 					PlayerNickName[uid] = inc.ReadString();
 				}
 			}
-			else if (msgtype == 28)
+			else if (msgtype == (byte)PacketType.TOPRANK)
 			{
 				List<PlayerScoreData> currentRankers = new List<PlayerScoreData>();
 				int total = inc.ReadInt32();
@@ -1729,7 +1729,7 @@ public class TankClient3 : MonoBehaviour
 				}
 			}
 		else
-			if (msgtype == 16)
+			if (msgtype == (byte)PacketType.SC_UPGRADE_UPDATE)
 				{
 					uint targetUId = inc.ReadUInt32(9);
 					uint level = inc.ReadUInt32(8);
@@ -1738,7 +1738,7 @@ public class TankClient3 : MonoBehaviour
 					uint upg_hp = inc.ReadUInt32(8);
 					OnUpgradeInfo(targetUId, level, upg_dmg, upg_reload, upg_hp, true);
 				}
-			else if (msgtype == 27)
+			else if (msgtype == (byte)PacketType.SC_UPGRADE_LIST)
 			{
 				int len = inc.ReadInt32();
 
@@ -1754,7 +1754,7 @@ public class TankClient3 : MonoBehaviour
 					OnUpgradeInfo(uid, level, upg_dmg, upg_reload, upg_hp);
 				}
 		}
-			else if (msgtype == 26)
+			else if (msgtype == (byte)GameProtocol.AddKill)
 			{
 				uint killcount = inc.ReadUInt32();
 				uint killedTotal = inc.ReadUInt32();
@@ -1772,7 +1772,7 @@ public class TankClient3 : MonoBehaviour
 					myTank.killcount = killcount;
 				}
 			}
-			else if (msgtype == 20)
+			else if (msgtype == (byte)GameProtocol.YouAreDead)
 			{
 				var finalscore = inc.ReadUInt32();
 				var killCount = inc.ReadInt32();
@@ -1803,17 +1803,17 @@ public class TankClient3 : MonoBehaviour
 					});
 				}
 			}
-			else if (msgtype == 24)
+			else if (msgtype == (byte)PacketType.BOSS_WARNING)
 			{
 				NoticeAnim.SetTrigger("action");
 				isBossTime = true;
 			}
-			else if (msgtype == 25)
+			else if (msgtype == (byte)PacketType.BOSS_END)
 			{
 				isBossTime = false;
 				MiniMapBossDot.gameObject.SetActive(false);
 			}
-			else if (msgtype == 23)
+			else if (msgtype == (byte)PacketType.BOSS_POSITION)
 			{
 				isBossTime = true;
 				MiniMapBossDot.gameObject.SetActive(true);
@@ -1828,7 +1828,7 @@ public class TankClient3 : MonoBehaviour
 				MiniMapBossDot.anchorMin =MRpos;
 				MiniMapBossDot.anchorMax = MRpos;
 			}
-			else if(msgtype == 30)
+			else if(msgtype == (byte)PacketType.BEST_PLAYER)
 			{
 				var nickname = inc.ReadString();
 				var killCount = inc.ReadInt32();
@@ -1836,7 +1836,7 @@ public class TankClient3 : MonoBehaviour
 
 				SetBestPlayer(killCount, nickname, !isSingleGame);
 			}
-		else if(msgtype == 31)
+		else if(msgtype == (byte)PacketType.SC_GAMEWORLD_PLAYERS_DEAD)
 		{
 			var len = inc.ReadInt32();
 			for (var i = 0; i < len; i++)

@@ -18,11 +18,11 @@ public class TankControl : MonoBehaviour, ControlFunction {
             this.sprSelected.enabled = true;
             // Only runs when selecting. The call with false never recurses further, because that
             // branch just hides the marker.
-            foreach (var key in listTankControls)
+            foreach (var tankControl in listTankControls)
             {
-                if (key != this)
+                if (tankControl != this)
                 {
-                    key.SetSelected(false);
+                    tankControl.SetSelected(false);
                 }
             }
         } else {

@@ -32,7 +32,7 @@ public class TargetController : MonoBehaviour
 
 	public float GetDelay()
 	{
-		return (float)projectile.delay;
+		return projectile.delay;
 	}
 
 	/// <summary>
@@ -124,11 +124,11 @@ public class TargetController : MonoBehaviour
 
         // The root moves along local x by one tenth of the distance, and z is fixed at -0.1. For
         // example, a distance of 50 puts the root at x = 5.
-        root.localPosition = new Vector3((float)projectile.distance * 0.1f,0.0f,-0.1f);
+        root.localPosition = new Vector3(projectile.distance * 0.1f,0.0f,-0.1f);
 
 		if (projectile.type == "single") {
 			targetList[0].localPosition = Vector3.zero;
-			SetParticleStartSize(targetList[0], (float)projectile.radius * 0.1f);
+			SetParticleStartSize(targetList[0], projectile.radius * 0.1f);
 
 			targetRendererList[0].SetActive(true);
 			targetRendererList[1].SetActive(false);
@@ -137,11 +137,11 @@ public class TargetController : MonoBehaviour
 		} else if (projectile.type == "double") {
 			// For "double", the two markers sit above and below the root. An extraValue of 20 puts
 			// them at y = -2 and y = +2.
-			targetList[0].localPosition = (Vector2.up * (float)projectile.extraValue  * -0.1f);
-			SetParticleStartSize(targetList[0], (float)projectile.radius * 0.1f);
+			targetList[0].localPosition = (Vector2.up * projectile.extraValue  * -0.1f);
+			SetParticleStartSize(targetList[0], projectile.radius * 0.1f);
 			
-			targetList[1].localPosition = (Vector2.up * (float)projectile.extraValue * 0.1f);
-			SetParticleStartSize(targetList[1], (float)projectile.radius * 0.1f);
+			targetList[1].localPosition = (Vector2.up * projectile.extraValue * 0.1f);
+			SetParticleStartSize(targetList[1], projectile.radius * 0.1f);
 
 			targetRendererList[0].SetActive(true);
 			targetRendererList[1].SetActive(true);
@@ -151,13 +151,13 @@ public class TargetController : MonoBehaviour
 			// For "triple", the centre marker comes first, then the lower one, then the upper one,
 			// with the same spacing as "double".
 			targetList[0].localPosition = Vector2.zero;
-			SetParticleStartSize(targetList[0], (float)projectile.radius * 0.1f);
+			SetParticleStartSize(targetList[0], projectile.radius * 0.1f);
 
-			targetList[1].localPosition = (Vector2.up * (float)projectile.extraValue * -0.1f);
-			SetParticleStartSize(targetList[1], (float)projectile.radius * 0.1f);
+			targetList[1].localPosition = (Vector2.up * projectile.extraValue * -0.1f);
+			SetParticleStartSize(targetList[1], projectile.radius * 0.1f);
 
-			targetList[2].localPosition = (Vector2.up * (float)projectile.extraValue * 0.1f);
-			SetParticleStartSize(targetList[2], (float)projectile.radius * 0.1f);
+			targetList[2].localPosition = (Vector2.up * projectile.extraValue * 0.1f);
+			SetParticleStartSize(targetList[2], projectile.radius * 0.1f);
 
 			targetRendererList[0].SetActive(true);
 			targetRendererList[1].SetActive(true);
@@ -167,10 +167,10 @@ public class TargetController : MonoBehaviour
 			// For "line2", the first marker stays at the root and the second sits extraValue * 0.1
 			// to the right.
 			targetList[0].localPosition = Vector2.zero;
-			SetParticleStartSize(targetList[0], (float)projectile.radius * 0.1f);
+			SetParticleStartSize(targetList[0], projectile.radius * 0.1f);
 
-			targetList[1].localPosition = (Vector2.right * (float)projectile.extraValue * 0.1f);
-			SetParticleStartSize(targetList[1], (float)projectile.radius * 0.1f);
+			targetList[1].localPosition = (Vector2.right * projectile.extraValue * 0.1f);
+			SetParticleStartSize(targetList[1], projectile.radius * 0.1f);
 
 			targetRendererList[0].SetActive(true);
 			targetRendererList[1].SetActive(true);
@@ -179,17 +179,17 @@ public class TargetController : MonoBehaviour
 		} else if (projectile.type == "quad") {
 			// For "quad", the markers sit up, down, right and left of the root, all at the same
 			// offset, in index order 0 to 3.
-			targetList[0].localPosition = (Vector2.up * (float)projectile.extraValue * 0.1f);
-			SetParticleStartSize(targetList[0], (float)projectile.radius * 0.1f);
+			targetList[0].localPosition = (Vector2.up * projectile.extraValue * 0.1f);
+			SetParticleStartSize(targetList[0], projectile.radius * 0.1f);
 
-			targetList[1].localPosition = (Vector2.up * (float)projectile.extraValue * -0.1f);
-			SetParticleStartSize(targetList[1], (float)projectile.radius * 0.1f);
+			targetList[1].localPosition = (Vector2.up * projectile.extraValue * -0.1f);
+			SetParticleStartSize(targetList[1], projectile.radius * 0.1f);
 
-			targetList[2].localPosition = (Vector2.right * (float)projectile.extraValue * 0.1f);
-			SetParticleStartSize(targetList[2], (float)projectile.radius * 0.1f);
+			targetList[2].localPosition = (Vector2.right * projectile.extraValue * 0.1f);
+			SetParticleStartSize(targetList[2], projectile.radius * 0.1f);
 
-			targetList[3].localPosition = (Vector2.right * (float)projectile.extraValue * -0.1f);
-			SetParticleStartSize(targetList[3], (float)projectile.radius * 0.1f);
+			targetList[3].localPosition = (Vector2.right * projectile.extraValue * -0.1f);
+			SetParticleStartSize(targetList[3], projectile.radius * 0.1f);
 
 			targetRendererList[0].SetActive(true);
 			targetRendererList[1].SetActive(true);

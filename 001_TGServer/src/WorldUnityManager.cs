@@ -13,8 +13,8 @@ public class WorldUnityManager : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject gameObject = new GameObject("WorldUnityManager");
-                instance = gameObject.AddComponent<WorldUnityManager>();
+                GameObject managerObject = new GameObject("WorldUnityManager");
+                instance = managerObject.AddComponent<WorldUnityManager>();
             }
             return instance;
         }
