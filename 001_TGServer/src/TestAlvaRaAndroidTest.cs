@@ -32,10 +32,9 @@ public class TestAlvaRaAndroidTest : MonoBehaviour {
 
 	MethodInfo[] GetMethods()
 	{
-		System.Type type = typeof(_AndroidCallback);
 		// Type.GetMethods with no flags returns public instance and static methods, inherited ones
 		// included, so the name filter decides which ones get buttons.
-		return type.GetMethods ();
+		return typeof(_AndroidCallback).GetMethods ();
 	}
 
 	void GenerateBtns (MethodInfo[] mInfos) {

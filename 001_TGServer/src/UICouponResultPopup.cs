@@ -9,7 +9,7 @@ public class UICouponResultPopup : UIPopupDlg {
 
     public override bool Close()
     {
-        SoundManager.Instance.PlaySFX(8);
+        SoundManager.Instance.PlaySFX(SFX.SFXTYPE.BUY_ITEM);
 
         return base.Close();
     }

@@ -42,11 +42,11 @@ public class UIHallOfFameItem : MonoBehaviour {
         // pulses every 0.05 s.
         var period      = 0.6667f;
         var delay       = 1.0f / 2;
-        var character   = 0.05f;
+        var term        = 0.05f;
 
-        StartCoroutine(crtCountingkillText(data.todayscore, period, delay, character));
+        StartCoroutine(crtCountingkillText(data.todayscore, period, delay, term));
 
-        StartCoroutine(crtCountingScale(period, delay, character));
+        StartCoroutine(crtCountingScale(period, delay, term));
     }
 
     /// <summary>

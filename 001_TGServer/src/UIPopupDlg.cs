@@ -35,8 +35,7 @@ public class UIPopupDlg : MonoBehaviour
 		
 		GameObject go = ResUtil.CreateGameObject(_path, attachUI.transform);
 
-		type dlg = go.GetComponent<type>();
-		return dlg;
+		return go.GetComponent<type>();
 	}
 
 	public static type OpenDlg_no_attach<type>( string _path, float _z = -500f )
@@ -45,8 +44,7 @@ public class UIPopupDlg : MonoBehaviour
 		// With no parent, the dialog sits at the origin with its z set to _z.
 		go.transform.localPosition = new Vector3(0, 0, _z);
 
-		type dlg = go.GetComponent<type>();
-		return dlg;
+		return go.GetComponent<type>();
 	}
 
 	public virtual void Open()

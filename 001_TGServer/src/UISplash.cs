@@ -64,7 +64,7 @@ public class UISplash : MonoBehaviour
 		
 		if(Screen.width > 1280)
 		{
-			float height = ((float)Screen.height / (float)Screen.width) * 1280f;
+			float height = ((float)Screen.height / Screen.width) * 1280f;
 			Screen.SetResolution(1280, (int)height, true);
 		}
 		

@@ -56,86 +56,86 @@ public class UITankAttackRangeInfo : MonoBehaviour
     {
         // Set Target Control
         TankData tankData = GameData.instance.GetTankRecord(GameData.instance.userData.selectedTankID);
-        ProjectileData prooectileData = GameData.instance.GetProjectileRecord(tankData.projectileID);
+        ProjectileData projectileData = GameData.instance.GetProjectileRecord(tankData.projectileID);
         // Shifts the whole marker group, so every target below is positioned relative to the
         // projectile's reach.
-        targetRoot.anchoredPosition = new Vector2(0, prooectileData.distance * 0.1f * MeterPerPixel);
+        targetRoot.anchoredPosition = new Vector2(0, projectileData.distance * 0.1f * MeterPerPixel);
 
         // Types are matched as exact, case-sensitive strings. Each branch shows only the renderers
         // it uses and hides the rest.
-        if (prooectileData.type == "single")
+        if (projectileData.type == "single")
         {
             targetList[0].anchoredPosition = Vector2.zero;
-            SetParticleStartSize(targetList[0], prooectileData.radius * 0.1f * MeterPerPixel);
+            SetParticleStartSize(targetList[0], projectileData.radius * 0.1f * MeterPerPixel);
 
             targetRendererList[0].gameObject.SetActive(true);
             targetRendererList[1].gameObject.SetActive(false);
             targetRendererList[2].gameObject.SetActive(false);
             targetRendererList[3].gameObject.SetActive(false);
         }
-        else if (prooectileData.type == "double")
+        else if (projectileData.type == "double")
         {
             // Example: with an extraValue of 10, target 0 lands at +35 on x, because Vector2.left
             // times a negative factor points right. Target 1 mirrors it at -35.
-            targetList[0].anchoredPosition = Vector2.left * prooectileData.extraValue * -0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[0], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[0].anchoredPosition = Vector2.left * projectileData.extraValue * -0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[0], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[1].localPosition = Vector2.left * prooectileData.extraValue * 0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[1], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[1].localPosition = Vector2.left * projectileData.extraValue * 0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[1], projectileData.radius * 0.1f * MeterPerPixel);
 
             targetRendererList[0].gameObject.SetActive(true);
             targetRendererList[1].gameObject.SetActive(true);
             targetRendererList[2].gameObject.SetActive(false);
             targetRendererList[3].gameObject.SetActive(false);
         }
-        else if (prooectileData.type == "triple")
+        else if (projectileData.type == "triple")
         {
             // Triple keeps target 0 at the center and puts one target on each side at the scaled
             // extraValue.
             targetList[0].anchoredPosition = Vector2.zero;
-            SetParticleStartSize(targetList[0], prooectileData.radius * 0.1f * MeterPerPixel);
+            SetParticleStartSize(targetList[0], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[1].anchoredPosition = Vector2.left * prooectileData.extraValue * -0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[1], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[1].anchoredPosition = Vector2.left * projectileData.extraValue * -0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[1], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[2].anchoredPosition = Vector2.left * prooectileData.extraValue * 0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[2], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[2].anchoredPosition = Vector2.left * projectileData.extraValue * 0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[2], projectileData.radius * 0.1f * MeterPerPixel);
 
             targetRendererList[0].gameObject.SetActive(true);
             targetRendererList[1].gameObject.SetActive(true);
             targetRendererList[2].gameObject.SetActive(true);
             targetRendererList[3].gameObject.SetActive(false);
         }
-        else if (prooectileData.type == "line2")
+        else if (projectileData.type == "line2")
         {
             targetList[0].anchoredPosition = Vector2.zero;
-            SetParticleStartSize(targetList[0], prooectileData.radius * 0.1f * MeterPerPixel);
+            SetParticleStartSize(targetList[0], projectileData.radius * 0.1f * MeterPerPixel);
 
             // Line2 places the second target straight above the center one, at the scaled
             // extraValue.
-            targetList[1].anchoredPosition = Vector2.up * prooectileData.extraValue* 0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[1], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[1].anchoredPosition = Vector2.up * projectileData.extraValue* 0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[1], projectileData.radius * 0.1f * MeterPerPixel);
 
             targetRendererList[0].gameObject.SetActive(true);
             targetRendererList[1].gameObject.SetActive(true);
             targetRendererList[2].gameObject.SetActive(false);
             targetRendererList[3].gameObject.SetActive(false);
         }
-        else if (prooectileData.type == "quad")
+        else if (projectileData.type == "quad")
         {
             // Quad places four targets to the left, right, above and below, each at the scaled
             // extraValue, with none at the center.
-            targetList[0].anchoredPosition = Vector2.left * prooectileData.extraValue * 0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[0], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[0].anchoredPosition = Vector2.left * projectileData.extraValue * 0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[0], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[1].anchoredPosition = Vector2.left * prooectileData.extraValue * -0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[1], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[1].anchoredPosition = Vector2.left * projectileData.extraValue * -0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[1], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[2].anchoredPosition = Vector2.up * prooectileData.extraValue * 0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[2], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[2].anchoredPosition = Vector2.up * projectileData.extraValue * 0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[2], projectileData.radius * 0.1f * MeterPerPixel);
 
-            targetList[3].anchoredPosition = Vector2.up * prooectileData.extraValue * -0.1f * MeterPerPixel;
-            SetParticleStartSize(targetList[3], prooectileData.radius * 0.1f * MeterPerPixel);
+            targetList[3].anchoredPosition = Vector2.up * projectileData.extraValue * -0.1f * MeterPerPixel;
+            SetParticleStartSize(targetList[3], projectileData.radius * 0.1f * MeterPerPixel);
 
             targetRendererList[0].gameObject.SetActive(true);
             targetRendererList[1].gameObject.SetActive(true);
@@ -151,11 +151,11 @@ public class UITankAttackRangeInfo : MonoBehaviour
     }
 
     /// <summary>
-    /// Treats v as a radius and makes the rect a square of twice that side. A radius of 5 gives 5 *
+    /// Takes the radius and makes the rect a square of twice that side. A radius of 5 gives 5 *
     /// 0.1 * 35 = 17.5, so a 35 by 35 rect. Only sizeDelta changes.
     /// </summary>
-    private void SetParticleStartSize(RectTransform rectTransform, float v)
+    private void SetParticleStartSize(RectTransform rectTransform, float radius)
     {
-        rectTransform.sizeDelta = Vector2.one * v * 2;
+        rectTransform.sizeDelta = Vector2.one * radius * 2;
     }
 }

@@ -64,7 +64,7 @@ public class UIZhShareMain : UIPopupDlg
 			PlayerPrefs.SetInt("SGW"+UserData.LastLoginInfo.Userid,week_gold+2);
 			APIManager.ProductBuy("","SHARE_GET_GOLD","GOLD",2.ToString(),"GOLD");
 			TankClient3.instance.ShowNotifyMessage("分享成功，获得2金币", Color.white, 1.5f, NotificationType.KEYISTEXT);
-			SoundManager.Instance.PlaySFX(8);
+			SoundManager.Instance.PlaySFX(SFX.SFXTYPE.BUY_ITEM);
 			
 			UserData.LastLoginInfo.Gold += 2;
 			UserData.SaveLoginData();

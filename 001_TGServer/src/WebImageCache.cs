@@ -16,9 +16,9 @@ public class WebImageCache : MonoBehaviour
         {
             if (!instance)
             {
-                var obj = new GameObject("_WebImageCache");
-                DontDestroyOnLoad(obj);
-                instance = obj.AddComponent<WebImageCache>();
+                var cacheObject = new GameObject("_WebImageCache");
+                DontDestroyOnLoad(cacheObject);
+                instance = cacheObject.AddComponent<WebImageCache>();
             }
             return instance;
         }
