@@ -800,13 +800,13 @@ namespace TGServer.Library
             {
                 hp = (int)this.curTankData.hp;
             }
-            // A boss is forced to level 65, fully healed, then announced through OnUpgadeInfo and
+            // A boss is forced to level 65, fully healed, then announced through OnUpgradeInfo and
             // the boss manager.
             if (isBoss)
             {
                 curLEVEL = 65;
                 AddHP(GetMaxHP());
-                this.currentRoom.OnUpgadeInfo(this);
+                this.currentRoom.OnUpgradeInfo(this);
                 this.currentRoom._bossManager.OnBossCreate(this);
             }
         }
@@ -1360,7 +1360,7 @@ namespace TGServer.Library
 
 
                 AddHP(GetMaxHP());
-                this.currentRoom.OnUpgadeInfo(this);
+                this.currentRoom.OnUpgradeInfo(this);
             }
         }
 

@@ -51,14 +51,14 @@ namespace TGServer.Server
             /// </summary>
             public int total;
             /// <summary>
-            /// Roster entries in save order; SaveBotData and MakeRamdomBotData keep total equal to
+            /// Roster entries in save order; SaveBotData and MakeRandomBotData keep total equal to
             /// this list's length.
             /// </summary>
             public List<SaveDataBotPlayer> botPlayerList;
         }
         /// <summary>
         /// One saved computer opponent, written to the "/bc" file by SaveBotData and
-        /// MakeRamdomBotData and replayed through AddLoadBotPlayer.
+        /// MakeRandomBotData and replayed through AddLoadBotPlayer.
         /// </summary>
         [Serializable]
         public class SaveDataBotPlayer
@@ -383,12 +383,12 @@ namespace TGServer.Server
             // Every slot gets two pre-created 20-byte outgoing messages so per-entity buffers
             // exist before any tank spawns.
             EntityArray = new Entity[MAXENTITY];
-            EntitiNetBuffer = new NetOutgoingMessage[MAXENTITY];
-            EntitiNetBuffer_old = new NetOutgoingMessage[MAXENTITY];
+            EntityNetBuffer = new NetOutgoingMessage[MAXENTITY];
+            EntityNetBuffer_old = new NetOutgoingMessage[MAXENTITY];
             for (int i = 0; i < MAXENTITY; i++)
             {
-                EntitiNetBuffer[i] = server.NetServer.CreateMessage(20);
-                EntitiNetBuffer_old[i] = server.NetServer.CreateMessage(20);
+                EntityNetBuffer[i] = server.NetServer.CreateMessage(20);
+                EntityNetBuffer_old[i] = server.NetServer.CreateMessage(20);
             }
 
             // Holds per-tick kill totals keyed by shooter uid; every slot starts null.
@@ -476,9 +476,9 @@ namespace TGServer.Server
 
         public Entity[] EntityArray { get; set; }
 
-        public NetOutgoingMessage[] EntitiNetBuffer { get; set; }
+        public NetOutgoingMessage[] EntityNetBuffer { get; set; }
 
-        public NetOutgoingMessage[] EntitiNetBuffer_old { get; set; }
+        public NetOutgoingMessage[] EntityNetBuffer_old { get; set; }
 
         public string[] PlayerNameArray { get; set; }
 
@@ -642,7 +642,7 @@ namespace TGServer.Server
         /// Broadcasts one tank's level and three upgrade levels; the 9-bit uid covers slots 0 to
         /// 511, matching MAXENTITY.
         /// </summary>
-        public void OnUpgadeInfo(Tank player)
+        public void OnUpgradeInfo(Tank player)
         {
             NetOutgoingMessage omsg = _server.NetServer.CreateMessage();
             omsg.Write((byte)PacketType.SC_UPGRADE_UPDATE);
@@ -655,10 +655,10 @@ namespace TGServer.Server
         }
 
         /// <summary>
-        /// Same field layout as OnUpgadeInfo, appended to a caller's message so several tanks can
+        /// Same field layout as OnUpgradeInfo, appended to a caller's message so several tanks can
         /// share one packet.
         /// </summary>
-        public void NetWriteUpgadeInfo(Tank player, ref NetOutgoingMessage omsg)
+        public void NetWriteUpgradeInfo(Tank player, ref NetOutgoingMessage omsg)
         {
             omsg.Write(player.uid, 9);
             omsg.Write(player.curLEVEL, 8);
@@ -881,7 +881,7 @@ namespace TGServer.Server
         /// Writes a fresh 40-bot roster to "/bc", replacing any existing file, so LoadBotData has
         /// something to read; needs at least 40 dummy names.
         /// </summary>
-        public void MakeRamdomBotData()
+        public void MakeRandomBotData()
         {
             string[] newNameList =  _server.DummyNames.ToArray();
             Shuffle(newNameList);
@@ -1053,7 +1053,7 @@ namespace TGServer.Server
             {
                 _logger.AddLogDebug(e.Message);
                 _logger.AddLogDebug("NO BOTFILE");
-                MakeRamdomBotData();
+                MakeRandomBotData();
                 LoadBotData();
             }
         }

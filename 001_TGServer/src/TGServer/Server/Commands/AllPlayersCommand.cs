@@ -30,10 +30,10 @@ namespace TGServer.Server.Commands
                         exp += _server.GameDataContainer.levelNewData[l].needEXP;
                     tank.GetEXP(exp);
                 }
-                _room.EntitiNetBuffer_old[i].LengthBits = 0;
-                _room.EntitiNetBuffer[i].LengthBits = 0;
-                tank.NetWrite_old(ref _room.EntitiNetBuffer_old[i]);
-                tank.NetWrite(ref _room.EntitiNetBuffer[i]);
+                _room.EntityNetBuffer_old[i].LengthBits = 0;
+                _room.EntityNetBuffer[i].LengthBits = 0;
+                tank.NetWrite_old(ref _room.EntityNetBuffer_old[i]);
+                tank.NetWrite(ref _room.EntityNetBuffer[i]);
                 count++;
             }
 
@@ -42,7 +42,7 @@ namespace TGServer.Server.Commands
                 Tank player = _room.EntityArray[a] as Tank;
                 if (player == null || player.isBot || player.peerConnection == null)
                     continue;
-                NetOutgoingMessage[] records = player.ver < SERVERSETTING.SERVER_VER ? _room.EntitiNetBuffer_old : _room.EntitiNetBuffer;
+                NetOutgoingMessage[] records = player.ver < SERVERSETTING.SERVER_VER ? _room.EntityNetBuffer_old : _room.EntityNetBuffer;
                 NetOutgoingMessage omsg = _server.NetServer.CreateMessage();
                 omsg.Write((byte)PacketType.AllPlayers);
                 omsg.Write(count);
@@ -62,7 +62,7 @@ namespace TGServer.Server.Commands
                     for (int i = 0; i < _room.MAXENTITY; i++)
                     {
                         if (_room.EntityArray[i] is Tank)
-                            _room.NetWriteUpgadeInfo((Tank)_room.EntityArray[i], ref upgrades);
+                            _room.NetWriteUpgradeInfo((Tank)_room.EntityArray[i], ref upgrades);
                     }
                     _server.NetServer.SendMessage(upgrades, player.peerConnection, NetDeliveryMethod.ReliableOrdered, (int)PacketType.AllPlayers);
                 }

@@ -30,7 +30,7 @@ namespace TGServer.Server.Commands
                 else if (_packetType == PacketType.UPGRADE_HP && tank.curUpgradLevel_HP < _room.MAX_UPGRADE_HP)
                     tank.DoUpgradeHP();
             }
-            _room.OnUpgadeInfo(tank);
+            _room.OnUpgradeInfo(tank);
         }
     }
 }
