@@ -16,8 +16,8 @@ public class APIManager : MonoBehaviour
 		{
 			if (!_instance)
 			{
-				var obj = new GameObject("_APIManager");
-				_instance = obj.AddComponent<APIManager>();
+				var managerObject = new GameObject("_APIManager");
+				_instance = managerObject.AddComponent<APIManager>();
 			}
 			return _instance;
 		}

@@ -92,7 +92,7 @@ public class AccountManager : MonoBehaviour
         AccountManager.isLoginStatus = -1;
         if (FrontEnd.CHANNELOPTIONS.iLOGIN_SUPPORT_PLATFORM != 1 && FrontEnd.CHANNELOPTIONS.iLOGIN_SUPPORT_PLATFORM != 2)
         {
-            GameObject obj = GameObject.Instantiate(Resources.Load<GameObject>("FrontPage"));
+            GameObject frontPage = GameObject.Instantiate(Resources.Load<GameObject>("FrontPage"));
         }
         else if (!string.IsNullOrEmpty(UserData.LastLoginInfo.userid))
         {
@@ -194,13 +194,13 @@ public class AccountManager : MonoBehaviour
         }
 
         Debug.Log("LoginSuccess " + info);
-        string[] e = { info.Substring(0, info.LastIndexOf(';')), info.Substring(info.LastIndexOf(';') + 1) };
+        string[] parts = { info.Substring(0, info.LastIndexOf(';')), info.Substring(info.LastIndexOf(';') + 1) };
         //1;{"userid":"1000000034","username":"1000000034","usersnsid":"1000000034","user_sgkey":"1000000034","platformid":0}
 
-        LoginInfo numsTest = JsonUtility.FromJson<LoginInfo>(e[0]);
+        LoginInfo loginInfo = JsonUtility.FromJson<LoginInfo>(parts[0]);
 
         int platform = 0;
-        if (!int.TryParse(e[1], out platform))
+        if (!int.TryParse(parts[1], out platform))
         {
             platform = 4;
         }
@@ -210,7 +210,7 @@ public class AccountManager : MonoBehaviour
             platform = 2;
         }
 
-        LoginProcess((AlvaraPlatformType)platform, numsTest);
+        LoginProcess((AlvaraPlatformType)platform, loginInfo);
     }
 
     public void LoginProcess(AlvaraPlatformType platformid, LoginInfo loginInfo)
@@ -396,29 +396,29 @@ public class AccountManager : MonoBehaviour
 
                 try
                 {
-                    RANKLISTDATA z = JsonUtility.FromJson<RANKLISTDATA>(json);
-                    if (z.STATUS)
+                    RANKLISTDATA rankData = JsonUtility.FromJson<RANKLISTDATA>(json);
+                    if (rankData.STATUS)
                     {  
-                        if (z.RESDATA.USERDAYRANK != null && z.RESDATA.USERDAYRANK.Length > 0)
+                        if (rankData.RESDATA.USERDAYRANK != null && rankData.RESDATA.USERDAYRANK.Length > 0)
                         {
-                            TankClient3.instance.SetUserDayRanks(z.RESDATA.USERDAYRANK);
+                            TankClient3.instance.SetUserDayRanks(rankData.RESDATA.USERDAYRANK);
                         }
-                        if (z.RESDATA.USERRANK != null && z.RESDATA.USERRANK.Length > 0)
+                        if (rankData.RESDATA.USERRANK != null && rankData.RESDATA.USERRANK.Length > 0)
                         {
-                            TankClient3.instance.SetBestPlayer(z.RESDATA.USERRANK[0].todayscore, z.RESDATA.USERRANK[0].nickname, false);
+                            TankClient3.instance.SetBestPlayer(rankData.RESDATA.USERRANK[0].todayscore, rankData.RESDATA.USERRANK[0].nickname, false);
                         }
 
-                        if (z.RESDATA.gift != null && z.RESDATA.gift.Length > 0)
+                        if (rankData.RESDATA.gift != null && rankData.RESDATA.gift.Length > 0)
                         {
-                            giftData = z.RESDATA.gift;
+                            giftData = rankData.RESDATA.gift;
                         }
-                        if (!string.IsNullOrEmpty(z.RESDATA.MYINFO.muid))
+                        if (!string.IsNullOrEmpty(rankData.RESDATA.MYINFO.muid))
                         {
                             Debug.Log("##### Account Found");
                             LoginInfo remotelogin = null;
                             try
                             {
-                                remotelogin = JsonUtility.FromJson<LoginInfo>(z.RESDATA.MYINFO.userdata);
+                                remotelogin = JsonUtility.FromJson<LoginInfo>(rankData.RESDATA.MYINFO.userdata);
                                 if (string.IsNullOrEmpty(remotelogin.username))
                                 {
                                     string tmpId = remotelogin.userid;
@@ -492,9 +492,9 @@ public class AccountManager : MonoBehaviour
                                 }
                                 MainUI.instance.RefreshData();
 
-                                UserData.LastLoginInfo.BestKill = z.RESDATA.MYINFO.bestscore;
-                                UserData.LastLoginInfo.BestKillRatio = z.RESDATA.MYRANK.percentage;
-                                UserData.LastLoginInfo.TotalServerRank = z.RESDATA.MYRANK.myrankscore;
+                                UserData.LastLoginInfo.BestKill = rankData.RESDATA.MYINFO.bestscore;
+                                UserData.LastLoginInfo.BestKillRatio = rankData.RESDATA.MYRANK.percentage;
+                                UserData.LastLoginInfo.TotalServerRank = rankData.RESDATA.MYRANK.myrankscore;
                                 MainUI.instance.uiGamePlayInfo.inputFieldNickname.text = UserData.LastLoginInfo.lastNickName;
 
                                 userName.text = UserData.LastLoginInfo.LastNickName;
@@ -563,7 +563,7 @@ public class AccountManager : MonoBehaviour
             {
                 UserData.LastLoginInfo.Gold = UserData.LastLoginInfo.Gold + 100;
                 UserData.SaveLoginData();
-                SoundManager.Instance.PlaySFX(8);
+                SoundManager.Instance.PlaySFX(SFX.SFXTYPE.BUY_ITEM);
                 UserData.LastLoginInfo.IsBind = true;
             }
         }
@@ -601,8 +601,8 @@ public class AccountManager : MonoBehaviour
         profileRoot.SetActive(true);
         userName.text = UserData.LastLoginInfo.LastNickName;
         WebImageCache.GetSprite(UserData.LastLoginInfo.headimageurl, ref userPicture);
-        bool test = UserData.SaveLoginData();
-        Debug.Log("SaveLoginData : " + test);
+        bool saved = UserData.SaveLoginData();
+        Debug.Log("SaveLoginData : " + saved);
         RequestFriendData(puids.ToArray());
     }
 
@@ -612,8 +612,8 @@ public class AccountManager : MonoBehaviour
         profileRoot.SetActive(true);
         userName.text = UserData.LastLoginInfo.LastNickName;
         WebImageCache.GetSprite(UserData.LastLoginInfo.headimageurl, ref userPicture);
-        bool test = UserData.SaveLoginData();
-        Debug.Log("SaveLoginData : " + test);
+        bool saved = UserData.SaveLoginData();
+        Debug.Log("SaveLoginData : " + saved);
         RefreshFriendData();
     }
 
@@ -648,14 +648,14 @@ public class AccountManager : MonoBehaviour
         MainUI.instance.btnFriendAlarm.enabled = value;
     }
 
-    static Comparison<FRIENDSCOREDATA.FRIEND_ITEM> asn = (f1, f2) =>
+    static Comparison<FRIENDSCOREDATA.FRIEND_ITEM> bestScoreLengthDescending = (f1, f2) =>
     {
         return f2.bestscore.Length.CompareTo(f1.bestscore.Length);
     };
 
     private void RefreshFriendData()
     {
-        bool b = false;
+        bool showFriendAlarm = false;
         if (UIFriendPopup.lastfrienddata != null)
         {
             if (UIFriendPopup.lastfrienddata.Count > 0)
@@ -673,15 +673,15 @@ public class AccountManager : MonoBehaviour
                 {
                     if (item.friend_agree_state == "F")
                     {
-                        FRIENDSCOREDATA.FRIEND_ITEM abcd = new FRIENDSCOREDATA.FRIEND_ITEM();
-                        abcd.nickname = item.nickname;
-                        abcd.picture_url = item.imgurl;
-                        abcd.bestscore = item.bestscore;
-                        list.Add(abcd);
+                        FRIENDSCOREDATA.FRIEND_ITEM friendItem = new FRIENDSCOREDATA.FRIEND_ITEM();
+                        friendItem.nickname = item.nickname;
+                        friendItem.picture_url = item.imgurl;
+                        friendItem.bestscore = item.bestscore;
+                        list.Add(friendItem);
                     }
                     else if (item.friend_agree_state == "A")
                     {
-                        b = true;
+                        showFriendAlarm = true;
                     }
                 }
 
@@ -701,7 +701,7 @@ public class AccountManager : MonoBehaviour
             }
         }
 
-        SetFriendAlarm(b);
+        SetFriendAlarm(showFriendAlarm);
     }
 
     private void RequestFriendData(string[] friends)

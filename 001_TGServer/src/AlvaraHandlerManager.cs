@@ -234,10 +234,10 @@ public class AlvaraHandlerManager : MonoBehaviour
         // info is expected to hold two ';'-separated fields; "A;B" raises the event with "A" and
         // "B". The fields are indexed only when there is a subscriber, and fewer than two fields
         // makes that indexing throw.
-        string[] _infos = info.Split(';');
+        string[] fields = info.Split(';');
         if ( alvaraIAPSuccessWithPayOrderID != null )
         {   
-            alvaraIAPSuccessWithPayOrderID(_infos[0], _infos[1]);
+            alvaraIAPSuccessWithPayOrderID(fields[0], fields[1]);
         }
     }
 
@@ -317,19 +317,19 @@ public class AlvaraHandlerManager : MonoBehaviour
 
     public void AlvaraSocialShareScanQRCodeViewWithMessage( string code )
     {
-        QRCodeID _info = null;
+        QRCodeID qrCodeId = null;
 
-        // A payload that fails to parse is swallowed and leaves _info null, so no event is raised.
+        // A payload that fails to parse is swallowed and leaves qrCodeId null, so no event is raised.
         // On success, only the userid field is passed on.
         try
         {
-            _info = JsonUtility.FromJson<QRCodeID>(code);
+            qrCodeId = JsonUtility.FromJson<QRCodeID>(code);
 
         }catch { }
         Debug.Log("::AlvaraSocialShareScanQRCodeViewWithMessage " + code);
-        if ( _info != null && alvaraSocialShareScanQRCodeViewWithMessage != null )
+        if ( qrCodeId != null && alvaraSocialShareScanQRCodeViewWithMessage != null )
         {
-            alvaraSocialShareScanQRCodeViewWithMessage(_info.userid);
+            alvaraSocialShareScanQRCodeViewWithMessage(qrCodeId.userid);
         }
     }
 

@@ -50,11 +50,11 @@ public struct FacebookInfo
 
 	public static string FindPicture(string id, FacebookInfo.FBPlayer[] data)
 	{
-		foreach (FacebookInfo.FBPlayer fbplayer in data)
+		foreach (FacebookInfo.FBPlayer player in data)
 		{
-			if (fbplayer.id == id)
+			if (player.id == id)
 			{
-				return fbplayer.picture.data.url;
+				return player.picture.data.url;
 			}
 		}
 		return null;
@@ -62,11 +62,11 @@ public struct FacebookInfo
 
 	public static string FindName(string id, FacebookInfo.FBPlayer[] data)
 	{
-		foreach (FacebookInfo.FBPlayer fbplayer in data)
+		foreach (FacebookInfo.FBPlayer player in data)
 		{
-			if (fbplayer.id == id)
+			if (player.id == id)
 			{
-				return fbplayer.name;
+				return player.name;
 			}
 		}
 		return null;

@@ -31,31 +31,31 @@ public class FrontLogin : MonoBehaviour {
         AlvaraHandlerManager.platformFailed += new System.Action<string>(this.OnLoginFail);
         // The channel value is an index, so it must lie within loginType.
         this.loginType[FrontEnd.CHANNELOPTIONS.iLOGIN_SUPPORT_PLATFORM].SetActive(true);
-        int num = 0;
+        int guestIndex = 0;
         // Every guest button gets the same listener passing 0; QQ buttons pass 1 and WeChat
         // buttons pass 2.
-        while (this.btnLoginGuest.Length > num) {
-            this.btnLoginGuest[num].onClick.AddListener(delegate () {
+        while (this.btnLoginGuest.Length > guestIndex) {
+            this.btnLoginGuest[guestIndex].onClick.AddListener(delegate () {
                 this.ShowButton(false);
                 AlvaraHandler.UnifiedAndroidChinaLogin(0);
             });
-            num++;
+            guestIndex++;
         }
-        int num2 = 0;
-        while (this.btnLoginQQ.Length > num2) {
-            this.btnLoginQQ[num2].onClick.AddListener(delegate () {
+        int qqIndex = 0;
+        while (this.btnLoginQQ.Length > qqIndex) {
+            this.btnLoginQQ[qqIndex].onClick.AddListener(delegate () {
                 this.ShowButton(false);
                 AlvaraHandler.UnifiedAndroidChinaLogin(1);
             });
-            num2++;
+            qqIndex++;
         }
-        int num3 = 0;
-        while (this.btnLoginWeChat.Length > num3) {
-            this.btnLoginWeChat[num3].onClick.AddListener(delegate () {
+        int weChatIndex = 0;
+        while (this.btnLoginWeChat.Length > weChatIndex) {
+            this.btnLoginWeChat[weChatIndex].onClick.AddListener(delegate () {
                 this.ShowButton(false);
                 AlvaraHandler.UnifiedAndroidChinaLogin(2);
             });
-            num3++;
+            weChatIndex++;
         }
         this.btnLoginLogin.onClick.AddListener(delegate () {
             this.ShowButton(false);

@@ -199,7 +199,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("selectedSkin", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -213,7 +213,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("lastFlag", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -242,7 +242,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("PlayCount", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -256,7 +256,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("BestLevel", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -270,7 +270,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("BestKill", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -314,7 +314,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("LastLevel", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -328,7 +328,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("LastKill", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -342,7 +342,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("TotalKill", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -356,7 +356,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("TotalRepairItem", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -370,7 +370,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("TotalChangeItem", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -384,7 +384,7 @@ public class LoginInfo
 		set
 		{
 			ItemKV item = this.GetItem("TotalMineDeath", true);
-			item.count = (long)value;
+			item.count = value;
 		}
 	}
 
@@ -394,15 +394,15 @@ public class LoginInfo
 	/// </summary>
 	public ItemKV AddItem(string id, string type, string value, long count)
 	{
-		ItemKV itemKV = new ItemKV
+		ItemKV entry = new ItemKV
 		{
 			id = id,
 			type = type,
 			value = value,
 			count = count
 		};
-		this.item.Add(itemKV);
-		return itemKV;
+		this.item.Add(entry);
+		return entry;
 	}
 
 	public ItemKV GetItem(string id, bool setDefault = false)
@@ -410,13 +410,13 @@ public class LoginInfo
 		if (this.item != null)
 		{
 			// List.Find returns the first entry with a matching id, or null.
-			ItemKV itemKV = this.item.Find((ItemKV i) => i.id == id);
-			if (itemKV == null && setDefault)
+			ItemKV entry = this.item.Find((ItemKV i) => i.id == id);
+			if (entry == null && setDefault)
 			{
 				// A default entry uses the id as both id and type, with value "0" and count 0.
 				return this.AddItem(id, id, "0", 0L);
 			}
-			return itemKV;
+			return entry;
 		}
 		return null;
 	}

@@ -35,10 +35,10 @@ public class SocialPlayformGPGS : ISocialBase
     /// </summary>
     public void Login(System.Action<bool> callback, bool isSilentLogin = false)
     {
-        (Social.localUser as GooglePlayGames.PlayGamesLocalUser).Authenticate((_result) =>
+        (Social.localUser as GooglePlayGames.PlayGamesLocalUser).Authenticate((success) =>
         {
             if (callback != null)
-                callback(_result);
+                callback(success);
         }, isSilentLogin);
 
     }
@@ -91,28 +91,28 @@ public class SocialPlayformGPGS : ISocialBase
                     scoreData.PrevPageToken = data.PrevPageToken;
                     scoreData.NextPageToken = data.NextPageToken;
 
-                    int usercnt = data.Scores.Length;
+                    int userCount = data.Scores.Length;
                     // Only a valid, non-empty page triggers the second request for player
                     // profiles. Otherwise the callback fires at once with an empty Scores array,
                     // never null.
-                    if (scoreData.Valid && usercnt > 0)
+                    if (scoreData.Valid && userCount > 0)
                     {
-                        scoreData.Scores = new SPScore[usercnt];
+                        scoreData.Scores = new SPScore[userCount];
 
-                        string[] userIDs = new string[usercnt];
-                        for (int i = 0; i < usercnt; i++)
+                        string[] userIDs = new string[userCount];
+                        for (int i = 0; i < userCount; i++)
                         {
                             userIDs[i] = data.Scores[i].userID;
                         }
                         // 유저 정보 불러오기가 끝나면 점수 보드의 로드 콜백을 출력해 준다.
-                        GooglePlayGames.PlayGamesPlatform.Instance.LoadUsers(userIDs, (user) =>
+                        GooglePlayGames.PlayGamesPlatform.Instance.LoadUsers(userIDs, (users) =>
                         {
                             // Names are paired with scores by array index, so each user's place in
                             // the LoadUsers result is taken to match its ID's place in userIDs.
-                            for(int i = 0; i < usercnt; i++)
+                            for(int i = 0; i < userCount; i++)
                             {
                                 scoreData.Scores[i] = ScoreToSPScore(data.Scores[i]);
-                                scoreData.Scores[i].userName = user[i].userName;
+                                scoreData.Scores[i].userName = users[i].userName;
                             }
                             if (callback != null)
                                 callback(scoreData);
@@ -168,23 +168,23 @@ public class SocialPlayformGPGS : ISocialBase
                     scoreData.PrevPageToken = data.PrevPageToken;
                     scoreData.NextPageToken = data.NextPageToken;
 
-                    int usercnt = data.Scores.Length;
-                    if (scoreData.Valid && usercnt > 0)
+                    int userCount = data.Scores.Length;
+                    if (scoreData.Valid && userCount > 0)
                     {
-                        scoreData.Scores = new SPScore[usercnt];
+                        scoreData.Scores = new SPScore[userCount];
 
-                        string[] userIDs = new string[usercnt];
-                        for (int i = 0; i < usercnt; i++)
+                        string[] userIDs = new string[userCount];
+                        for (int i = 0; i < userCount; i++)
                         {
                             userIDs[i] = data.Scores[i].userID;
                         }
                         // 유저 정보 불러오기가 끝나면 점수 보드의 로드 콜백을 출력해 준다.
-                        GooglePlayGames.PlayGamesPlatform.Instance.LoadUsers(userIDs, (user) =>
+                        GooglePlayGames.PlayGamesPlatform.Instance.LoadUsers(userIDs, (users) =>
                         {
-                            for (int i = 0; i < usercnt; i++)
+                            for (int i = 0; i < userCount; i++)
                             {
                                 scoreData.Scores[i] = ScoreToSPScore(data.Scores[i]);
-                                scoreData.Scores[i].userName = user[i].userName;
+                                scoreData.Scores[i].userName = users[i].userName;
                             }
                             if (onLoadComplete != null)
                                 onLoadComplete(scoreData);

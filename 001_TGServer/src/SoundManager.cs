@@ -223,8 +223,8 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     internal void PlaySFX3D(Vector3 position, int aID)
     {
-        var obj = PrefabPreloader.preload_pooler["audio"].FastSpawn(position, Quaternion.identity);
-        var pobj = obj.GetComponent<AudioPoolObject>();
-        pobj.Spawn(position, AudioDatas[aID]);
+        var spawned = PrefabPreloader.preload_pooler["audio"].FastSpawn(position, Quaternion.identity);
+        var audioPoolObject = spawned.GetComponent<AudioPoolObject>();
+        audioPoolObject.Spawn(position, AudioDatas[aID]);
     }
 }

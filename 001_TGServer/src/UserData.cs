@@ -101,9 +101,8 @@ public class UserData
             }
 
             string bestjson = PlayerPrefs.GetString ("BESTSCORE");
-            BestScore data2 = JsonUtility.FromJson<BestScore> (bestjson);
 
-            return data2;
+            return JsonUtility.FromJson<BestScore> (bestjson);
         }
 
         set {
@@ -296,7 +295,7 @@ public class UserData
     public static bool SaveLoginData()
     {
         Debug.Log("SAVED :: ");
-        bool issucess = true;
+        bool isSuccess = true;
 
         try
         {
@@ -304,20 +303,20 @@ public class UserData
             using (MemoryStream stream = new MemoryStream())
             {
                 formatter.Serialize(stream, LastLoginInfo);
-                byte[] salt = stream.ToArray();
+                byte[] bytes = stream.ToArray();
 
-                salt = APIManager.AES_encrypt(salt, "abcdefghijklmnopqrstuvwxyz123456");
+                bytes = APIManager.AES_encrypt(bytes, "abcdefghijklmnopqrstuvwxyz123456");
 
-                File.WriteAllBytes(Application.persistentDataPath + "/ul", salt);
+                File.WriteAllBytes(Application.persistentDataPath + "/ul", bytes);
             }
         }
         catch(Exception e)
         {
             Debug.Log( e);
-            issucess = false;
+            isSuccess = false;
         }
 
-        return issucess;
+        return isSuccess;
     }
 
     public static void SetLoginInfo(LoginInfo logindata)

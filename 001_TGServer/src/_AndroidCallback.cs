@@ -16,7 +16,7 @@ using UnityEngine;
 /// </summary>
 public class _AndroidCallback : MonoBehaviour {
 
-    AndroidJavaClass unityPlayerInst = null;
+    AndroidJavaClass mainActivityClass = null;
     /// <summary>
     /// Set once in Awake from UnityPlayer.currentActivity; every outgoing call below goes to this
     /// object.
@@ -32,16 +32,16 @@ public class _AndroidCallback : MonoBehaviour {
     public static string lastQRCodeURL;
     void Awake()
     {
-        if (null == unityPlayerInst)
+        if (null == mainActivityClass)
         {
-            AndroidJavaClass _myHelper = new AndroidJavaClass("com.alvara.ClashTank.main.Helper");
+            AndroidJavaClass helper = new AndroidJavaClass("com.alvara.ClashTank.main.Helper");
             // The helper supplies the activity class name at runtime, so the bridge does not
             // hard-code it.
-            unityPlayerInst = new AndroidJavaClass(_myHelper.CallStatic<string>("GetMainActivityName"));
-            AndroidJavaClass _unityPlayerInst = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            mainActivityClass = new AndroidJavaClass(helper.CallStatic<string>("GetMainActivityName"));
+            AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             // currentActivity is the live activity object, so calls on it reach instance methods,
             // unlike the static class kept above.
-            unityPlayerActivityInst = _unityPlayerInst.GetStatic<AndroidJavaObject>("currentActivity");
+            unityPlayerActivityInst = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
         }
         
         instance = this;
