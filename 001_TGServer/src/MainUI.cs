@@ -146,11 +146,11 @@ public class MainUI : MonoSingletonBase<MainUI>
 					SocialManager.Instance.LoadAchievements (delegate (UnityEngine.SocialPlatforms.IAchievement[] obj) {
 						if (null != obj) {
 							foreach (var ach in obj) {
-								var tgda = MonoSingletonBase<GameData>.instance.GetAchievementDataByPlatformKey (ach.id);
+								var achievementData = MonoSingletonBase<GameData>.instance.GetAchievementDataByPlatformKey (ach.id);
 								if (ach.completed) {
-									UserInventory.SetItem (tgda.id, "1");
+									UserInventory.SetItem (achievementData.id, "1");
 								} else {
-									UserInventory.RemoveItem (tgda.id);
+									UserInventory.RemoveItem (achievementData.id);
 								}
 							}
 						}
@@ -305,9 +305,9 @@ public class MainUI : MonoSingletonBase<MainUI>
             }
         }
     }
-    void OnGGResult(string text)
+    void OnGGResult(string result)
     {
-        switch(text)
+        switch(result)
         {
             case "1":
             case "2":
@@ -614,9 +614,9 @@ public class MainUI : MonoSingletonBase<MainUI>
 
 	public void CheckFlag()
 	{
-		var gBefore = ResUtil.LoadGameObject("UI/Popup/Prefabs/UIFlagSelectOnMainDlg");
-		var gBefore_gridLayoutGroup = gBefore.GetComponentInChildren<UnityEngine.UI.GridLayoutGroup>(true);
-		imgMainFlag.sprite = gBefore_gridLayoutGroup.transform.GetChild(UserData.LastLoginInfo.LastFlag).Find("img_flag").GetComponent<UnityEngine.UI.Image>().sprite;
+		var flagSelectPrefab = ResUtil.LoadGameObject("UI/Popup/Prefabs/UIFlagSelectOnMainDlg");
+		var flagGrid = flagSelectPrefab.GetComponentInChildren<UnityEngine.UI.GridLayoutGroup>(true);
+		imgMainFlag.sprite = flagGrid.transform.GetChild(UserData.LastLoginInfo.LastFlag).Find("img_flag").GetComponent<UnityEngine.UI.Image>().sprite;
 
 	}
 

@@ -197,12 +197,12 @@ public class UIFriendPopup : UIPopupDlg
 		// Subscribed here and removed in OnDestroy, so a scan result that arrives while the popup
 		// exists fills the search box and starts a search.
 		AlvaraHandlerManager.alvaraSocialShareScanQRCodeViewWithMessage += ScanComplete;
-		string text = _AndroidCallback.lastQRCodeURL;
-		text = "file://" + text;
+		string qrCodeUrl = _AndroidCallback.lastQRCodeURL;
+		qrCodeUrl = "file://" + qrCodeUrl;
 		if (FrontEnd.CHANNELOPTIONS.sZYID != "zy123" && FrontEnd.CHANNELOPTIONS.sZYID != "zy187" && FrontEnd.CHANNELOPTIONS.sZYID != "zy467" && FrontEnd.CHANNELOPTIONS.sZYID != "zy135")
 		{
-			Debug.Log((object)("!!!!!!!! QRCODE " + text));
-			WebImageCache.GetSprite(text, ref QRCode, true);
+			Debug.Log("!!!!!!!! QRCODE " + qrCodeUrl);
+			WebImageCache.GetSprite(qrCodeUrl, ref QRCode, true);
 		}
 		QRUpID.text = UserData.LastLoginInfo.userid;
 	}
@@ -243,20 +243,20 @@ public class UIFriendPopup : UIPopupDlg
 	{
 		if (currentListType == ListType.FriendDelete)
 		{
-			List<string> list = new List<string>();
+			List<string> checkedUids = new List<string>();
 			// includeInactive: true also collects rows whose GameObjects are currently inactive.
-			UIFriendCellView[] componentsInChildren = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
-			foreach (UIFriendCellView uIFriendCellView in componentsInChildren)
+			UIFriendCellView[] cellViews = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
+			foreach (UIFriendCellView cellView in cellViews)
 			{
-				if (uIFriendCellView.CheckToggle.isOn)
+				if (cellView.CheckToggle.isOn)
 				{
-					list.Add(uIFriendCellView.lastdata.friend_uid);
+					checkedUids.Add(cellView.lastdata.friend_uid);
 				}
 			}
-			if (list.Count > 0)
+			if (checkedUids.Count > 0)
 			{
 				MainUI.ShowUIPending(value: true);
-				FriendDelete(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), list.ToArray(), delegate(bool isSuccess)
+				FriendDelete(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), checkedUids.ToArray(), delegate(bool isSuccess)
 				{
 					MainUI.ShowUIPending(value: false);
 					if (isSuccess)
@@ -283,21 +283,21 @@ public class UIFriendPopup : UIPopupDlg
 		infoRoot.SetActive(value: false);
 		if (currentListType == ListType.Friend)
 		{
-			UIFriendCellView[] componentsInChildren = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
-			foreach (UIFriendCellView uIFriendCellView in componentsInChildren)
+			UIFriendCellView[] cellViews = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
+			foreach (UIFriendCellView cellView in cellViews)
 			{
-				uIFriendCellView.CheckToggle.gameObject.SetActive(value: true);
-				uIFriendCellView.CheckToggle.isOn = false;
+				cellView.CheckToggle.gameObject.SetActive(value: true);
+				cellView.CheckToggle.isOn = false;
 			}
 			currentListType = ListType.FriendDelete;
 			ToggleDeleteMode();
 		}
 		else if (currentListType == ListType.FriendDelete)
 		{
-			UIFriendCellView[] componentsInChildren2 = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
-			foreach (UIFriendCellView uIFriendCellView2 in componentsInChildren2)
+			UIFriendCellView[] cellViews = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
+			foreach (UIFriendCellView cellView in cellViews)
 			{
-				uIFriendCellView2.CheckToggle.gameObject.SetActive(value: false);
+				cellView.CheckToggle.gameObject.SetActive(value: false);
 			}
 			currentListType = ListType.Friend;
 			ToggleDeleteMode();
@@ -312,18 +312,18 @@ public class UIFriendPopup : UIPopupDlg
 	private void OnFriendRefuse()
 	{
 		infoRoot.SetActive(value: false);
-		List<string> list = new List<string>();
-		UIFriendCellView[] componentsInChildren = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
-		foreach (UIFriendCellView uIFriendCellView in componentsInChildren)
+		List<string> checkedUids = new List<string>();
+		UIFriendCellView[] cellViews = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
+		foreach (UIFriendCellView cellView in cellViews)
 		{
-			if (uIFriendCellView.CheckToggle.isOn)
+			if (cellView.CheckToggle.isOn)
 			{
-				list.Add(uIFriendCellView.lastdata.friend_uid);
+				checkedUids.Add(cellView.lastdata.friend_uid);
 			}
 		}
-		if (list.Count > 0)
+		if (checkedUids.Count > 0)
 		{
-			FriendDelete(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), list.ToArray(), delegate(bool isSuccess)
+			FriendDelete(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), checkedUids.ToArray(), delegate(bool isSuccess)
 			{
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_DECLINE_MSG"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 				MainUI.ShowUIPending(value: false);
@@ -342,18 +342,18 @@ public class UIFriendPopup : UIPopupDlg
 	private void OnFriendAgree()
 	{
 		infoRoot.SetActive(value: false);
-		List<string> list = new List<string>();
-		UIFriendCellView[] componentsInChildren = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
-		foreach (UIFriendCellView uIFriendCellView in componentsInChildren)
+		List<string> checkedUids = new List<string>();
+		UIFriendCellView[] cellViews = itemRoot.GetComponentsInChildren<UIFriendCellView>(includeInactive: true);
+		foreach (UIFriendCellView cellView in cellViews)
 		{
-			if (uIFriendCellView.CheckToggle.isOn)
+			if (cellView.CheckToggle.isOn)
 			{
-				list.Add(uIFriendCellView.lastdata.friend_uid);
+				checkedUids.Add(cellView.lastdata.friend_uid);
 			}
 		}
-		if (list.Count > 0)
+		if (checkedUids.Count > 0)
 		{
-			FriendAgree(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), list.ToArray(), delegate(bool isSuccess)
+			FriendAgree(UserData.LastLoginInfo.Userid, AccountManager.GetPlatform(UserData.LastLoginInfo.platform), checkedUids.ToArray(), delegate(bool isSuccess)
 			{
 				MainUI.ShowUIPending(value: false);
 				if (isSuccess)
@@ -373,10 +373,10 @@ public class UIFriendPopup : UIPopupDlg
 	/// <summary>
 	/// Treats a scanned QR result as if the player had typed and submitted it.
 	/// </summary>
-	private void ScanComplete(string obj)
+	private void ScanComplete(string scannedID)
 	{
-		searchID.text = obj;
-		OnSubmit(obj);
+		searchID.text = scannedID;
+		OnSubmit(scannedID);
 	}
 
 	private void OnScan()
@@ -390,18 +390,18 @@ public class UIFriendPopup : UIPopupDlg
 	private void OnInviteSend()
 	{
 		// Looks the found player up in the cached list to read any existing agree state.
-		FRIENDRANKDATA.FRIENDITEM temp = lastfrienddata.Find((FRIENDRANKDATA.FRIENDITEM f) => f.friend_uid == lastSearchID);
+		FRIENDRANKDATA.FRIENDITEM knownFriend = lastfrienddata.Find((FRIENDRANKDATA.FRIENDITEM f) => f.friend_uid == lastSearchID);
 		if (!(lastSearchCompleteID == lastSearchID))
 		{
 			if (lastSearchID == UserData.LastLoginInfo.userid)
 			{
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_MYSELF"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
-			else if (!string.IsNullOrEmpty(temp.friend_uid) && temp.friend_agree_state == "W")
+			else if (!string.IsNullOrEmpty(knownFriend.friend_uid) && knownFriend.friend_agree_state == "W")
 			{
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
-			else if (!string.IsNullOrEmpty(temp.friend_uid) && temp.friend_agree_state == "F")
+			else if (!string.IsNullOrEmpty(knownFriend.friend_uid) && knownFriend.friend_agree_state == "F")
 			{
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_SEND_ALREADY"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
@@ -439,7 +439,7 @@ public class UIFriendPopup : UIPopupDlg
 			searchCancel.interactable = true;
 		}
 		lastSearchCompleteID = string.Empty;
-		Debug.Log((object)("Find Friend " + value));
+		Debug.Log("Find Friend " + value);
 		FriendSearch(value, AccountManager.GetPlatform(UserData.LastLoginInfo.platform));
 	}
 
@@ -594,19 +594,19 @@ public class UIFriendPopup : UIPopupDlg
 	private int UpdateFriendListCell()
 	{
 		ClearItemRoot();
-		int num = 0;
+		int rowCount = 0;
 		foreach (FRIENDRANKDATA.FRIENDITEM item in lastfrienddata)
 		{
 			if (item.friend_agree_state == "F")
 			{
-				UIFriendCellView uIFriendCellView = UnityEngine.Object.Instantiate(CVItemOrigin, itemRoot);
-				uIFriendCellView.transform.localPosition = new Vector3(0f, (float)num * -104f);
-				uIFriendCellView.SetData(item);
-				num++;
+				UIFriendCellView cellView = UnityEngine.Object.Instantiate(CVItemOrigin, itemRoot);
+				cellView.transform.localPosition = new Vector3(0f, rowCount * -104f);
+				cellView.SetData(item);
+				rowCount++;
 			}
 		}
-		itemRoot.sizeDelta = new Vector2(764f, (float)Mathf.Max(num, 2) * 104f);
-		return num;
+		itemRoot.sizeDelta = new Vector2(764f, Mathf.Max(rowCount, 2) * 104f);
+		return rowCount;
 	}
 
 	/// <summary>
@@ -616,21 +616,21 @@ public class UIFriendPopup : UIPopupDlg
 	private int UpdateFriendRequestListCell()
 	{
 		ClearItemRoot();
-		int num = 0;
+		int rowCount = 0;
 		foreach (FRIENDRANKDATA.FRIENDITEM item in lastfrienddata)
 		{
 			if (item.friend_agree_state == "A")
 			{
-				UIFriendCellView uIFriendCellView = UnityEngine.Object.Instantiate(CVItemOrigin, itemRoot);
-				uIFriendCellView.transform.localPosition = new Vector3(0f, (float)num * -104f);
-				uIFriendCellView.SetData(item);
-				uIFriendCellView.CheckToggle.gameObject.SetActive(value: true);
-				uIFriendCellView.CheckToggle.isOn = false;
-				num++;
+				UIFriendCellView cellView = UnityEngine.Object.Instantiate(CVItemOrigin, itemRoot);
+				cellView.transform.localPosition = new Vector3(0f, rowCount * -104f);
+				cellView.SetData(item);
+				cellView.CheckToggle.gameObject.SetActive(value: true);
+				cellView.CheckToggle.isOn = false;
+				rowCount++;
 			}
 		}
-		itemRoot.sizeDelta = new Vector2(764f, (float)Mathf.Max(num, 2) * 104f);
-		return num;
+		itemRoot.sizeDelta = new Vector2(764f, Mathf.Max(rowCount, 2) * 104f);
+		return rowCount;
 	}
 
 	/// <summary>
@@ -639,9 +639,9 @@ public class UIFriendPopup : UIPopupDlg
 	private void ClearItemRoot()
 	{
 		int childCount = itemRoot.childCount;
-		for (int num = childCount - 1; num >= 0; num--)
+		for (int i = childCount - 1; i >= 0; i--)
 		{
-			UnityEngine.Object.Destroy(itemRoot.GetChild(num).gameObject);
+			UnityEngine.Object.Destroy(itemRoot.GetChild(i).gameObject);
 		}
 	}
 
@@ -678,36 +678,36 @@ public class UIFriendPopup : UIPopupDlg
 	public void FriendSearch(string muid, string platform)
 	{
 		MainUI.ShowUIPending(value: true);
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("friend_uid", muid);
-		hashtable.Add("platform", platform);
-		APIManager.Request("CNFriendSearch", hashtable, delegate(string result)
+		Hashtable parameters = new Hashtable();
+		parameters.Add("friend_uid", muid);
+		parameters.Add("platform", platform);
+		APIManager.Request("CNFriendSearch", parameters, delegate(string result)
 		{
-			bool flag = false;
+			bool found = false;
 			try
 			{
-				Debug.Log((object)result);
-				FRIENDSEARCHDATA fRIENDSEARCHDATA = JsonUtility.FromJson<FRIENDSEARCHDATA>(result);
-				if (fRIENDSEARCHDATA.STATUS && fRIENDSEARCHDATA.RESDATA.friend != null && fRIENDSEARCHDATA.RESDATA.friend.Length > 0)
+				Debug.Log(result);
+				FRIENDSEARCHDATA searchData = JsonUtility.FromJson<FRIENDSEARCHDATA>(result);
+				if (searchData.STATUS && searchData.RESDATA.friend != null && searchData.RESDATA.friend.Length > 0)
 				{
-					FR_nickname.text = fRIENDSEARCHDATA.RESDATA.friend[0].nickname;
+					FR_nickname.text = searchData.RESDATA.friend[0].nickname;
 					lastSearchID = muid;
-					flag = true;
-					FRIENDRANKDATA.FRIENDITEM fRIENDITEM = new FRIENDRANKDATA.FRIENDITEM();
-					fRIENDITEM.bestscore = fRIENDSEARCHDATA.RESDATA.friend[0].bestscore.ToString();
-					fRIENDITEM.friend_agree_state = "W";
-					fRIENDITEM.friend_uid = fRIENDSEARCHDATA.RESDATA.friend[0].muid;
-					fRIENDITEM.imgurl = fRIENDSEARCHDATA.RESDATA.friend[0].imgurl;
-					WebImageCache.GetSprite(fRIENDITEM.imgurl, ref FR_profilepic);
-					lastSearchFriendData = fRIENDITEM;
+					found = true;
+					FRIENDRANKDATA.FRIENDITEM friendItem = new FRIENDRANKDATA.FRIENDITEM();
+					friendItem.bestscore = searchData.RESDATA.friend[0].bestscore.ToString();
+					friendItem.friend_agree_state = "W";
+					friendItem.friend_uid = searchData.RESDATA.friend[0].muid;
+					friendItem.imgurl = searchData.RESDATA.friend[0].imgurl;
+					WebImageCache.GetSprite(friendItem.imgurl, ref FR_profilepic);
+					lastSearchFriendData = friendItem;
 				}
 			}
 			catch (Exception ex)
 			{
-				Debug.Log((object)ex);
+				Debug.Log(ex);
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("MAIN_12"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
-			if (flag)
+			if (found)
 			{
 				InviteGroup.SetActive(value: false);
 				FindResult.SetActive(value: true);
@@ -730,18 +730,18 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	public static void FriendDelete(string muid, string platform, string[] deleteFriends, Action<bool> onComplete = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("muid", muid);
-		hashtable.Add("platform", platform);
-		hashtable.Add("friends", deleteFriends);
-		APIManager.Request("CNFriendDelete", hashtable, delegate(string result)
+		Hashtable parameters = new Hashtable();
+		parameters.Add("muid", muid);
+		parameters.Add("platform", platform);
+		parameters.Add("friends", deleteFriends);
+		APIManager.Request("CNFriendDelete", parameters, delegate(string result)
 		{
-			bool obj = false;
+			bool isSuccess = false;
 			try
 			{
-				Debug.Log((object)result);
+				Debug.Log(result);
 				UpdateLastFriend(result);
-				obj = true;
+				isSuccess = true;
 			}
 			catch (Exception exception)
 			{
@@ -750,7 +750,7 @@ public class UIFriendPopup : UIPopupDlg
 			}
 			if (onComplete != null)
 			{
-				onComplete(obj);
+				onComplete(isSuccess);
 			}
 		});
 	}
@@ -760,18 +760,18 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	public static void FriendAgree(string muid, string platform, string[] agreeFriends, Action<bool> onComplete = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("muid", muid);
-		hashtable.Add("platform", platform);
-		hashtable.Add("friends", agreeFriends);
-		APIManager.Request("CNFriendAgree", hashtable, delegate(string result)
+		Hashtable parameters = new Hashtable();
+		parameters.Add("muid", muid);
+		parameters.Add("platform", platform);
+		parameters.Add("friends", agreeFriends);
+		APIManager.Request("CNFriendAgree", parameters, delegate(string result)
 		{
-			bool obj = false;
+			bool isSuccess = false;
 			try
 			{
-				Debug.Log((object)result);
+				Debug.Log(result);
 				UpdateLastFriend(result);
-				obj = true;
+				isSuccess = true;
 				TankClient3.instance.ShowNotifyMessage(MonoSingletonBase<GameData>.instance.GetLanguage("FRIEND_REQUEST_ACCEPT_MSG"), Color.white, 1.5f, NotificationType.KEYISTEXT);
 			}
 			catch (Exception exception)
@@ -781,7 +781,7 @@ public class UIFriendPopup : UIPopupDlg
 			}
 			if (onComplete != null)
 			{
-				onComplete(obj);
+				onComplete(isSuccess);
 			}
 		});
 	}
@@ -791,21 +791,21 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	public static void FriendInvite(string muid, string platform, string inviteFriend, Action<bool> onComplete = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("muid", muid);
-		hashtable.Add("platform", platform);
-		hashtable.Add("friends", new string[1]
+		Hashtable parameters = new Hashtable();
+		parameters.Add("muid", muid);
+		parameters.Add("platform", platform);
+		parameters.Add("friends", new string[1]
 		{
 			inviteFriend
 		});
-		APIManager.Request("CNFriendSet", hashtable, delegate(string result)
+		APIManager.Request("CNFriendSet", parameters, delegate(string result)
 		{
-			bool obj = false;
+			bool isSuccess = false;
 			try
 			{
-				Debug.Log((object)result);
+				Debug.Log(result);
 				UpdateLastFriend(result);
-				obj = true;
+				isSuccess = true;
 			}
 			catch (Exception exception)
 			{
@@ -814,7 +814,7 @@ public class UIFriendPopup : UIPopupDlg
 			}
 			if (onComplete != null)
 			{
-				onComplete(obj);
+				onComplete(isSuccess);
 			}
 		});
 	}
@@ -825,14 +825,14 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	public static void FriendRankList(string muid, string platform, Action onComplete = null)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("muid", muid);
-		hashtable.Add("platform", platform);
-		APIManager.Request("CNUserFriendRank", hashtable, delegate(string result)
+		Hashtable parameters = new Hashtable();
+		parameters.Add("muid", muid);
+		parameters.Add("platform", platform);
+		APIManager.Request("CNUserFriendRank", parameters, delegate(string result)
 		{
 			try
 			{
-				Debug.Log((object)result);
+				Debug.Log(result);
 				UpdateLastFriend(result);
 			}
 			catch (Exception exception)
@@ -853,15 +853,15 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	private static void UpdateLastFriend(string result)
 	{
-		FRIENDRANKDATA fRIENDRANKDATA = JsonUtility.FromJson<FRIENDRANKDATA>(result);
-		if (fRIENDRANKDATA.STATUS)
+		FRIENDRANKDATA rankData = JsonUtility.FromJson<FRIENDRANKDATA>(result);
+		if (rankData.STATUS)
 		{
 			lastFriendUpdateTime = Time.time;
 			lastfrienddata = new List<FRIENDRANKDATA.FRIENDITEM>();
-			if (fRIENDRANKDATA.RESDATA.friends != null && fRIENDRANKDATA.RESDATA.friends.Length > 0)
+			if (rankData.RESDATA.friends != null && rankData.RESDATA.friends.Length > 0)
 			{
-				lastfrienddata = new List<FRIENDRANKDATA.FRIENDITEM>(fRIENDRANKDATA.RESDATA.friends);
-				Debug.Log((object)("friend list count : " + fRIENDRANKDATA.RESDATA.friends.Length));
+				lastfrienddata = new List<FRIENDRANKDATA.FRIENDITEM>(rankData.RESDATA.friends);
+				Debug.Log("friend list count : " + rankData.RESDATA.friends.Length);
 			}
 		}
 	}
@@ -882,8 +882,8 @@ public class UIFriendPopup : UIPopupDlg
 	/// </summary>
 	public void checkAlarm()
 	{
-		List<FRIENDRANKDATA.FRIENDITEM> list = lastfrienddata.FindAll((FRIENDRANKDATA.FRIENDITEM f) => f.friend_agree_state == "A");
-		int count = list.Count;
+		List<FRIENDRANKDATA.FRIENDITEM> pendingRequests = lastfrienddata.FindAll((FRIENDRANKDATA.FRIENDITEM f) => f.friend_agree_state == "A");
+		int count = pendingRequests.Count;
 		if (count > 0)
 		{
 			FR_Alarm.SetActive(value: true);

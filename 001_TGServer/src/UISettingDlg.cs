@@ -137,10 +137,10 @@ public class UISettingDlg : UIPopupDlg
     /// </summary>
     public void SetMapChangeButton()
     {
-        var tempIdx = GroundChanger.LastGroundIdx;
+        var groundIdx = GroundChanger.LastGroundIdx;
         for (int i = 0; i < mapIconSets.Length; i++)
         {
-            if (i == tempIdx)
+            if (i == groundIdx)
             {
                 mapIconSets[i].SetActive(true);
             }
@@ -194,48 +194,48 @@ public class UISettingDlg : UIPopupDlg
         // The language is cycled by index: the current language becomes an index, the index steps
         // and wraps, it becomes a language again, and the label is refreshed from the new
         // language's strings.
-        var tempLanIdx = GameData.GetLanguageIdx(MonoSingletonBase<GameData>.instance.userData.LastLanguage);
-        tempLanIdx--;
+        var languageIdx = GameData.GetLanguageIdx(MonoSingletonBase<GameData>.instance.userData.LastLanguage);
+        languageIdx--;
 
         // The index wraps through all GameData.LanguageCount languages only when the channel id
         // equals this value. For example, with 3 languages, index 0 steps to -1 and wraps to 2.
         // Any other channel always lands on index 2.
         if (FrontEnd.CHANNELOPTIONS.sZYID == "zw001")
         {
-            if (tempLanIdx < 0)
+            if (languageIdx < 0)
             {
-                tempLanIdx = GameData.LanguageCount - 1;
+                languageIdx = GameData.LanguageCount - 1;
             }
         }
         else
         {
-            tempLanIdx = 2;
+            languageIdx = 2;
         }
 
 
-        MonoSingletonBase<GameData>.instance.userData.LastLanguage = GameData.GetLanguageFromIdx(tempLanIdx);
+        MonoSingletonBase<GameData>.instance.userData.LastLanguage = GameData.GetLanguageFromIdx(languageIdx);
         currentLanguage.text = MonoSingletonBase<GameData>.instance.GetLanguage("LANGUAGE_NAME");
     }
 
     public void OnNextLang()
     {
-        var tempLanIdx = GameData.GetLanguageIdx(MonoSingletonBase<GameData>.instance.userData.LastLanguage);
-        tempLanIdx++;
+        var languageIdx = GameData.GetLanguageIdx(MonoSingletonBase<GameData>.instance.userData.LastLanguage);
+        languageIdx++;
 
         if (FrontEnd.CHANNELOPTIONS.sZYID == "zw001")
         {
             // With 3 languages, index 2 steps to 3 and wraps to 0.
-            if (tempLanIdx >= GameData.LanguageCount)
+            if (languageIdx >= GameData.LanguageCount)
             {
-                tempLanIdx = 0;
+                languageIdx = 0;
             }
         }
         else
         {
-            tempLanIdx = 2;
+            languageIdx = 2;
         }
 
-        MonoSingletonBase<GameData>.instance.userData.LastLanguage = GameData.GetLanguageFromIdx(tempLanIdx);
+        MonoSingletonBase<GameData>.instance.userData.LastLanguage = GameData.GetLanguageFromIdx(languageIdx);
         currentLanguage.text = MonoSingletonBase<GameData>.instance.GetLanguage("LANGUAGE_NAME");
 
     }

@@ -70,8 +70,8 @@ public class UIShopCellItem : MonoBehaviour
     {
         // A skin is owned when an item named HaveSkin_ plus the dataID exists. For example, skin 4
         // is owned once HaveSkin_4 is stored.
-        var TempData = UserData.LastLoginInfo.GetItem("HaveSkin_" + dataID, false);
-        haveSkin = (TempData != null);
+        var skinItem = UserData.LastLoginInfo.GetItem("HaveSkin_" + dataID, false);
+        haveSkin = (skinItem != null);
         SellingImg.gameObject.SetActive(!haveSkin);
     }
 

@@ -110,7 +110,7 @@ public class UIShopDlg : UIPopupDlg {
 				}
 			}
 
-			GameObject cellItem = Instantiate(GemCellItemPrefab) as GameObject;
+			GameObject cellItem = Instantiate(GemCellItemPrefab);
 			cellItem.transform.SetParent (GemItemsRoot.transform);
 			UIShopGemCellItem itemcell = cellItem.GetComponent<UIShopGemCellItem> ();	
 			itemcell.InitWithDataID (this, index);
@@ -149,7 +149,7 @@ public class UIShopDlg : UIPopupDlg {
 
         for (int i = 0; MonoSingletonBase<GameData>.instance.tankSkinData.dataArray.Length > i; i++)
         {
-            GameObject cellItem = Instantiate(cellItemPrefab) as GameObject;
+            GameObject cellItem = Instantiate(cellItemPrefab);
 			cellItem.transform.SetParent (parentForPut);
 			cellItem.transform.localScale = Vector3.one;
 
@@ -254,9 +254,9 @@ public class UIShopDlg : UIPopupDlg {
 	public void ShowGemItemEffects(bool isShow)
 	{
 		foreach (Transform item in GemItemsRoot.transform) {
-			ParticleSystem[] temp = item.transform.GetComponent<UIShopGemCellItem> ().ShinyEdgeEffects;
-			for (int i = 0; i < temp.Length; i++) {
-				temp [i].gameObject.SetActive (isShow);
+			ParticleSystem[] edgeEffects = item.transform.GetComponent<UIShopGemCellItem> ().ShinyEdgeEffects;
+			for (int i = 0; i < edgeEffects.Length; i++) {
+				edgeEffects [i].gameObject.SetActive (isShow);
 			}
 		}
 	}
@@ -334,9 +334,9 @@ public class UIShopDlg : UIPopupDlg {
 				Vector3 rndPos = new Vector3 (Screen.width / 2.0f, Screen.height * 0.4f, 0.0f);
 				Vector3 rndRange = new Vector3 (Screen.width * 0.25f, Screen.height * 0.2f, 0);
 				Vector3 result = rndPos;
-				result.x += rndRange.x * (((float)UnityEngine.Random.value) * 2 - 1);
-				result.y += rndRange.y * (((float)UnityEngine.Random.value) * 2 - 1);
-				result.z += rndRange.z * (((float)UnityEngine.Random.value) * 2 - 1);
+				result.x += rndRange.x * (UnityEngine.Random.value * 2 - 1);
+				result.y += rndRange.y * (UnityEngine.Random.value * 2 - 1);
+				result.z += rndRange.z * (UnityEngine.Random.value * 2 - 1);
 
 				Vector2 localTargetPos = Vector2.zero;
 				Vector2 localStartPos = Vector2.zero;

@@ -61,11 +61,11 @@ public class UIShopGemCellItem : MonoBehaviour {
 				QuantityTxt.text = MonoSingletonBase<GameData>.instance.alvaraShopData.dataArray [dataID].rwdQuantity + MonoSingletonBase<GameData>.instance.GetLanguage("SHOP_GEM_UNIT");
 			}
 
-			float baseTime = UnityEngine.Random.Range (1.0f, 1.1f + ((float)(dataID) * 10.0f));
-			ParticleSystem.MinMaxCurve delay = new ParticleSystem.MinMaxCurve (baseTime + ((float)dataID * 1.0f), baseTime + ((float)dataID * 2.0f));
+			float baseTime = UnityEngine.Random.Range (1.0f, 1.1f + (dataID * 10.0f));
+			ParticleSystem.MinMaxCurve delay = new ParticleSystem.MinMaxCurve (baseTime + (dataID * 1.0f), baseTime + (dataID * 2.0f));
 			for (int i = 0; i < ShinyEdgeEffects.Length; i++) {
-				ParticleSystem.MainModule temp = ShinyEdgeEffects[i].main;
-				temp.startDelay = delay;
+				ParticleSystem.MainModule mainModule = ShinyEdgeEffects[i].main;
+				mainModule.startDelay = delay;
 			}
 		}
 	}
@@ -83,8 +83,8 @@ public class UIShopGemCellItem : MonoBehaviour {
             // 4399 오더를 로컬에 일시저장해두기위해 item dictionary에 요런 작업을 한 것.
             // ZP formual에 종속되는 것 제거하며 샵 정보 자체의 아이템 카운트에서 캐시된걸 찾아(따로 보존하여) 사용하도록, 즉 개별적인 보존을 위해 편하게 item unit을 유니크하게 둔채 사용한다.
             if (FrontEnd.CHANNELOPTIONS.sZYID == "zy130") {
-				AlvaRaShopData tempShopData = MonoSingletonBase<GameData>.instance.alvaraShopData.dataArray[dataID];
-				string parseMarketUnitKey = tempShopData.rwdQuantity + MonoSingletonBase<GameData>.instance.GetLanguage ("SHOP_" + tempShopData.rwdType + "_UNIT");
+				AlvaRaShopData shopData = MonoSingletonBase<GameData>.instance.alvaraShopData.dataArray[dataID];
+				string parseMarketUnitKey = shopData.rwdQuantity + MonoSingletonBase<GameData>.instance.GetLanguage ("SHOP_" + shopData.rwdType + "_UNIT");
 				ItemKV foundKV = UserData.LastLoginInfo.GetItem (parseMarketUnitKey, true);
                 foundKV.value = orderid;
                 foundKV.type = "4399";// "4399" 을 캐시해둔것입니다.
