@@ -42,7 +42,7 @@ public class APIManager : MonoBehaviour
 	public const string API_CNUserFriendRank		    		 	= "CNUserFriendRank";
 	
 	// Exception handler
-	public static Action execptionHandler;
+	public static Action exceptionHandler;
 	public Queue<RequestData> requestQueue = new Queue<RequestData>();
 	private int requestQueueCount = 0;
 	
@@ -85,7 +85,7 @@ public class APIManager : MonoBehaviour
 				if (r.exception != null)
 				{
 					Debug.Log(r.exception);
-					if (execptionHandler != null) execptionHandler();
+					if (exceptionHandler != null) exceptionHandler();
 					if (onComplete != null) onComplete(null);
 				}
 				else
@@ -133,7 +133,7 @@ public class APIManager : MonoBehaviour
 		{
 			Debug.Log(request.exception);
 			Debug.Log(request.exception.GetType());
-			if (execptionHandler != null) execptionHandler();
+			if (exceptionHandler != null) exceptionHandler();
 			if (onComplete != null) onComplete(null);
 		}
 		else

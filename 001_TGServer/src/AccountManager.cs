@@ -380,12 +380,12 @@ public class AccountManager : MonoBehaviour
     public void LoginError()
     {
         AccountManager.isLoginStatus = 2;
-        APIManager.execptionHandler = null;
+        APIManager.exceptionHandler = null;
     }
 
     public void GetBaseRankInfomation()
     {
-        APIManager.execptionHandler = new Action(LoginError);
+        APIManager.exceptionHandler = new Action(LoginError);
 
         RequestRankData(new Action<string>((string json) =>
         {

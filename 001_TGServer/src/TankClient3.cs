@@ -128,8 +128,8 @@ public class TankClient3 : MonoBehaviour
 
 	private bool isShowPromo;
 
-	Dictionary<string, SaveDataBotPlayer> lastestPlayerData;
-	float lastestPlayerDataSaveTime;
+	Dictionary<string, SaveDataBotPlayer> latestPlayerData;
+	float latestPlayerDataSaveTime;
 	bool needUnusedResource = false;
 	public string[] pushMsg = { "ETC_04", "ETC_05", "ETC_06" };
 
@@ -160,7 +160,7 @@ public class TankClient3 : MonoBehaviour
 
 		isShowPromo = true;
 
-		lastestPlayerData = LoadSnapData();
+		latestPlayerData = LoadSnapData();
 	}
 	void OnDestroy()
 	{
@@ -1863,11 +1863,11 @@ public class TankClient3 : MonoBehaviour
 		snap.startLevel = tankPlayer2.curLEVEL;
 		snap.tankid = 0;
 		snap.updatetime = DateTime.Now;
-		lastestPlayerData[tankPlayer2.NickName] = snap;
+		latestPlayerData[tankPlayer2.NickName] = snap;
 
-		if (lastestPlayerDataSaveTime + 3f < Time.time)
+		if (latestPlayerDataSaveTime + 3f < Time.time)
 		{
-			List<SaveDataBotPlayer> players = lastestPlayerData.Values.ToList();
+			List<SaveDataBotPlayer> players = latestPlayerData.Values.ToList();
 			Loom.RunAsync(() =>
 			{
 				try
@@ -1891,7 +1891,7 @@ public class TankClient3 : MonoBehaviour
 				{
 				}
 			});
-			lastestPlayerDataSaveTime = Time.time;
+			latestPlayerDataSaveTime = Time.time;
 		}
 	}
 

@@ -66,7 +66,7 @@ public class TestAlvaRaPopup : MonoBehaviour {
 		List<InputField> fields = new List<InputField> ();
 		for(int i = 0; i < paramCount; i++)
 		{
-			GameObject newGO = Instantiate(ArgItemGO) as GameObject;
+			GameObject newGO = Instantiate(ArgItemGO);
 			newGO.SetActive(true);
 			newGO.gameObject.name = pinfos[i].Name;
 			newGO.transform.SetParent(Grid.transform);

@@ -45,7 +45,7 @@ public class UIGamePlayInfo : MonoBehaviour {
     /// Digits, Latin letters or Hangul syllables, one to ten of them; Validate tests a single
     /// character against it, so the length bound only requires that one character be present.
     /// </summary>
-    private string _regexPatten = @"^[0-9a-zA-Z가-힣]{1,10}$";
+    private string _regexPattern = @"^[0-9a-zA-Z가-힣]{1,10}$";
 
     /// <summary>
     /// Called from Awake, so the nickname field stays hidden until SetData reaches a state with
@@ -279,13 +279,13 @@ public class UIGamePlayInfo : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the character when it matches _regexPatten and '\0' otherwise, the value Unity's
+    /// Returns the character when it matches _regexPattern and '\0' otherwise, the value Unity's
     /// input validation treats as a rejected character.
     /// </summary>
     char Validate ( char charToValidate ) {
         Debug.Log("Validate(): " + charToValidate );
 
-        var isAcceptable = Regex.IsMatch ( charToValidate.ToString(), _regexPatten);
+        var isAcceptable = Regex.IsMatch ( charToValidate.ToString(), _regexPattern);
 
         if ( isAcceptable == true ) {
             return charToValidate;

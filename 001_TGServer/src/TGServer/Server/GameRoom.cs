@@ -326,7 +326,7 @@ namespace TGServer.Server
         /// Snapshot loaded by TankClient3.LoadSnapData; LoadBotDataNew spawns one bot per value and
         /// seeds unusedPlayerData from its keys.
         /// </summary>
-        Dictionary<string , SaveDataBotPlayer > lastestPlayerData;
+        Dictionary<string , SaveDataBotPlayer > latestPlayerData;
         /// <summary>
         /// Bot names currently in the room; UseBot adds and UnuseBot removes.
         /// </summary>
@@ -367,7 +367,7 @@ namespace TGServer.Server
         {
             // Loads the saved bot snapshot before anything else, because LoadBotDataNew at the end
             // of the constructor reads it.
-            lastestPlayerData = TankClient3.LoadSnapData();
+            latestPlayerData = TankClient3.LoadSnapData();
             unusedPlayerData = new List<string>();
             usedPlayerData = new List<string>();
 
@@ -735,10 +735,10 @@ namespace TGServer.Server
         {
             
             // 모든 데이터의 이름을 미사용 목록으로 등록
-            unusedPlayerData = lastestPlayerData.Keys.ToList();
+            unusedPlayerData = latestPlayerData.Keys.ToList();
 
             // 봇 플레이어 데이터에 있는 데이터 
-            List<SaveDataBotPlayer> data = lastestPlayerData.Values.ToList();
+            List<SaveDataBotPlayer> data = latestPlayerData.Values.ToList();
             // Counts bots queued from the snapshot so that filler generation starts at that index.
             int total = 0;
             // 추가할 수있을때까지 추가를 시도
@@ -752,7 +752,7 @@ namespace TGServer.Server
                 }
 
                 // SaveDataBotPlayer is a class, so the level changes below also alter the entries
-                // held in lastestPlayerData.
+                // held in latestPlayerData.
                 SaveDataBotPlayer curData = data[a];
                 total++;
 
@@ -838,7 +838,7 @@ namespace TGServer.Server
                         -1);
 
                     // Filler names go only to the used pool; they are never entered into
-                    // lastestPlayerData.
+                    // latestPlayerData.
                     usedPlayerData.Add(curData.nickname);
                 }
             }

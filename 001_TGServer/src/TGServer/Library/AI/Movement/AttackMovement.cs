@@ -26,7 +26,7 @@ namespace TGServer.Library.AI.Movement
         public override void Update(double gameTime)
         {
             _counter += gameTime;
-            double closetDistance = int.MaxValue;
+            double closestDistance = int.MaxValue;
             // A retarget tick does not move. An empty list leaves the previous target in place.
             if (_counter > _frequency)
             {
@@ -35,9 +35,9 @@ namespace TGServer.Library.AI.Movement
                 foreach (var player in _players)
                 {
                     var dis = GeneralFunctions.Distance(Position, player.Position);
-                    if (dis < closetDistance)
+                    if (dis < closestDistance)
                     {
-                        closetDistance = dis;
+                        closestDistance = dis;
                         _targetPlayer = player;
                     }
                 }
